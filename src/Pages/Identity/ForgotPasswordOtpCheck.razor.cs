@@ -1,0 +1,96 @@
+using Blazored.FluentValidation;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using MudBlazor;
+using SelviNex.Application.Requests.Identity;
+using SelviNex.Client.Infrastructure.Managers.Identity.Users;
+using Microsoft.Extensions.Localization;
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+
+namespace SelviNex.Client.Pages.Identity
+{
+    [Authorize]
+    [AllowAnonymous]
+    [Layout(typeof(Shared.MainLayout))]
+    [Route("/ForgotPasswordOtpcheck/{ClientId}/{PhoneNumber}")]
+    public partial class ForgotPasswordOtpCheck
+    {
+        [Parameter] public string ClientId { get; set; }
+        [Parameter] public string PhoneNumber { get; set; }
+        string OTPValue;
+
+        FluentValidationValidator _fluentValidationValidator;
+
+        [Inject]
+        IUserManager UserManager { get; set; }
+
+        protected override async Task OnInitializedAsync()
+        {
+        }
+
+        public async Task  VerifyOtp()
+        {
+            var response = await UserManager.VerifyOTP(PhoneNumber, OTPValue);
+            if(response.Message == "OTP VERIFIED")
+            {
+                _snackBar.Add(response.Message, Severity.Success);
+                _navigationManager.NavigateTo($"/forgotPasswordUser/{ClientId}",false,false);
+            }
+            else
+            {
+                _snackBar.Add(response.Message, Severity.Error);
+            }
+        }
+
+        public async Task ResendOTP()
+        {
+            RegisterRequest request = new RegisterRequest();
+            request.ClientId = ClientId;
+            request.PhoneNumber = PhoneNumber;
+
+            String otp = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6");
+
+            List<Jsondata> jsondata1 = new List<Jsondata>();
+            Jsondata smsRequest = new Jsondata();
+            smsRequest.COMPANYCODE = "eldania";
+            smsRequest.MEMBERNO = "";
+            smsRequest.PHONENO = PhoneNumber;
+            smsRequest.SMS = $"Your verification OTP code is : {otp}";
+            smsRequest.MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString();
+            smsRequest.CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString();
+            smsRequest.BRANCH_ID = 0;
+            smsRequest.CENTERCODE = "";
+            smsRequest.STATUS = "false";
+            jsondata1.Add(smsRequest);
+
+
+            SmsOtpRequestModel model = new SmsOtpRequestModel();
+            model.username = "<SMS_USERNAME>";
+            model.password = "<SMS_PASSWORD>";
+            model.jsondata = jsondata1;
+            model.companycode = "31";
+
+            var response = await UserManager.ForgotPasswordOTP(request, otp);
+            if (response.Message == "Phone Number Verified")
+            {
+                var responseNew = await UserManager.OTPCHECK(model);
+                if (responseNew.Message == "SUCCESS")
+                {
+                    _snackBar.Add("OTP SEND", Severity.Success);
+                }
+                else
+                {
+                    _snackBar.Add("Could Not Send OTP", Severity.Error);
+                }
+            }
+            else
+            {
+                _snackBar.Add(response.Message, Severity.Error);
+            }
+        }
+
+    }
+}
