@@ -17,9 +17,7 @@ using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Authentication;
-using SelviNex.Client.Infrastructure.Connection;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
-using SelviNex.Shared.Models.Identity;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 
 namespace SelviNex.Client.Shared.Dialogs;

@@ -1,0 +1,6 @@
+namespace SelviNex.Application.Interfaces.Services
+{
+    public interface ICurrentUserService
+    {
+    }
+}

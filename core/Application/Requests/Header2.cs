@@ -1,0 +1,7 @@
+namespace SelviNex.Application.Requests
+{
+    public class Header2
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelviNex.Application.Requests
+{
+    public class HeaderName
+    {
+        public string Name { get; set; }
+    }
+}

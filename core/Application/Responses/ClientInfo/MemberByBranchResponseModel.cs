@@ -1,0 +1,9 @@
+namespace SelviNex.Application.Responses.ClientInfo
+{
+    public class MemberByBranchResponseModel
+    {
+        public string MemberId { get; set; }
+
+        public string MemberName { get; set; }
+    }
+}

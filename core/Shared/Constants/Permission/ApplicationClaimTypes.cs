@@ -1,0 +1,7 @@
+namespace SelviNex.Shared.Constants.Permission
+{
+    public static class ApplicationClaimTypes
+    {
+        public const string Permission = "Permission";
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Shared.Settings
+{
+    public class GlobalVariable
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.BankDetails
+{
+    public interface IBankDetailsManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
+{
+    public interface IUserManager
+    {
+    }
+}

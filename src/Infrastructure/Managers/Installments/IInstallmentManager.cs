@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.Installments
+{
+    public interface IInstallmentManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.Interceptors
+{
+    public class HttpInterceptorManager : IHttpInterceptorManager
+    {
+    }
+}

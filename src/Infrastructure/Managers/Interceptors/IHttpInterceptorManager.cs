@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.Interceptors
+{
+    public interface IHttpInterceptorManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.LoanPaymentApprove
+{
+    public interface ILoanPaymentApproveManager
+    {
+    }
+}

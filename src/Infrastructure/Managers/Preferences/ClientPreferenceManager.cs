@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.Preferences
+{
+    public class ClientPreferenceManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.SavingList
+{
+    public interface ISavingListManager
+    {
+    }
+}

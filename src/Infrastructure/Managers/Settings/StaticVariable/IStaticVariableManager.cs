@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Infrastructure.Managers.Settings.StaticVariable
+{
+    public interface IStaticVariableManager
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelviNex.Server.Data
+{
+    /// <summary>Seed rows of area 08 manual activation.</summary>
+    public class ManualActivationData
+    {
+    }
+}

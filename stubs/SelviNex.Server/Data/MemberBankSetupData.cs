@@ -1,0 +1,7 @@
+namespace SelviNex.Server.Data
+{
+    /// <summary>Seed rows of area 09 member bank setup.</summary>
+    public class MemberBankSetupData
+    {
+    }
+}

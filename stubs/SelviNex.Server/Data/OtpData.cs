@@ -1,0 +1,7 @@
+namespace SelviNex.Server.Data
+{
+    /// <summary>Seed rows of area 10 identity: OTP.</summary>
+    public class OtpData
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelviNex.Server.Data
+{
+    /// <summary>Seed rows of area 04 saving accounts.</summary>
+    public class SavingAccountsData
+    {
+    }
+}

@@ -1,0 +1,107 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.JSInterop;
+using SelviNex.Application.Requests.Identity;
+using SelviNex.Client;
+using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
+using SelviNex.Server.Data;
+using System.Net;
+
+namespace SelviNex.Tests
+{
+    /// <summary>
+    /// Starts the stand-in server on a loopback port, registers the client's services the way
+    /// Program.cs does (with an HttpClient to that server) and renders through the client's App.
+    /// </summary>
+    public abstract class PortalTest : TestContext
+    {
+        protected readonly WebApplicationFactory<Program> Server = new WebApplicationFactory<Program>();
+        protected readonly TestJsRuntime Js = new TestJsRuntime();
+
+        protected PortalTest()
+        {
+            Server.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
+            Server.StartServer();
+            var address = Server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + "/";
+            // bUnit registers placeholders for these; the client's own registrations take their place.
+            Services.RemoveAll<IAuthorizationService>();
+            Services.RemoveAll<AuthenticationStateProvider>();
+            Services.AddClientServices(_ => new HttpClient { BaseAddress = new Uri(address) });
+            Services.AddSingleton<IJSRuntime>(Js);
+            Services.AddSingleton<NavigationManager>(new TestNavigationManager(address));
+        }
+
+        protected Store Store => Server.Services.GetRequiredService<Store>();
+
+        protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
+
+        protected async Task SignIn(string userName, string password)
+        {
+            var result = await Services.GetRequiredService<IAuthenticationManager>().Login(new TokenRequest { UserName = userName, Password = password });
+            Assert.True(result.Succeeded, string.Join(", ", result.Messages));
+        }
+
+        /// <summary>Opens <paramref name="url"/> in the client's App, as a browser would.</summary>
+        protected IRenderedComponent<App> Open(string url)
+        {
+            Navigation.NavigateTo(url);
+            return RenderComponent<App>();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            Server.Dispose();
+        }
+    }
+
+    public class TestNavigationManager : NavigationManager
+    {
+        public TestNavigationManager(string baseUri)
+        {
+            Initialize(baseUri, baseUri);
+        }
+
+        protected override void NavigateToCore(string uri, NavigationOptions options)
+        {
+            Uri = ToAbsoluteUri(uri).ToString();
+            NotifyLocationChanged(false);
+        }
+    }
+
+    /// <summary>The browser side: keeps sessionStorage and records every other call.</summary>
+    public class TestJsRuntime : IJSRuntime
+    {
+        public Dictionary<string, string> SessionStorage { get; } = new Dictionary<string, string>();
+
+        public List<(string Identifier, object[] Args)> Calls { get; } = new List<(string, object[])>();
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object[] args)
+        {
+            switch (identifier)
+            {
+                case "sessionStorage.getItem":
+                    return ValueTask.FromResult((TValue)(object)SessionStorage.GetValueOrDefault((string)args[0]));
+                case "sessionStorage.setItem":
+                    SessionStorage[(string)args[0]] = (string)args[1];
+                    break;
+                case "sessionStorage.removeItem":
+                    SessionStorage.Remove((string)args[0]);
+                    break;
+                default:
+                    Calls.Add((identifier, args));
+                    break;
+            }
+            return ValueTask.FromResult(default(TValue));
+        }
+    }
+}
