@@ -6,14 +6,12 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using SelviNex.Client.Extensions;
-using SelviNex.Client.Infrastructure.Constants.ClaimType;
 using SelviNex.Client.Infrastructure.Extensions;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Shared.Constants.Application;
 using Microsoft.AspNetCore.Components.Authorization;
 using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
-using SelviNex.Client.Infrastructure.Managers.Identity.Roles;
 using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using SelviNex.Shared.Constants.Permission;
 using SelviNex.Client.Shared.Components;
@@ -27,12 +25,10 @@ using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using Blazored.SessionStorage;
 using System.Linq;
 using System.Threading.Tasks;
-using SelviNex.Client.Infrastructure.Managers.Identity.PermissionSetDetails;
 using SelviNex.Application;
 using System;
 using SelviNex.Application.Responses.Installments;
 using System.Collections.Generic;
-using SelviNex.Application.Responses.ValidateDayClose;
 using SelviNex.Client.Infrastructure.Managers.ValidateDayClose;
 using Microsoft.AspNetCore.SignalR.Client;
 using SelviNex.Client.Pages.LoanPaymentRequest;
@@ -40,7 +36,6 @@ using SelviNex.Application.Responses.Priority;
 using SelviNex.Client.Infrastructure.Managers.Installments;
 using SelviNex.Application.Responses.LoanPaymentRequest;
 using SelviNex.Client.Infrastructure.Managers.LoanPaymentRequest;
-using SelviNex.Client.Infrastructure.Preferences;
 using SelviNex.Application.Responses.MorePaymentDetailsResponseModel;
 using SelviNex.Application.Responses.SavingList;
 using SelviNex.Client.Infrastructure.Managers.SavingList;
@@ -49,7 +44,6 @@ using SelviNex.Application.Enums;
 using SelviNex.Shared.Wrapper;
 using SelviNex.Application.Responses.BankDetails;
 using Microsoft.Extensions.Logging;
-using SelviNex.Application.Responses.AccountOpening;
 using SelviNex.Application.Requests.LoanRequestModel;
 using SelviNex.Application.Requests.LoanPaymentApproveModel;
 
@@ -233,7 +227,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             parameters.Add(nameof(ValidateDayClose.Color), Color.Error);
             parameters.Add(nameof(ValidateDayClose.CurrentUserId), CurrentUserId);
             parameters.Add(nameof(ValidateDayClose.HubConnection), hubConnection);
-            var options = new DialogOptions { DisableBackdropClick = true, CloseButton = false, MaxWidth = MaxWidth.Small, FullWidth = false };
+            var options = new DialogOptions { BackdropClick = false, CloseButton = false, MaxWidth = MaxWidth.Small, FullWidth = false };
 
             _dialogService.Show<ValidateDayClose>("OK", parameters, options);
         }
@@ -410,7 +404,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
         {
             var parameters = new DialogParameters();
             parameters.Add("ImagePath", ImagePath);
-            var options = new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Medium, FullWidth = true, DisableBackdropClick = true };
+            var options = new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Medium, FullWidth = true, BackdropClick = false };
             var dialog = _dialogService.Show<ViewImage>(_localizer["Image"], parameters, options);
             var result = await dialog.Result;
         }
@@ -428,9 +422,9 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
                 return;
             }
 
-            var dialog3 = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(_localizer["Do You Want to Approve?"]) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, DisableBackdropClick = true });
+            var dialog3 = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(_localizer["Do You Want to Approve?"]) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, BackdropClick = false });
             var result23 = await dialog3.Result;
-            if (!result23.Cancelled)
+            if (!result23.Canceled)
             {
                 // Clearing _loaded shows the spinner beside the Approve button while the call is
                 // pending.
@@ -475,9 +469,9 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             // Status 3 is sent as the reject status, and 2 is set on approve.
             status = 3;
             var Reject = _localizer["Do You Want to Reject?"];
-            var dialog3 = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(Reject) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, DisableBackdropClick = true });
+            var dialog3 = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(Reject) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, BackdropClick = false });
             var result23 = await dialog3.Result;
-            if (!result23.Cancelled)
+            if (!result23.Canceled)
             {
                 var result = await loanPaymentRequestManager.RejectLoanPaymentRequest(int.Parse(Id),status);
                 if (result.Succeeded)

@@ -7,24 +7,16 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
-using SelviNex.Application.Constants.SignalR;
 using SelviNex.Application.Enums;
-using SelviNex.Application.Features.DailyLoanTransactionLogs.Queries.GetAll;
 using SelviNex.Application.Requests.LoanPaymentApproveModel;
 using SelviNex.Application.Requests.LoanRequestModel;
-using SelviNex.Application.Responses.Account;
 using SelviNex.Application.Responses.BankDetails;
 using SelviNex.Application.Responses.Installments;
 using SelviNex.Application.Responses.LoanPaymentRequest;
 using SelviNex.Application.Responses.MorePaymentDetailsResponseModel;
-using SelviNex.Application.Responses.PaymentMethod;
 using SelviNex.Application.Responses.Priority;
-using SelviNex.Application.Responses.Saving;
 using SelviNex.Application.Responses.SavingList;
-using SelviNex.Application.Responses.ValidateDayCloseLogs;
 using SelviNex.Client.Extensions;
-using SelviNex.Client.Infrastructure.Managers.Accounting;
-using SelviNex.Client.Infrastructure.Managers.Daily;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 using SelviNex.Client.Infrastructure.Managers.Identity.Users;
@@ -33,15 +25,10 @@ using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Managers.LoanPaymentApprove;
 using SelviNex.Client.Infrastructure.Managers.LoanPaymentRequest;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
-using SelviNex.Client.Infrastructure.Managers.Profile;
-using SelviNex.Client.Infrastructure.Managers.Saving;
-using SelviNex.Client.Infrastructure.Managers.Saving.UploadReceipt;
 using SelviNex.Client.Infrastructure.Managers.SavingList;
 using SelviNex.Client.Infrastructure.Managers.ValidateDayClose;
 using SelviNex.Client.Shared.Dialogs;
-using SelviNex.Shared.Constants.Accounting_System.TransactionCode;
 using SelviNex.Shared.Constants.Application;
-using SelviNex.Shared.Constants.Role;
 using SelviNex.Shared.Settings;
 using SelviNex.Shared.Wrapper;
 using System;
@@ -287,7 +274,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
 
             var options = new DialogOptions()
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Large,
                 FullWidth = false
@@ -499,7 +486,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 CloseButton = true,
                 MaxWidth = MaxWidth.ExtraExtraLarge,
                 FullWidth = true,
-                DisableBackdropClick = true
+                BackdropClick = false
             };
 
             var result = await _dialogService.Show<Pages.LoanPaymentApprove.ViewImage>(@_localizer["Receipt"], parameters, options).Result;
@@ -534,10 +521,10 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 CloseButton = true,
                 MaxWidth = MaxWidth.Large,
                 FullWidth = true,
-                DisableBackdropClick = true
+                BackdropClick = false
             };
             var dialog = await _dialogService.Show<SaveConfirmation>(@_localizer["Save"], parameters, options).Result;
-            if (!dialog.Cancelled)
+            if (!dialog.Canceled)
             {
                 // The spinner shows while the approval call runs. _loaded is restored before the
                 // result is examined.
@@ -597,11 +584,11 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 CloseButton = true,
                 MaxWidth = MaxWidth.Large,
                 FullWidth = true,
-                DisableBackdropClick = true
+                BackdropClick = false
             };
 
             var dialog = await _dialogService.Show<SaveConfirmation>(@_localizer["Save"], parameters, options).Result;
-            if (!dialog.Cancelled)
+            if (!dialog.Canceled)
             {
                 // int.Parse throws if Id is null or not numeric.
                 var result = await loanPaymentRequestManager.RejectLoanPaymentRequest(int.Parse(Id), status);

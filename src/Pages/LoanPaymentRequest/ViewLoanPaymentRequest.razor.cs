@@ -226,7 +226,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             parameters.Add("Color", Color.Error);
             parameters.Add("CurrentUserId", CurrentUserId);
             parameters.Add("HubConnection", hubConnection);
-            var options = new DialogOptions { DisableBackdropClick = true, CloseButton = false, MaxWidth = MaxWidth.Small, FullWidth = false };
+            var options = new DialogOptions { BackdropClick = false, CloseButton = false, MaxWidth = MaxWidth.Small, FullWidth = false };
             _dialogService.Show<ValidateDayClose>("OK", parameters, options);
         }
 
@@ -317,7 +317,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             }
         }
 
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             await Task.Delay(5);
             if (string.IsNullOrEmpty(value))
@@ -334,7 +334,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             {
                 var parameters = new DialogParameters();
                 parameters.Add(nameof(RecentTransactionDetails.BillNo), BillNo);
-                var options = new DialogOptions() { CloseButton = false, MaxWidth = MaxWidth.Large, FullWidth = false, DisableBackdropClick = true, Position = DialogPosition.Center};
+                var options = new DialogOptions() { CloseButton = false, MaxWidth = MaxWidth.Large, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center};
 
                 // Awaiting Result keeps this method pending until the slip dialog is closed.
                 await _dialogService.Show<RecentTransactionDetails>(_localizer[""], parameters, options).Result;
@@ -522,7 +522,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                     member.AddAttribute(1, "Label", "Member");
                     member.AddAttribute(2, "Disabled", DisableTextBox);
                     member.AddAttribute(3, "ResetValueOnEmptyText", true);
-                    member.AddAttribute(4, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchMembers));
+                    member.AddAttribute(4, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>(SearchMembers));
                     member.AddAttribute(5, "Margin", Margin.Dense);
                     member.AddAttribute(6, "Variant", Variant.Outlined);
                     // Shows a member's name for a MemberId. An id not in the loaded branch list
@@ -537,8 +537,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             AddColumn(builder, 11, "col-lg-2 col-md-4 col-sm-6 px-2 py-1", dateRange =>
             {
                 dateRange.OpenComponent<MudCheckBox<bool>>(0);
-                dateRange.AddAttribute(1, "Checked", IsDateRange);
-                dateRange.AddAttribute(2, "CheckedChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(getDate)));
+                dateRange.AddAttribute(1, "Value", IsDateRange);
+                dateRange.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(getDate)));
                 dateRange.AddAttribute(3, "ChildContent", (RenderFragment)(label => label.AddContent(0, "Date Range")));
                 dateRange.CloseComponent();
             });

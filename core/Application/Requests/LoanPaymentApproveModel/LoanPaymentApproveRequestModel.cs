@@ -1,0 +1,6 @@
+namespace SelviNex.Application.Requests.LoanPaymentApproveModel
+{
+    public class LoanPaymentApproveRequestModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Application.Responses.BankDetails
+{
+    public class BankDetailsResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelviNex.Client.Pages.LoanPaymentRequest
+{
+    public class UploadReceipt
+    {
+    }
+}
