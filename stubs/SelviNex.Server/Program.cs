@@ -11,6 +11,8 @@ using SelviNex.Shared.Constants.Application;
 using System.Text;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves the client's files from the build output in every environment, as `dotnet run` starts it.
+builder.WebHost.UseStaticWebAssets();
 var signingKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(builder.Configuration["Jwt:Key"]));
 
 builder.Services.AddSingleton(signingKey);

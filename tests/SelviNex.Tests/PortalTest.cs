@@ -27,6 +27,8 @@ namespace SelviNex.Tests
 
         protected PortalTest()
         {
+            // Answers come over HTTP from the stand-in; give them time on a busy machine.
+            DefaultWaitTimeout = TimeSpan.FromSeconds(15);
             Server.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
             Server.StartServer();
             var address = Server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + "/";
