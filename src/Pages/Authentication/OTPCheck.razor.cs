@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
@@ -22,7 +21,6 @@ using System.Linq.Expressions;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using Toolbelt.Blazor.HttpClientInterceptor;
 
 namespace SelviNex.Client.Pages.Authentication
 {

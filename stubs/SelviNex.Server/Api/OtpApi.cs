@@ -1,12 +1,106 @@
+using SelviNex.Application.Requests.Identity;
 using SelviNex.Server.Data;
+using SelviNex.Shared.Routes;
 
 namespace SelviNex.Server.Api
 {
     /// <summary>Routes of area 10 identity: OTP.</summary>
     public static class OtpApi
     {
+        private static readonly TimeSpan OtpLifetime = TimeSpan.FromMinutes(5);
+
         public static void Map(RouteGroupBuilder api)
         {
+            api.MapPost(OtpEndpoints.CheckUserAvailability.Substring(4), (RegisterRequest request, Store store) =>
+                Answer(store.Users.Any(u => u.ClientId != null && u.ClientId == request.ClientId && u.Phone == request.PhoneNumber) ? "OK" : "User Not Found"));
+            api.MapPost("identity/user/registration-otp", (RegisterRequest request, string otp, Store store) =>
+            {
+                lock (store.Sync)
+                {
+                    var member = store.Member(request.ClientId);
+                    if (member == null)
+                    {
+                        return Answer("Member Not Found");
+                    }
+                    if (member.PhoneNumber != request.PhoneNumber)
+                    {
+                        return Answer("Phone Number Does Not Match");
+                    }
+                    if (store.Users.Any(u => u.ClientId == member.MemberId))
+                    {
+                        return Answer("User Already Registered");
+                    }
+                    Keep(store, request.PhoneNumber, otp);
+                    return Answer("Phone Number Verified");
+                }
+            });
+            api.MapPost("identity/user/forgot-password-otp", (RegisterRequest request, string otp, Store store) =>
+            {
+                lock (store.Sync)
+                {
+                    var user = store.Users.FirstOrDefault(u => u.ClientId != null && u.ClientId == request.ClientId);
+                    if (user == null)
+                    {
+                        return Answer("Not Registered User");
+                    }
+                    if (user.Phone != request.PhoneNumber)
+                    {
+                        return Answer("Phone Number Does Not Match");
+                    }
+                    Keep(store, request.PhoneNumber, otp);
+                    return Answer("Phone Number Verified");
+                }
+            });
+            api.MapPost(OtpEndpoints.VerifyOtp.Substring(4), (VerifyOtpRequest request, Store store) =>
+            {
+                lock (store.Sync)
+                {
+                    var code = store.Otp.Codes.FirstOrDefault(c => c.PhoneNumber == request.PhoneNumber);
+                    if (code == null || code.Otp != request.Otp)
+                    {
+                        return Answer("Invalid OTP");
+                    }
+                    if (DateTime.Now - code.CreatedAt > OtpLifetime)
+                    {
+                        return Answer("OTP Expired");
+                    }
+                    store.Otp.Codes.Remove(code);
+                    return Answer("OTP VERIFIED");
+                }
+            });
+            // Taken in place of the SMS gateway: nothing is sent anywhere, each SMS is printed here.
+            api.MapPost(OtpEndpoints.OtpCheck.Substring(4), (SmsOtpRequestModel model, Store store) =>
+            {
+                if (model.jsondata == null || model.jsondata.Count == 0)
+                {
+                    return Answer("FAILED");
+                }
+                lock (store.Sync)
+                {
+                    foreach (var item in model.jsondata)
+                    {
+                        var sms = new SmsRow { PhoneNumber = item.PHONENO, Text = item.SMS, SentAt = DateTime.Now };
+                        store.Otp.Outbox.Add(sms);
+                        Console.WriteLine($"SMS to {sms.PhoneNumber} at {sms.SentAt:yyyy-MM-dd HH:mm:ss}: {sms.Text}");
+                    }
+                }
+                return Answer("SUCCESS");
+            });
+        }
+
+        private static void Keep(Store store, string phoneNumber, string otp)
+        {
+            store.Otp.Codes.RemoveAll(c => c.PhoneNumber == phoneNumber);
+            store.Otp.Codes.Add(new OtpRow { PhoneNumber = phoneNumber, Otp = otp, CreatedAt = DateTime.Now });
+        }
+
+        private static RegisterResponseModel Answer(string message) => new RegisterResponseModel { Message = message };
+
+        public class VerifyOtpRequest
+        {
+            public string PhoneNumber { get; set; }
+
+            public string Otp { get; set; }
         }
     }
 }

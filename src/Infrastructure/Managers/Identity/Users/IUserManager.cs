@@ -1,6 +1,17 @@
+using SelviNex.Application.Requests.Identity;
+
 namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
 {
     public interface IUserManager
     {
+        Task<RegisterResponseModel> VerifyOTP(string phoneNumber, string otp);
+
+        Task<RegisterResponseModel> RegistrationOTP(RegisterRequest request, string otp);
+
+        Task<RegisterResponseModel> OTPCHECK(SmsOtpRequestModel model);
+
+        Task<RegisterResponseModel> CheckUserAvailability(RegisterRequest request);
+
+        Task<RegisterResponseModel> ForgotPasswordOTP(RegisterRequest request, string otp);
     }
 }

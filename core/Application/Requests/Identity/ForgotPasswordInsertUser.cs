@@ -1,0 +1,6 @@
+namespace SelviNex.Application.Requests.Identity
+{
+    public class ForgotPasswordInsertUser
+    {
+    }
+}

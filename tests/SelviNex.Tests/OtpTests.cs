@@ -1,0 +1,132 @@
+using Bunit;
+using SelviNex.Client;
+
+namespace SelviNex.Tests
+{
+    public class OtpTests : PortalTest
+    {
+        // A fresh stand-in's first answers can take over bUnit's default second on a busy machine.
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        private static void Type(IRenderedComponent<App> app, params string[] values)
+        {
+            var inputs = app.FindAll("input");
+            for (var i = 0; i < values.Length; i++)
+            {
+                if (values[i] != null)
+                {
+                    inputs[i].Change(values[i]);
+                }
+            }
+        }
+
+        private static void Click(IRenderedComponent<App> app, string text) =>
+            app.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
+
+        private string KeptOtp(string phone) => Store.Otp.Codes.Single(c => c.PhoneNumber == phone).Otp;
+
+        private IRenderedComponent<App> SendRegistration(string clientId, string phone)
+        {
+            var app = Open("/register");
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count), Wait);
+            Type(app, clientId, phone);
+            app.Find("form").Submit();
+            return app;
+        }
+
+        [Fact]
+        public void Register_sends_an_otp_that_verifies_on_the_otp_page_and_resend_replaces_it()
+        {
+            var app = SendRegistration("M0002", "9800000002");
+
+            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0002/9800000002", Navigation.Uri), Wait);
+            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Register)", app.Markup), Wait);
+            Assert.Contains("OTP SEND", app.Markup);
+            var first = KeptOtp("9800000002");
+            Assert.Equal("Your verification OTP code is : " + first, Store.Otp.Outbox.Single().Text);
+            Assert.Equal("9800000002", Store.Otp.Outbox.Single().PhoneNumber);
+
+            Type(app, null, null, first == "000000" ? "111111" : "000000");
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.Contains("Invalid OTP", app.Markup), Wait);
+
+            Click(app, "Resend Otp");
+            app.WaitForAssertion(() => Assert.Equal(2, Store.Otp.Outbox.Count), Wait);
+            var second = KeptOtp("9800000002");
+            Assert.EndsWith(second, Store.Otp.Outbox[1].Text);
+
+            Type(app, null, null, second);
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.Contains("/InsertUser/TTAwMDI=/OTgwMDAwMDAwMg==", Navigation.Uri), Wait);
+            Assert.Contains("OTP VERIFIED", app.Markup);
+            Assert.Empty(Store.Otp.Codes);
+        }
+
+        [Theory]
+        [InlineData("M0099", "9800000002", "Member Not Found")]
+        [InlineData("M0003", "9800000002", "Phone Number Does Not Match")]
+        [InlineData("M0001", "9800000001", "User Already Registered")]
+        public void Register_refuses_unknown_mismatched_and_registered_members(string clientId, string phone, string message)
+        {
+            var app = SendRegistration(clientId, phone);
+
+            app.WaitForAssertion(() => Assert.Contains(message, app.Markup), Wait);
+            Assert.EndsWith("/register", Navigation.Uri);
+            Assert.Empty(Store.Otp.Codes);
+            Assert.Empty(Store.Otp.Outbox);
+        }
+
+        [Fact]
+        public void Forgot_password_sends_an_otp_for_a_registered_user_and_refuses_others()
+        {
+            var app = Open("/ForgotPassword");
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count), Wait);
+            Type(app, "M0002", "9800000002");
+            app.Find("form").Submit();
+            app.WaitForAssertion(() => Assert.Contains("User Not Found", app.Markup), Wait);
+            Assert.Empty(Store.Otp.Codes);
+
+            Type(app, "M0004", "9800000004");
+            app.Find("form").Submit();
+
+            app.WaitForAssertion(() => Assert.EndsWith("/ForgotPasswordOtpcheck/M0004/9800000004", Navigation.Uri), Wait);
+            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Forgot Password)", app.Markup), Wait);
+            Assert.Contains("OTP SEND", app.Markup);
+            Type(app, null, null, KeptOtp("9800000004"));
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.EndsWith("/forgotPasswordUser/M0004", Navigation.Uri), Wait);
+            Assert.Contains("OTP VERIFIED", app.Markup);
+        }
+
+        [Fact]
+        public void An_otp_is_expired_after_five_minutes_and_good_before()
+        {
+            var app = SendRegistration("M0005", "9800000005");
+            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0005/9800000005", Navigation.Uri), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count), Wait);
+            var code = Store.Otp.Codes.Single();
+            var createdAt = code.CreatedAt;
+            code.CreatedAt = createdAt.AddMinutes(-6);
+
+            Type(app, null, null, code.Otp);
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.Contains("OTP Expired", app.Markup), Wait);
+
+            code.CreatedAt = createdAt.AddMinutes(-4);
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.Contains("OTP VERIFIED", app.Markup), Wait);
+        }
+
+        [Fact]
+        public void Resend_on_the_forgot_password_page_gives_the_stand_in_message_for_a_wrong_phone()
+        {
+            var app = Open("/ForgotPasswordOtpcheck/M0001/9800000009");
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count), Wait);
+
+            Click(app, "Resend Otp");
+
+            app.WaitForAssertion(() => Assert.Contains("Phone Number Does Not Match", app.Markup), Wait);
+            Assert.Empty(Store.Otp.Outbox);
+        }
+    }
+}
