@@ -5,9 +5,6 @@ namespace SelviNex.Tests
 {
     public class OtpTests : PortalTest
     {
-        // A fresh stand-in's first answers can take over bUnit's default second on a busy machine.
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
         private static void Type(IRenderedComponent<App> app, params string[] values)
         {
             var inputs = app.FindAll("input");
@@ -28,7 +25,7 @@ namespace SelviNex.Tests
         private IRenderedComponent<App> SendRegistration(string clientId, string phone)
         {
             var app = Open("/register");
-            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count));
             Type(app, clientId, phone);
             app.Find("form").Submit();
             return app;
@@ -39,8 +36,8 @@ namespace SelviNex.Tests
         {
             var app = SendRegistration("M0002", "9800000002");
 
-            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0002/9800000002", Navigation.Uri), Wait);
-            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Register)", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0002/9800000002", Navigation.Uri));
+            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Register)", app.Markup));
             Assert.Contains("OTP SEND", app.Markup);
             var first = KeptOtp("9800000002");
             Assert.Equal("Your verification OTP code is : " + first, Store.Otp.Outbox.Single().Text);
@@ -48,16 +45,16 @@ namespace SelviNex.Tests
 
             Type(app, null, null, first == "000000" ? "111111" : "000000");
             Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.Contains("Invalid OTP", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Invalid OTP", app.Markup));
 
             Click(app, "Resend Otp");
-            app.WaitForAssertion(() => Assert.Equal(2, Store.Otp.Outbox.Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(2, Store.Otp.Outbox.Count));
             var second = KeptOtp("9800000002");
             Assert.EndsWith(second, Store.Otp.Outbox[1].Text);
 
             Type(app, null, null, second);
             Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.Contains("/InsertUser/TTAwMDI=/OTgwMDAwMDAwMg==", Navigation.Uri), Wait);
+            app.WaitForAssertion(() => Assert.Contains("/InsertUser/TTAwMDI=/OTgwMDAwMDAwMg==", Navigation.Uri));
             Assert.Contains("OTP VERIFIED", app.Markup);
             Assert.Empty(Store.Otp.Codes);
         }
@@ -70,7 +67,7 @@ namespace SelviNex.Tests
         {
             var app = SendRegistration(clientId, phone);
 
-            app.WaitForAssertion(() => Assert.Contains(message, app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains(message, app.Markup));
             Assert.EndsWith("/register", Navigation.Uri);
             Assert.Empty(Store.Otp.Codes);
             Assert.Empty(Store.Otp.Outbox);
@@ -80,21 +77,21 @@ namespace SelviNex.Tests
         public void Forgot_password_sends_an_otp_for_a_registered_user_and_refuses_others()
         {
             var app = Open("/ForgotPassword");
-            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count));
             Type(app, "M0002", "9800000002");
             app.Find("form").Submit();
-            app.WaitForAssertion(() => Assert.Contains("User Not Found", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("User Not Found", app.Markup));
             Assert.Empty(Store.Otp.Codes);
 
             Type(app, "M0004", "9800000004");
             app.Find("form").Submit();
 
-            app.WaitForAssertion(() => Assert.EndsWith("/ForgotPasswordOtpcheck/M0004/9800000004", Navigation.Uri), Wait);
-            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Forgot Password)", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.EndsWith("/ForgotPasswordOtpcheck/M0004/9800000004", Navigation.Uri));
+            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Forgot Password)", app.Markup));
             Assert.Contains("OTP SEND", app.Markup);
             Type(app, null, null, KeptOtp("9800000004"));
             Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.EndsWith("/forgotPasswordUser/M0004", Navigation.Uri), Wait);
+            app.WaitForAssertion(() => Assert.EndsWith("/forgotPasswordUser/M0004", Navigation.Uri));
             Assert.Contains("OTP VERIFIED", app.Markup);
         }
 
@@ -102,30 +99,30 @@ namespace SelviNex.Tests
         public void An_otp_is_expired_after_five_minutes_and_good_before()
         {
             var app = SendRegistration("M0005", "9800000005");
-            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0005/9800000005", Navigation.Uri), Wait);
-            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0005/9800000005", Navigation.Uri));
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count));
             var code = Store.Otp.Codes.Single();
             var createdAt = code.CreatedAt;
             code.CreatedAt = createdAt.AddMinutes(-6);
 
             Type(app, null, null, code.Otp);
             Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.Contains("OTP Expired", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("OTP Expired", app.Markup));
 
             code.CreatedAt = createdAt.AddMinutes(-4);
             Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.Contains("OTP VERIFIED", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("OTP VERIFIED", app.Markup));
         }
 
         [Fact]
         public void Resend_on_the_forgot_password_page_gives_the_stand_in_message_for_a_wrong_phone()
         {
             var app = Open("/ForgotPasswordOtpcheck/M0001/9800000009");
-            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count));
 
             Click(app, "Resend Otp");
 
-            app.WaitForAssertion(() => Assert.Contains("Phone Number Does Not Match", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Phone Number Does Not Match", app.Markup));
             Assert.Empty(Store.Otp.Outbox);
         }
     }
