@@ -30,8 +30,6 @@ using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Shared.Settings;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Infrastructure.Managers.Interceptors;
-using NumericWordsConversion;
-using Microsoft.AspNetCore.WebUtilities;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 
@@ -212,7 +210,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
             parameters.Add("HubConnection", hubConnection);
             var options = new DialogOptions
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Small,
                 FullWidth = false
@@ -309,7 +307,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
                 _memberListByBranch = result.Data.ToList();
             }
         }
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             // This short delay only makes the search asynchronous to suit MudAutocomplete's
             // SearchFunc signature.
@@ -492,7 +490,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
                 item.OpenComponent<MudAutocomplete<string>>(14);
                 item.AddAttribute(15, "Label", _localizer["Member"].Value);
                 item.AddAttribute(16, "ResetValueOnEmptyText", true);
-                item.AddAttribute(17, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchMembers));
+                item.AddAttribute(17, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>(SearchMembers));
                 item.AddAttribute(18, "Margin", Margin.Dense);
                 item.AddAttribute(19, "Variant", Variant.Outlined);
                 // The autocomplete value is the member id, and the name is only the displayed
@@ -532,7 +530,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
             // colliding with the caller's. This lets the same helper be used at several places in
             // one builder.
             builder.OpenRegion(sequence);
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<string>>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(chip =>
             {
                 chip.OpenComponent<MudIconButton>(2);

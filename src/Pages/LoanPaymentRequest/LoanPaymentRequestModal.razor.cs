@@ -10,7 +10,6 @@ using SelviNex.Client.Infrastructure.Managers.Installments;
 using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Shared.Constants.Permission;
-using SelviNex.Shared.Properties;
 using SelviNex.Shared.Settings;
 using SelviNex.Shared.Wrapper;
 using SelviNex.Application.Requests.LoanRequestModel;

@@ -216,7 +216,7 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
 
             var options = new DialogOptions
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Small,
                 FullWidth = false
@@ -258,7 +258,7 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
             }
         }
 
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             // The short delay makes the search truly asynchronous, as the autocomplete's
             // SearchFunc expects a Task.
@@ -401,7 +401,7 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
                     item.OpenComponent<MudAutocomplete<string>>(0);
                     item.AddAttribute(1, "Label", "Member");
                     item.AddAttribute(2, "Dense", true);
-                    item.AddAttribute(3, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchMembers));
+                    item.AddAttribute(3, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>(SearchMembers));
                     item.AddAttribute(4, "Margin", Margin.Dense);
                     item.AddAttribute(5, "Variant", Variant.Outlined);
                     // Shows the member's name for the stored id, or an empty string when the id is
@@ -475,7 +475,7 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
 
             builder.OpenElement(34, "div");
             builder.AddAttribute(35, "class", "d-flex justify-content-end");
-            builder.OpenComponent<MudChip>(36);
+            builder.OpenComponent<MudChip<string>>(36);
             builder.AddAttribute(37, "ChildContent", (RenderFragment)(chip =>
             {
                 chip.OpenComponent<MudIconButton>(0);

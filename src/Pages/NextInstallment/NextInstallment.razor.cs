@@ -211,7 +211,7 @@ namespace SelviNex.Client.Pages.NextInstallment
             parametersview1.Add(nameof(ValidateDayClose.HubConnection), hubConnection);
             var options1 = new DialogOptions
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Small,
                 FullWidth = false,
@@ -332,7 +332,7 @@ namespace SelviNex.Client.Pages.NextInstallment
                 _memberListByBranch = data.Data.ToList<MemberByBranchResponseModel>();
             }
         }
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             // The short delay keeps this an awaited call, as the autocomplete's SearchFunc
             // expects.

@@ -6,5 +6,7 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanList
     public interface ILoanListManager
     {
         Task<IResult<List<InterestRateResponse>>> GetInterestRate();
+
+        Task<IResult<UnifiedLoanPaymentStatementResponse>> GetUnifiedLoanPaymentStatement(string memberId, string fromDate, string toDate);
     }
 }

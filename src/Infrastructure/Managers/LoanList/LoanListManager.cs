@@ -19,5 +19,11 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanList
             var response = await _httpClient.GetAsync(SharedEndpoints.InterestRate);
             return await response.ToResult<List<InterestRateResponse>>();
         }
+
+        public async Task<IResult<UnifiedLoanPaymentStatementResponse>> GetUnifiedLoanPaymentStatement(string memberId, string fromDate, string toDate)
+        {
+            var response = await _httpClient.GetAsync(InstallmentEndpoints.UnifiedLoanPaymentStatement(memberId, fromDate, toDate));
+            return await response.ToResult<UnifiedLoanPaymentStatementResponse>();
+        }
     }
 }

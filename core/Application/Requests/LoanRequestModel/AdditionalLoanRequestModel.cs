@@ -1,0 +1,6 @@
+namespace SelviNex.Application.Requests.LoanRequestModel
+{
+    public class AdditionalLoanRequestModel
+    {
+    }
+}
