@@ -2,17 +2,9 @@ using AutoMapper;
 using Blazored.FluentValidation;
 using Blazored.SessionStorage;
 using MudBlazor;
-using SelviNex.Application.Common.Interfaces;
-using SelviNex.Application.Common.Mappings;
 using SelviNex.Application.Requests;
-using SelviNex.Application.Requests.ClientInfo;
-using SelviNex.Application.Requests.ReportApproval;
-using SelviNex.Application.Requests.Transaction;
-using SelviNex.Application.Responses.Accounts;
 using SelviNex.Application.Responses.ClientInfo;
-using SelviNex.Application.Responses.Common;
 using SelviNex.Application.Responses.Identity;
-using SelviNex.Application.Responses.Report;
 using SelviNex.Application.Responses.Transaction;
 using SelviNex.Client.Extensions;
 using SelviNex.Client.Infrastructure.Authentication;
@@ -23,20 +15,14 @@ using SelviNex.Client.Infrastructure.Managers.ClientInfo;
 using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Infrastructure.Managers.Transaction;
-using SelviNex.Domain.Entities.Transaction;
-using SelviNex.Domain.Enums;
-using SelviNex.Domain.Enums.Transaction;
 using SelviNex.Shared.Constants.Application;
-using SelviNex.Shared.Constants.Role;
 using SelviNex.Shared.Settings;
 using SelviNex.Shared.Wrapper;  
-using FluentValidation;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using SelviNex.Client.Infrastructure.Managers.Settings;
@@ -46,11 +32,8 @@ using Microsoft.AspNetCore.Components.Web;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Client.Shared.Dialogs;
 using System.Reflection.Metadata;
-using SelviNex.Application.Responses.Approval;
 using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic;
-using SelviNex.Shared.Models;
-using NumericWordsConversion;
 using System.Linq;
 
 namespace SelviNex.Client.Pages.RecentTransaction
@@ -212,11 +195,11 @@ namespace SelviNex.Client.Pages.RecentTransaction
             var fromdate = ConvertNE.ConvertEToNWithSlash(FromDate);
             var todate = ConvertNE.ConvertEToNWithSlash(ToDate);
 
-            // The converter returns a Nepali date as slash text. Parsing it and formatting it
-            // again as yyyy/M/d drops leading zeros, so "2080/05/07" becomes "2080/5/7", and that
-            // form is what the request sends.
-            fromdate = DateTime.Parse(fromdate).ToString("yyyy/M/d");
-            todate = DateTime.Parse(todate).ToString("yyyy/M/d");
+            // The converter returns a Nepali date as slash text. Splitting it and joining the
+            // numbers again as yyyy/M/d drops leading zeros, so "2080/05/07" becomes "2080/5/7", and
+            // that form is what the request sends. The parts are never read as a Gregorian date.
+            fromdate = string.Join("/", fromdate.Split('/').Select(int.Parse));
+            todate = string.Join("/", todate.Split('/').Select(int.Parse));
 
             // For staff, MemberId stays null until a member is picked in the autocomplete, and it
             // is sent as it is.
@@ -300,7 +283,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
         /// The autocomplete filters on member name but returns member ids. ToStringFunc maps the
         /// chosen id back to a name for display. Empty text returns every member of the branch.
         /// </summary>
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             // The short delay makes the method yield before it returns, so the autocomplete always
             // gets a truly asynchronous search.
@@ -411,7 +394,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
                         member.AddAttribute(26, "Label", "Member");
                         member.AddAttribute(27, "Disabled", DisableTextBox);
                         member.AddAttribute(28, "ResetValueOnEmptyText", true);
-                        member.AddAttribute(29, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchMembers));
+                        member.AddAttribute(29, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>(SearchMembers));
                         member.AddAttribute(30, "Margin", Margin.Dense);
                         member.AddAttribute(31, "Variant", Variant.Outlined);
                         // An id that is not in the current branch list shows as empty text instead
@@ -462,7 +445,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
 
             builder.OpenElement(51, "div");
             builder.AddAttribute(52, "class", "d-flex justify-content-end");
-            builder.OpenComponent<MudChip>(53);
+            builder.OpenComponent<MudChip<string>>(53);
             builder.AddAttribute(54, "ChildContent", (RenderFragment)(actions =>
             {
                 actions.OpenComponent<MudIconButton>(55);

@@ -16,15 +16,12 @@ using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Extensions;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
-using SelviNex.Client.Infrastructure.Managers.Identity.Roles;
 using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Infrastructure.Managers.Transaction;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Client.Shared.Dialogs;
-using SelviNex.Shared.Authorization;
 using SelviNex.Application.Requests.Identity;
-using SelviNex.Shared.Constants.Role;
 using System;
 using SelviNex.Client.Extensions;
 using System.Linq;
@@ -258,7 +255,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
 
             builder.OpenElement(10, "div");
             builder.AddAttribute(11, "style", "width:14%;float:right;margin-top:-3%");
-            builder.OpenComponent<MudChip>(12);
+            builder.OpenComponent<MudChip<string>>(12);
             // The chip's content is a nested RenderFragment, so its frames are written to the chip
             // builder, not to the outer one.
             builder.AddAttribute(13, "ChildContent", (RenderFragment)(chip =>

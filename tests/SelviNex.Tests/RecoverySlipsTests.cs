@@ -1,0 +1,140 @@
+using AngleSharp.Dom;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using MiniExcelLibs;
+using SelviNex.Client;
+using SelviNex.Client.Infrastructure.Managers.Transaction;
+using SelviNex.Shared.Settings;
+using System.Globalization;
+
+namespace SelviNex.Tests
+{
+    public class RecoverySlipsTests : PortalTest
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        private static string[] BillNumbers(IRenderedComponent<App> app) =>
+            app.FindAll(".mud-table-body tr").Select(r => r.QuerySelector("a").TextContent.Trim()).ToArray();
+
+        private string[] BillsFrom(DateTime from, string memberId = null) => Store.RecoverySlips.Bills
+            .Where(b => Store.Day(b.Day) >= from && Store.Day(b.Day) <= Store.Day(0) && (memberId == null || b.MemberId == memberId))
+            .OrderByDescending(b => b.Day).Select(b => b.BillNo).ToArray();
+
+        private static IElement Button(IRenderedComponent<App> app, string text) =>
+            app.FindAll("button").Single(b => b.TextContent.Trim() == text);
+
+        private static void Pick(IRenderedComponent<App> app, string text)
+        {
+            app.WaitForAssertion(() => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == text), Wait);
+            app.FindAll(".mud-popover-open .mud-list-item").Single(i => i.TextContent.Trim() == text).Click();
+        }
+
+        private static object Arg(object args, string name) => args.GetType().GetProperty(name).GetValue(args);
+
+        [Fact]
+        public async Task Staff_view_a_members_bills_in_the_range_then_print_and_export()
+        {
+            await SignIn("staff", "Staff@123");
+            var app = Open("/RecoverySlip");
+            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
+
+            app.FindAll("input")[1].Input("hari");
+            Pick(app, "Hari Prasad Poudel");
+            Button(app, "View").Click();
+
+            var expected = BillsFrom(Store.Day(-30), "M0004");
+            Assert.NotEmpty(expected);
+            app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)), Wait);
+            var row = app.Find(".mud-table-body tr").TextContent;
+            Assert.Contains("M0004", row);
+            Assert.Contains("Hari Prasad Poudel", row);
+            Assert.Contains(ConvertNE.ConvertEToNWithDash(Store.Day(Store.RecoverySlips.Bills.Single(b => b.BillNo == expected[0]).Day)), row);
+            Assert.Equal("/RecentTransactionDetails/" + expected[0], app.Find(".mud-table-body a").GetAttribute("href"));
+
+            app.Find("button[title='Print']").Click();
+            Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader");
+
+            app.Find("button[title='Export To Excel']").Click();
+            app.WaitForAssertion(() => Assert.Contains("Recent Transaction Exported", app.Markup), Wait);
+            var download = Js.Calls.Single(c => c.Identifier == "Download").Args[0];
+            Assert.Matches(@"^recenttransactionlist_\d{14}\.xlsx$", (string)Arg(download, "FileName"));
+            using var file = new MemoryStream(Convert.FromBase64String((string)Arg(download, "ByteArray")));
+            Assert.Equal(expected, file.Query(useHeaderRow: true).Select(r => (string)((IDictionary<string, object>)r)["BillNo"]).ToArray());
+        }
+
+        [Fact]
+        public async Task A_members_list_loads_at_once_and_a_bill_number_opens_its_details()
+        {
+            await SignIn("M0001", "Member@123");
+            var app = Open("/RecoverySlip");
+
+            var expected = BillsFrom(Store.Day(-30), "M0001");
+            app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)), Wait);
+            Assert.Equal(2, app.FindAll("input").Count);
+
+            var bill = Store.RecoverySlips.Bills.Single(b => b.BillNo == "B-0010");
+            var link = app.FindAll(".mud-table-body a").Single(a => a.TextContent.Trim() == "B-0010").GetAttribute("href");
+            await app.InvokeAsync(() => Navigation.NavigateTo(link));
+
+            app.WaitForAssertion(() => Assert.Contains("Recovery Slip Details.", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Payment Mode: Cash", app.Markup), Wait);
+            Assert.Contains("Amount:Rs." + bill.Amount.ToString(CultureInfo.CurrentCulture), app.Markup);
+            Assert.Contains("Receipt Date: " + ConvertNE.ConvertEToNWithDash(Store.Day(bill.Day)), app.Markup);
+            var loans = app.FindAll("#PrintRecentTransactionDetils > table")[0].QuerySelectorAll("tbody tr");
+            Assert.Equal(new[] { "L-01-0001", "L-01-0002" }, loans.Select(r => r.Children[0].TextContent));
+            Assert.Equal("1,68,000.00", loans[0].Children[2].TextContent);
+            Assert.Equal("1,62,000.00", loans[0].Children[8].TextContent);
+            Assert.Equal(ConvertNE.ConvertEToNWithDash(Store.Day(bill.Loans[0].NextPaymentDay)), loans[0].Children[11].TextContent);
+            var deposits = app.FindAll("#PrintRecentTransactionDetils > table")[2].QuerySelectorAll("tbody tr");
+            Assert.Equal(new[] { "S-01-0001 2,000.00", "S-01-0002 500.00" }, deposits.Select(r => r.Children[0].TextContent + " " + r.Children[1].TextContent));
+
+            app.Find("button[title='Print']").Click();
+            Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader");
+        }
+
+        [Fact]
+        public async Task The_list_opens_from_a_BS_day_that_no_Gregorian_month_has()
+        {
+            // The latest day, a month back or more, whose BS date (e.g. the 32nd of a month, or
+            // 2081/02/30) is no Gregorian date.
+            var day = Enumerable.Range(30, 400).Select(i => Store.Day(-i))
+                .First(d => !DateTime.TryParseExact(ConvertNE.ConvertEToNWithSlash(d), "yyyy/MM/dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _));
+            await SignIn("approver", "Approver@123");
+            var app = Open("/RecoverySlip");
+            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
+
+            app.FindAll("input")[2].Change(ConvertNE.ConvertEToN(day));
+            Button(app, "View").Click();
+
+            Assert.NotEmpty(BillsFrom(day));
+            app.WaitForAssertion(() => Assert.Equal(BillsFrom(day), BillNumbers(app)), Wait);
+            Assert.DoesNotContain("Error While Fetching The Data", app.Markup);
+        }
+
+        [Fact]
+        public async Task An_approver_is_offered_only_the_picked_branchs_members()
+        {
+            await SignIn("approver", "Approver@123");
+            var app = Open("/RecoverySlip");
+            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
+
+            app.Find(".mud-select > .mud-input-control").Click();
+            Pick(app, "Narayangarh Branch");
+            app.FindAll("input")[1].Click();
+
+            app.WaitForAssertion(() => Assert.Equal(new[] { "Hari Prasad Poudel", "Kamala Gurung", "Bishnu Karki" },
+                app.FindAll(".mud-popover-open .mud-list-item").Select(i => i.TextContent.Trim())), Wait);
+        }
+
+        [Fact]
+        public async Task An_unknown_bill_number_is_answered_as_a_failure()
+        {
+            await SignIn("M0001", "Member@123");
+
+            var result = await Services.GetRequiredService<IRecentTransactionManager>().GetRecentTransactionDetails("B-9999");
+
+            Assert.False(result.Succeeded);
+            Assert.Equal(new[] { "Bill not found" }, result.Messages);
+        }
+    }
+}
