@@ -83,7 +83,19 @@ namespace SelviNex.Tests
     {
         public Dictionary<string, string> SessionStorage { get; } = new Dictionary<string, string>();
 
-        public List<(string Identifier, object[] Args)> Calls { get; } = new List<(string, object[])>();
+        private readonly List<(string Identifier, object[] Args)> _calls = new List<(string, object[])>();
+
+        /// <summary>A copy of the calls so far; pages call from several threads at once.</summary>
+        public List<(string Identifier, object[] Args)> Calls
+        {
+            get
+            {
+                lock (_calls)
+                {
+                    return _calls.ToList();
+                }
+            }
+        }
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
 
@@ -100,7 +112,10 @@ namespace SelviNex.Tests
                     SessionStorage.Remove((string)args[0]);
                     break;
                 default:
-                    Calls.Add((identifier, args));
+                    lock (_calls)
+                    {
+                        _calls.Add((identifier, args));
+                    }
                     break;
             }
             return ValueTask.FromResult(default(TValue));

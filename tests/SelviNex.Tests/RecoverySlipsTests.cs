@@ -127,14 +127,14 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public async Task An_unknown_bill_number_is_answered_as_a_failure()
+        public async Task An_unknown_bill_number_shows_the_fetch_error_and_an_empty_slip()
         {
             await SignIn("M0001", "Member@123");
+            var app = Open("/RecentTransactionDetails/B-9999");
 
-            var result = await Services.GetRequiredService<IRecentTransactionManager>().GetRecentTransactionDetails("B-9999");
-
-            Assert.False(result.Succeeded);
-            Assert.Equal(new[] { "Bill not found" }, result.Messages);
+            app.WaitForAssertion(() => Assert.Contains("Error While Fetching The Data", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Receipt Date:", app.Markup), Wait);
+            Assert.DoesNotContain("L-01-", app.Markup);
         }
     }
 }

@@ -292,8 +292,8 @@ namespace SelviNex.Client.Pages.RecentTransaction
                 text.OpenElement(34, "b");
                 text.AddContent(35, "Receipt Date: ");
                 // RECEIPTDATE must be a string that DateTime.Parse accepts under the current
-                // culture. A null or malformed value throws here and breaks the render.
-                text.AddContent(36, ConvertNE.ConvertEToNWithDash(DateTime.Parse(_RecentTransDetailsList.RECEIPTDATE)));
+                // culture. The empty model (no bill, or a failed fetch) has none and shows none.
+                text.AddContent(36, string.IsNullOrEmpty(_RecentTransDetailsList.RECEIPTDATE) ? "" : ConvertNE.ConvertEToNWithDash(DateTime.Parse(_RecentTransDetailsList.RECEIPTDATE)));
                 text.CloseElement();
             }));
             builder.CloseComponent();
