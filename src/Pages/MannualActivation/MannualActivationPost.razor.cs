@@ -18,7 +18,6 @@ using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Managers.MannualActivation;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
-using SelviNex.Client.Infrastructure.Routes;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Shared.Settings;
 using System.Collections.Generic;

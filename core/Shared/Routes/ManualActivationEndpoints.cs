@@ -1,0 +1,7 @@
+namespace SelviNex.Shared.Routes
+{
+    public static class ManualActivationEndpoints
+    {
+        public const string MannualActivation = "api/mannualactivation";
+    }
+}
