@@ -5,26 +5,21 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
-using SelviNex.Application.Features.StaticVariable.Queries.GetAll;
 using SelviNex.Application.Requests.Identity;
 using SelviNex.Application.Requests.MemberBank;
-using SelviNex.Application.Responses.Audit;
 using SelviNex.Application.Responses.BankDetails;
 using SelviNex.Application.Responses.ClientInfo;
 using SelviNex.Application.Responses.StaticVariable;
 using SelviNex.Client.Extensions;
-using SelviNex.Client.Infrastructure.Managers.Audit;
 using SelviNex.Client.Infrastructure.Managers.BankDetails;
 using SelviNex.Client.Infrastructure.Managers.ClientInfo;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
 using SelviNex.Client.Infrastructure.Managers.Settings.StaticVariable;
 using SelviNex.Client.Shared.Components;
-using SelviNex.Domain.Entities.BankDetails;
 using SelviNex.Shared.Constants.Permission;
 using SelviNex.Shared.Wrapper;
 using System.Linq.Expressions;
@@ -285,7 +280,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
         /// The autocomplete works on bank ids. ToStringFunc in BuildFormFields turns each id back
         /// into a name. An empty search returns every bank.
         /// </summary>
-        private async Task<IEnumerable<int?>> SearchBank(string value)
+        private async Task<IEnumerable<int?>> SearchBank(string value, CancellationToken token)
         {
             await Task.Delay(5);
             if (string.IsNullOrEmpty(value))
@@ -312,7 +307,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
         /// Returns member ids filtered by a case-insensitive match on the member name, not on the
         /// id.
         /// </summary>
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             await Task.Delay(5);
 
@@ -448,7 +443,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
                     item.OpenComponent<MudAutocomplete<string>>(55);
                     item.AddAttribute(56, "Label", "Member");
                     item.AddAttribute(57, "ResetValueOnEmptyText", true);
-                    item.AddAttribute(58, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchMembers));
+                    item.AddAttribute(58, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>(SearchMembers));
                     item.AddAttribute(59, "Margin", Margin.Dense);
                     item.AddAttribute(60, "Variant", Variant.Outlined);
                     // Shows an empty string for an id that is not in the current branch's member
@@ -470,7 +465,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
                 item.OpenComponent<MudAutocomplete<int?>>(92);
                 item.AddAttribute(93, "Label", "Bank");
                 item.AddAttribute(94, "ResetValueOnEmptyText", true);
-                item.AddAttribute(95, "SearchFunc", new Func<string, Task<IEnumerable<int?>>>(SearchBank));
+                item.AddAttribute(95, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<int?>>>(SearchBank));
                 item.AddAttribute(96, "Margin", Margin.Dense);
                 item.AddAttribute(97, "Variant", Variant.Outlined);
                 item.AddAttribute(98, "ToStringFunc", new Func<int?, string>(id => _bankSetup.FirstOrDefault(b => b.BankId == id)?.BankName ?? string.Empty));
@@ -505,7 +500,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
             }
 
             actions.OpenComponent<MudButton>(129);
-            actions.AddAttribute(130, "DisableElevation", true);
+            actions.AddAttribute(130, "DropShadow", false);
             actions.AddAttribute(131, "Variant", Variant.Filled);
             // In the confirm step Cancel returns to the form instead of closing the dialog.
             actions.AddAttribute(132, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
@@ -517,7 +512,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
             if (memberBank.Id != 0)
             {
                 actions.OpenComponent<MudButton>(135);
-                actions.AddAttribute(136, "DisableElevation", true);
+                actions.AddAttribute(136, "DropShadow", false);
                 actions.AddAttribute(137, "Variant", Variant.Filled);
                 actions.AddAttribute(138, "ButtonType", ButtonType.Submit);
                 actions.AddAttribute(139, "Disabled", !Validated);
@@ -536,7 +531,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
             }
 
             actions.OpenComponent<MudButton>(144);
-            actions.AddAttribute(145, "DisableElevation", true);
+            actions.AddAttribute(145, "DropShadow", false);
             actions.AddAttribute(146, "Variant", Variant.Filled);
             actions.AddAttribute(147, "ButtonType", ButtonType.Submit);
             actions.AddAttribute(148, "Disabled", !Validated);

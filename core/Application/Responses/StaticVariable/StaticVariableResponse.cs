@@ -1,0 +1,9 @@
+namespace SelviNex.Application.Responses.StaticVariable
+{
+    public class StaticVariableResponse
+    {
+        public string Name { get; set; }
+
+        public string Value { get; set; }
+    }
+}
