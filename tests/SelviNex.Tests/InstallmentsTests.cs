@@ -69,7 +69,7 @@ namespace SelviNex.Tests
             Assert.DoesNotContain(app.FindAll("button"), b => b.TextContent.Trim() == "View");
 
             app.Find("button[title='Print']").Click();
-            Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader", "PrintCurrentInstallment" }));
+            Wait(app, () => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader", "PrintCurrentInstallment" })));
             app.Find("button[title='Export To Excel']").Click();
             Wait(app, () => AssertDownload("currentinstallmentlist"));
             Wait(app, () => Assert.Contains("Current Installment List Exported", app.Markup));

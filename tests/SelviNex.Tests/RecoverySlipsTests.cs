@@ -52,7 +52,7 @@ namespace SelviNex.Tests
             Assert.Equal("/RecentTransactionDetails/" + expected[0], app.Find(".mud-table-body a").GetAttribute("href"));
 
             app.Find("button[title='Print']").Click();
-            Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader");
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader"));
 
             app.Find("button[title='Export To Excel']").Click();
             app.WaitForAssertion(() => Assert.Contains("Recent Transaction Exported", app.Markup), Wait);
@@ -89,7 +89,7 @@ namespace SelviNex.Tests
             Assert.Equal(new[] { "S-01-0001 2,000.00", "S-01-0002 500.00" }, deposits.Select(r => r.Children[0].TextContent + " " + r.Children[1].TextContent));
 
             app.Find("button[title='Print']").Click();
-            Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader");
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader"));
         }
 
         [Fact]

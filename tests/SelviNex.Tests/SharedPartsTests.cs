@@ -20,7 +20,7 @@ namespace SelviNex.Tests
             Assert.Equal(4, app.FindAll("#PrintHeader tbody tr").Count);
 
             app.Find("button[title='Print']").Click();
-            Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader");
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader"));
         }
 
         [Fact]
