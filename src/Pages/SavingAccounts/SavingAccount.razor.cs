@@ -165,7 +165,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
             parameter.Add("AccountType", _SavingList.Where(x => x.AccountNo == AccountNo).Select(x => x.AccType).FirstOrDefault());
             parameter.Add("AccountNo", AccountNo);
             parameter.Add("MemberId", MemberId);
-            var options = new DialogOptions() { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, DisableBackdropClick = true, Position = DialogPosition.Center };
+            var options = new DialogOptions() { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
             var dialog = await _dialogService.Show<SavingStatement>(_localizer[""], parameter, options).Result;
         }
         #region method
@@ -185,7 +185,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
         /// An empty search returns every member of the branch. Otherwise names are matched
         /// case-insensitively as substrings, and member ids are returned for binding.
         /// </summary>
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             await Task.Delay(5);
             if (string.IsNullOrEmpty(value))

@@ -7,11 +7,9 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
 using SelviNex.Application.Requests;
-using SelviNex.Application.Requests.BankSystematics;
 using SelviNex.Application.Responses.SavingList;
 using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Extensions;
-using SelviNex.Client.Infrastructure.Helpers;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 using SelviNex.Client.Infrastructure.Managers.Identity.Users;
@@ -266,7 +264,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudBlazor.MudDialog>(0);
-            builder.AddAttribute(1, "DisableSidePadding", true);
+            builder.AddAttribute(1, "Gutters", false);
             builder.AddAttribute(2, "DialogContent", (RenderFragment)(dialogContent =>
             {
                 dialogContent.OpenComponent<MudContainer>(3);
@@ -313,7 +311,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
 
             builder.OpenElement(72, "div");
             builder.AddAttribute(73, "style", "width:15%;float:right;top:0");
-            builder.OpenComponent<MudChip>(74);
+            builder.OpenComponent<MudChip<string>>(74);
             builder.AddAttribute(75, "ChildContent", (RenderFragment)(chip =>
             {
                 AddIconButton(chip, 76, "Print", Print, PrintIcon, null);
@@ -387,21 +385,21 @@ namespace SelviNex.Client.Pages.SavingAccounts
             builder.AddAttribute(24, "ChildContent", (RenderFragment)(item =>
             {
                 item.OpenComponent<MudRadioGroup<int>>(25);
-                item.AddAttribute(26, "SelectedOption", Radio);
+                item.AddAttribute(26, "Value", Radio);
                 // The assignment inside the call updates Radio before CheckRadio reads the value.
                 // The returned Task is not awaited.
-                item.AddAttribute(27, "SelectedOptionChanged", EventCallback.Factory.Create<int>(this, (int value) => CheckRadio(Radio = value)));
+                item.AddAttribute(27, "ValueChanged", EventCallback.Factory.Create<int>(this, (int value) => CheckRadio(Radio = value)));
                 item.AddAttribute(28, "ChildContent", (RenderFragment)(group =>
                 {
                     group.OpenComponent<MudRadio<int>>(29);
-                    group.AddAttribute(30, "Option", 1);
+                    group.AddAttribute(30, "Value", 1);
                     group.AddAttribute(31, "Color", Color.Primary);
                     group.AddAttribute(32, "Dense", true);
                     group.AddAttribute(33, "ChildContent", (RenderFragment)(radio => radio.AddContent(34, (string)_localizer["Last 30 Days"])));
                     group.CloseComponent();
 
                     group.OpenComponent<MudRadio<int>>(36);
-                    group.AddAttribute(37, "Option", 2);
+                    group.AddAttribute(37, "Value", 2);
                     group.AddAttribute(38, "Color", Color.Primary);
                     group.AddAttribute(39, "Dense", false);
                     group.AddAttribute(40, "ChildContent", (RenderFragment)(radio => radio.AddContent(41, (string)_localizer["Since 6 Months"])));
