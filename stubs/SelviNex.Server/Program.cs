@@ -11,6 +11,8 @@ using SelviNex.Shared.Constants.Application;
 using System.Text;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serve the client's build output whatever the environment, so `dotnet run` serves the pages too.
+builder.WebHost.UseStaticWebAssets();
 var signingKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(builder.Configuration["Jwt:Key"]));
 
 builder.Services.AddSingleton(signingKey);
