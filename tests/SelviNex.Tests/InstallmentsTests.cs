@@ -145,9 +145,25 @@ namespace SelviNex.Tests
             return (host, dialog);
         }
 
-        private static void Tick(IRenderedFragment host, int row) => host.FindAll("tbody tr")[row].QuerySelector("input[type='checkbox']").Change(true);
+        private static void Tick(IRenderedFragment host, int row) => Retry(() => host.FindAll("tbody tr")[row].QuerySelector("input[type='checkbox']").Change(true));
 
-        private static void Type(IRenderedFragment host, int row, string amount) => host.FindAll("tbody tr")[row].QuerySelector("input:not([type='checkbox'])").Change(amount);
+        private static void Type(IRenderedFragment host, int row, string amount) => Retry(() => host.FindAll("tbody tr")[row].QuerySelector("input:not([type='checkbox'])").Change(amount));
+
+        /// <summary>Acts again when a render came between finding the element and acting on it.</summary>
+        private static void Retry(Action action)
+        {
+            for (var tries = 0; ; tries++)
+            {
+                try
+                {
+                    action();
+                    return;
+                }
+                catch (Bunit.Rendering.UnknownEventHandlerIdException) when (tries < 5)
+                {
+                }
+            }
+        }
 
         [Fact]
         public async Task The_payment_request_modal_lists_the_dues_keeps_the_limit_and_returns_the_rows_on_add()

@@ -14,6 +14,9 @@ using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 using SelviNex.Server.Data;
 using System.Net;
 
+// Each test runs a server and renders pages that answer over HTTP; one at a time keeps them steady.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelviNex.Tests
 {
     /// <summary>
