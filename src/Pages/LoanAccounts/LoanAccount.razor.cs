@@ -10,16 +10,9 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using Microsoft.OData.Edm;
 using MudBlazor;
-using SelviNex.Application.Constants.Localization;
-using SelviNex.Application.Extensions;
-using SelviNex.Application.Features.BankInfos.Queries.GetAllBanks;
 using SelviNex.Application.Requests;
-using SelviNex.Application.Requests.Parameter;
 using SelviNex.Application.Responses.ClientInfo;
-using SelviNex.Application.Responses.ClientVoucher;
 using SelviNex.Application.Responses.LoanList;
-using SelviNex.Application.Responses.StopPayment;
-using SelviNex.Application.Responses.ValidateDayClose;
 using SelviNex.Client.Extensions;
 using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Managers.ClientInfo;
@@ -30,11 +23,8 @@ using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Managers.LoanList;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Infrastructure.Managers.ValidateDayClose;
-using SelviNex.Client.Infrastructure.SignalR;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Client.Shared.Dialogs;
-using SelviNex.Domain.Entities.Client;
-using SelviNex.Domain.Entities.General;
 using SelviNex.Shared.Routes;
 using SelviNex.Shared.Settings;
 using SelviNex.Shared.Wrapper;
@@ -198,7 +188,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // button, so the user must press its button.
             DialogOptions dialogOptions = new DialogOptions()
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Large,
                 FullWidth = false,
@@ -291,7 +281,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             parameters.Add(nameof(LoanStatement.LoanNo), LoanNo);
             // The backdrop click is disabled and there is no close button, so the dialog closes
             // only through its own controls.
-            var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, DisableBackdropClick = true, Position = DialogPosition.Center };
+            var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
             var result = await _dialogService.Show<LoanStatement>(_localizer[""], parameters, options).Result;
         }
 
@@ -303,7 +293,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             parameters.Add(nameof(LoanStatement.LoanType), _LoanList.Where(x => x.LoanNo == LoanNo).Select(x => x.LaonType).FirstOrDefault());
             parameters.Add(nameof(LoanStatement.MemberId), MemberId);
             parameters.Add(nameof(LoanStatement.LoanNo), LoanNo);
-            var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, DisableBackdropClick = true, Position = DialogPosition.Center };
+            var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
             var result = await _dialogService.Show<LoanProjection>(_localizer[""], parameters, options).Result;
         }
         public async Task ViewLoanDisbursment(string LoanNo)
@@ -313,7 +303,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             parameters.Add(nameof(LoanStatement.LoanType), _LoanList.Where(x => x.LoanNo == LoanNo).Select(x => x.LaonType).FirstOrDefault());
             parameters.Add(nameof(LoanStatement.MemberId), MemberId);
             parameters.Add(nameof(LoanStatement.LoanNo), LoanNo);
-            var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, DisableBackdropClick = true, Position = DialogPosition.Center };
+            var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
             var result = await _dialogService.Show<LoanDisbursment>(_localizer[""], parameters, options).Result;
         }
         private async Task GetMemberbyBranch(string BranchId)
@@ -324,7 +314,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
                 _memberListByBranch = response.Data.ToList();
             }
         }
-        private async Task<IEnumerable<string>> SearchMembers(string value)
+        private async Task<IEnumerable<string>> SearchMembers(string value, CancellationToken token)
         {
             // The short delay makes the search asynchronous, as the autocomplete expects. An empty
             // search text returns every member of the branch; otherwise names are matched by
@@ -477,7 +467,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
                 // Search results are member ids. ToStringFunc maps each id back to a member name
                 // for display, and shows an empty string if the id is not in the current branch
                 // list.
-                item.AddAttribute(17, "SearchFunc", (Func<string, Task<IEnumerable<string>>>)SearchMembers);
+                item.AddAttribute(17, "SearchFunc", (Func<string, CancellationToken, Task<IEnumerable<string>>>)SearchMembers);
                 item.AddAttribute(18, "Margin", Margin.Dense);
                 item.AddAttribute(19, "Variant", Variant.Outlined);
                 item.AddAttribute(20, "ToStringFunc", (Func<string, string>)(id => _memberListByBranch.FirstOrDefault(member => member.MemberId == id)?.MemberName ?? string.Empty));
@@ -514,7 +504,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
 
         private void RenderToolbar(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<string>>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(chip =>
             {
                 chip.OpenComponent<MudIconButton>(2);

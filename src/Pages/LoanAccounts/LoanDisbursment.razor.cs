@@ -8,8 +8,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
 using SelviNex.Application.Requests;
-using SelviNex.Application.Requests.HR;
-using SelviNex.Application.Response.Loan;
 using SelviNex.Client.Extensions;
 using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
@@ -20,7 +18,6 @@ using SelviNex.Client.Infrastructure.Managers.LoanList;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Shared.Constants.Storage;
-using SelviNex.Shared.Models;
 using SelviNex.Shared.Settings;
 using System;
 using System.Collections.Generic;
@@ -28,7 +25,6 @@ using System.Globalization;
 using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
-using static SelviNex.Client.Pages.LoanAccounts.LoanRepayment;
 
 namespace SelviNex.Client.Pages.LoanAccounts
 {
@@ -195,7 +191,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudBlazor.MudDialog>(0);
-            builder.AddAttribute(1, "DisableSidePadding", true);
+            builder.AddAttribute(1, "Gutters", false);
             builder.AddAttribute(2, "DialogContent", (RenderFragment)(dialogBuilder =>
             {
                 dialogBuilder.OpenComponent<MudContainer>(3);
@@ -233,7 +229,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
 
             builder.OpenElement(18, "div");
             builder.AddAttribute(19, "style", "width:18%;float:right;position: -webkit-sticky;position: sticky;");
-            builder.OpenComponent<MudChip>(20);
+            builder.OpenComponent<MudChip<string>>(20);
             builder.AddAttribute(21, "Class", "d-flex justify-content-end");
             builder.AddAttribute(22, "ChildContent", (RenderFragment)(chipBuilder =>
             {

@@ -1,13 +1,6 @@
-using SelviNex.Application.Common.Extensions;
-using SelviNex.Application.Features.Loan.Queries.GetAllPaged;
-using SelviNex.Application.Parameters.Loan;
 using SelviNex.Application.Requests;
-using SelviNex.Application.Requests.UserLog;
-using SelviNex.Application.Responses.Common;
 using SelviNex.Application.Responses.Identity;
 using SelviNex.Application.Responses.LoanList;
-using SelviNex.Client.Components.EntityTable;
-using SelviNex.Client.Components.EntityTable.Constants;
 using SelviNex.Client.Extensions;
 using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
@@ -15,7 +8,6 @@ using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using SelviNex.Client.Infrastructure.Managers.Interceptors;
 using SelviNex.Client.Infrastructure.Managers.LoanList;
-using SelviNex.Client.Infrastructure.Managers.MemberList;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Shared.Settings;
@@ -23,7 +15,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
@@ -245,7 +236,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudBlazor.MudDialog>(0);
-            builder.AddAttribute(1, "DisableSidePadding", true);
+            builder.AddAttribute(1, "Gutters", false);
             builder.AddAttribute(2, "DialogContent", (RenderFragment)(dialogBuilder =>
             {
                 dialogBuilder.OpenComponent<MudContainer>(3);
@@ -281,7 +272,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
 
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "style", "width:28%;float:right");
-            builder.OpenComponent<MudChip>(22);
+            builder.OpenComponent<MudChip<string>>(22);
             builder.AddAttribute(23, "ChildContent", (RenderFragment)BuildToolbar);
             builder.CloseComponent();
             builder.CloseElement();

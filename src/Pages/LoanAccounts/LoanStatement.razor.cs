@@ -251,7 +251,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // position so Blazor's diff can match frames between renders. Never compute them or
             // reuse one within the same builder scope.
             builder.OpenComponent<MudBlazor.MudDialog>(0);
-            builder.AddAttribute(1, "DisableSidePadding", true);
+            builder.AddAttribute(1, "Gutters", false);
             builder.AddAttribute(2, "DialogContent", (RenderFragment)(dialogContent =>
             {
                 dialogContent.OpenComponent<MudContainer>(0);
@@ -289,7 +289,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
 
             builder.OpenElement(20, "div");
             builder.AddAttribute(21, "style", "width:15%;float:right");
-            builder.OpenComponent<MudChip>(22);
+            builder.OpenComponent<MudChip<string>>(22);
             builder.AddAttribute(23, "ChildContent", (RenderFragment)(chip =>
             {
                 AddIconButton(chip, 0, "Print", PrintIcon, Print, null);

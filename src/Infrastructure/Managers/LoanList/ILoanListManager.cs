@@ -1,3 +1,4 @@
+using SelviNex.Application.Requests;
 using SelviNex.Application.Responses.LoanList;
 using SelviNex.Shared.Wrapper;
 
@@ -6,5 +7,21 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanList
     public interface ILoanListManager
     {
         Task<IResult<List<InterestRateResponse>>> GetInterestRate();
+
+        Task<IResult<List<LoanListResponse>>> GetById(string memberId, string branchId);
+
+        Task<string> ExportToExcelAsync(string memberId, string branchId);
+
+        Task<IResult<List<LoanStatementResponse>>> GetAllLoanStatement(string loanNo);
+
+        Task<string> ExportLoanStatement(string loanNo);
+
+        Task<IResult<LoanProjectionResponseModel>> GetLoanProjection(string loanNo);
+
+        Task<string> ExportLoanProjection(string loanNo);
+
+        Task<IResult<List<LoanDisbursmentHistory>>> GetLoanDisburment(string loanNo);
+
+        Task<string> ExportLoanDisbursment(string loanNo);
     }
 }

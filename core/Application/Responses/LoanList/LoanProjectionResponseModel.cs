@@ -1,0 +1,7 @@
+namespace SelviNex.Application.Responses.LoanList
+{
+    public class LoanProjectionResponseModel
+    {
+        public List<LoanProjectionItem> loanProjectionList { get; set; } = new();
+    }
+}
