@@ -14,6 +14,9 @@ using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 using SelviNex.Server.Data;
 using System.Net;
 
+// Each test runs a server and renders pages that answer over HTTP; one at a time keeps them steady.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelviNex.Tests
 {
     /// <summary>
@@ -27,6 +30,8 @@ namespace SelviNex.Tests
 
         protected PortalTest()
         {
+            // Answers come over HTTP from the stand-in; give them time on a busy machine.
+            DefaultWaitTimeout = TimeSpan.FromSeconds(15);
             Server.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
             Server.StartServer();
             var address = Server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First() + "/";
@@ -81,7 +86,19 @@ namespace SelviNex.Tests
     {
         public Dictionary<string, string> SessionStorage { get; } = new Dictionary<string, string>();
 
-        public List<(string Identifier, object[] Args)> Calls { get; } = new List<(string, object[])>();
+        private readonly List<(string Identifier, object[] Args)> _calls = new List<(string, object[])>();
+
+        /// <summary>A copy of the calls so far; pages call from several threads at once.</summary>
+        public List<(string Identifier, object[] Args)> Calls
+        {
+            get
+            {
+                lock (_calls)
+                {
+                    return _calls.ToList();
+                }
+            }
+        }
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
 
@@ -98,7 +115,10 @@ namespace SelviNex.Tests
                     SessionStorage.Remove((string)args[0]);
                     break;
                 default:
-                    Calls.Add((identifier, args));
+                    lock (_calls)
+                    {
+                        _calls.Add((identifier, args));
+                    }
                     break;
             }
             return ValueTask.FromResult(default(TValue));

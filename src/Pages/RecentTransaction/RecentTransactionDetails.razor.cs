@@ -16,15 +16,12 @@ using SelviNex.Client.Infrastructure.Authentication;
 using SelviNex.Client.Infrastructure.Extensions;
 using SelviNex.Client.Infrastructure.Managers.Identity.Account;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
-using SelviNex.Client.Infrastructure.Managers.Identity.Roles;
 using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using SelviNex.Client.Infrastructure.Managers.Preferences;
 using SelviNex.Client.Infrastructure.Managers.Transaction;
 using SelviNex.Client.Shared.Components;
 using SelviNex.Client.Shared.Dialogs;
-using SelviNex.Shared.Authorization;
 using SelviNex.Application.Requests.Identity;
-using SelviNex.Shared.Constants.Role;
 using System;
 using SelviNex.Client.Extensions;
 using System.Linq;
@@ -258,7 +255,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
 
             builder.OpenElement(10, "div");
             builder.AddAttribute(11, "style", "width:14%;float:right;margin-top:-3%");
-            builder.OpenComponent<MudChip>(12);
+            builder.OpenComponent<MudChip<string>>(12);
             // The chip's content is a nested RenderFragment, so its frames are written to the chip
             // builder, not to the outer one.
             builder.AddAttribute(13, "ChildContent", (RenderFragment)(chip =>
@@ -295,8 +292,8 @@ namespace SelviNex.Client.Pages.RecentTransaction
                 text.OpenElement(34, "b");
                 text.AddContent(35, "Receipt Date: ");
                 // RECEIPTDATE must be a string that DateTime.Parse accepts under the current
-                // culture. A null or malformed value throws here and breaks the render.
-                text.AddContent(36, ConvertNE.ConvertEToNWithDash(DateTime.Parse(_RecentTransDetailsList.RECEIPTDATE)));
+                // culture. The empty model (no bill, or a failed fetch) has none and shows none.
+                text.AddContent(36, string.IsNullOrEmpty(_RecentTransDetailsList.RECEIPTDATE) ? "" : ConvertNE.ConvertEToNWithDash(DateTime.Parse(_RecentTransDetailsList.RECEIPTDATE)));
                 text.CloseElement();
             }));
             builder.CloseComponent();
