@@ -1,5 +1,6 @@
 using SelviNex.Application.Enums;
 using SelviNex.Application.Requests.LoanRequestModel;
+using SelviNex.Application.Responses.Installments;
 using SelviNex.Application.Responses.LoanPaymentRequest;
 using SelviNex.Application.Responses.MorePaymentDetailsResponseModel;
 using SelviNex.Application.Responses.Priority;
@@ -50,6 +51,8 @@ namespace SelviNex.Server.Api
                 Rows(store, id, r => r.Savings.ToList()));
             api.MapGet("loanpaymentapprove/{id}/banking", (string id, Store store) =>
                 Rows(store, id, r => r.Banking.Select(b => new LoanBankingResponse { BankName = b.BankName, Amount = b.Amount, ImagePath = Receipt(b.ReceiptFile) }).ToList()));
+            api.MapGet("loanpaymentapprove/{id}/installments", (string id, Store store) =>
+                Rows(store, id, r => InstallmentsApi.CurrentDues(store, r.MemberId)));
             api.MapPost("loanpaymentapprove/{id}/approve", (string id, Store store) =>
             {
                 lock (store.Sync)

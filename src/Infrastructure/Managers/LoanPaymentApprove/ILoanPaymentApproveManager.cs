@@ -1,3 +1,4 @@
+using SelviNex.Application.Responses.Installments;
 using SelviNex.Application.Responses.LoanPaymentRequest;
 using SelviNex.Application.Responses.Priority;
 using SelviNex.Shared.Wrapper;
@@ -13,6 +14,8 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanPaymentApprove
         Task<IResult<List<PaymentFromSavingResponseModel>>> GetAmountFromSaving(string id);
 
         Task<IResult<List<LoanBankingResponse>>> GetLoanBanking(string id);
+
+        Task<IResult<List<CurrentInstallmentList>>> GetSelectedCurrentInstallment(string id);
 
         Task<IResult> ApproveAsync(string id);
     }

@@ -1,3 +1,4 @@
+using SelviNex.Application.Responses.Installments;
 using SelviNex.Application.Responses.LoanPaymentRequest;
 using SelviNex.Application.Responses.Priority;
 using SelviNex.Client.Infrastructure.Extensions;
@@ -37,6 +38,12 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanPaymentApprove
         {
             var response = await _httpClient.GetAsync(LoanPaymentRequestEndpoints.LoanBanking(id));
             return await response.ToResult<List<LoanBankingResponse>>();
+        }
+
+        public async Task<IResult<List<CurrentInstallmentList>>> GetSelectedCurrentInstallment(string id)
+        {
+            var response = await _httpClient.GetAsync(LoanPaymentRequestEndpoints.SelectedCurrentInstallment(id));
+            return await response.ToResult<List<CurrentInstallmentList>>();
         }
 
         public async Task<IResult> ApproveAsync(string id)
