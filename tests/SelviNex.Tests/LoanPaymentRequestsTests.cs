@@ -8,8 +8,6 @@ namespace SelviNex.Tests
 {
     public class LoanPaymentRequestsTests : PortalTest
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
-
         private static string Rs(decimal amount)
         {
             var format = new CultureInfo("ne-NP", false).NumberFormat;
@@ -23,7 +21,7 @@ namespace SelviNex.Tests
         {
             await SignIn(userName, password);
             var app = Open("/viewloanaccount");
-            app.WaitForAssertion(() => Assert.NotEmpty(Rows(app)), Wait);
+            app.WaitForAssertion(() => Assert.NotEmpty(Rows(app)));
             return app;
         }
 
@@ -39,22 +37,22 @@ namespace SelviNex.Tests
 
         private static void Pick(IRenderedComponent<App> app, int dropdown, string item)
         {
-            app.WaitForAssertion(() => app.FindAll(".mud-select .mud-input-control")[dropdown].Click(), Wait);
-            app.WaitForAssertion(() => Click(app, ".mud-popover-open .mud-list-item", item), Wait);
+            app.WaitForAssertion(() => app.FindAll(".mud-select .mud-input-control")[dropdown].Click());
+            app.WaitForAssertion(() => Click(app, ".mud-popover-open .mud-list-item", item));
         }
 
         /// <summary>Clicks the eye icon of the request's row and waits for the dialog's tables.</summary>
         private static void OpenRequest(IRenderedComponent<App> app, string memberId, decimal amount)
         {
             app.WaitForAssertion(() => Rows(app).First(r => r.Children[1].TextContent == memberId && r.Children[6].TextContent == Rs(amount))
-                .QuerySelector("button[title='View']").Click(), Wait);
-            app.WaitForAssertion(() => Assert.Contains("Current Installments", app.Find(".mud-dialog").TextContent), Wait);
+                .QuerySelector("button[title='View']").Click());
+            app.WaitForAssertion(() => Assert.Contains("Current Installments", app.Find(".mud-dialog").TextContent));
         }
 
         private static void Confirm(IRenderedComponent<App> app, string button, string question, string answer)
         {
             Click(app, ".mud-dialog button", button);
-            app.WaitForAssertion(() => Assert.Contains(question, app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains(question, app.Markup));
             Click(app, ".mud-dialog button", answer);
         }
 
@@ -68,20 +66,20 @@ namespace SelviNex.Tests
             Pick(app, 0, "Pending");
             Pick(app, 1, "Narayangarh Branch");
             Click(app, "button", "View");
-            app.WaitForAssertion(() => Assert.Equal(new[] { "M0004 5,500.00 Pending / UnPaid", "M0004 12,000.00 Pending / UnPaid", "M0006 2,500.00 Pending / UnPaid" }, Listed(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "M0004 5,500.00 Pending / UnPaid", "M0004 12,000.00 Pending / UnPaid", "M0006 2,500.00 Pending / UnPaid" }, Listed(app)));
 
-            app.WaitForAssertion(() => app.Find(".mud-autocomplete input").Input("hari"), Wait);
-            app.WaitForAssertion(() => Click(app, ".mud-popover-open .mud-list-item", "Hari Prasad Poudel"), Wait);
+            app.WaitForAssertion(() => app.Find(".mud-autocomplete input").Input("hari"));
+            app.WaitForAssertion(() => Click(app, ".mud-popover-open .mud-list-item", "Hari Prasad Poudel"));
             app.Find("input[type='checkbox']").Change(true);
-            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input[placeholder='YY/MM/DD']").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input[placeholder='YY/MM/DD']").Count));
             Assert.Equal(2, Js.Calls.Count(c => c.Identifier == "LoadDatePicker"));
             app.FindAll("input[placeholder='YY/MM/DD']")[0].Change(Bs(-2).Replace('-', '/'));
             app.FindAll("input[placeholder='YY/MM/DD']")[1].Change(Bs(0).Replace('-', '/'));
             Click(app, "button", "View");
-            app.WaitForAssertion(() => Assert.Equal(new[] { "M0004 5,500.00 Pending / UnPaid" }, Listed(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "M0004 5,500.00 Pending / UnPaid" }, Listed(app)));
 
             app.Find("button[title='Print']").Click();
-            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader" })), Wait);
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader" })));
             var report = app.Find("#PrintHeader");
             Assert.Contains("Loan Payment Report", report.TextContent);
             Assert.Equal(new[] { "1", "M0004", "Narayangarh Branch", "Hari Prasad Poudel", $"{Bs(-1)} 16:45", "5,500.00", "Interest payment", "Pending" },
@@ -99,6 +97,7 @@ namespace SelviNex.Tests
             Assert.Contains($"Date : {Bs(-3)}", dialog);
             Assert.Contains("Sita Sharma (M0001)", dialog);
             var dues = InstallmentsApi.CurrentDues(Store, "M0001");
+            Assert.NotEmpty(dues);
             Assert.All(dues, d => Assert.Contains(d.LoanNo, dialog));
             Assert.Contains("Rs." + Rs(Math.Round(dues.Sum(d => d.Interest), 2)), dialog);
             Assert.Contains("V-1021", dialog);
@@ -131,12 +130,12 @@ namespace SelviNex.Tests
             var app = await OpenList("approver", "Approver@123");
             OpenRequest(app, "M0001", 15000m);
             app.FindAll(".mud-dialog button[title='View Receipt']")[0].Click();
-            app.WaitForAssertion(() => Assert.Equal("/receipts/receipt-1001.png", app.Find(".mud-dialog img").GetAttribute("src")), Wait);
+            app.WaitForAssertion(() => Assert.Equal("/receipts/receipt-1001.png", app.Find(".mud-dialog img").GetAttribute("src")));
             app.FindAll(".mud-dialog .mud-button-close").Last().Click();
-            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog img")), Wait);
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog img")));
 
             app.FindAll(".mud-dialog button[title='View Receipt']")[1].Click();
-            app.WaitForAssertion(() => Assert.Equal("/receipts/receipt-1003.pdf", app.Find(".mud-dialog iframe").GetAttribute("src")), Wait);
+            app.WaitForAssertion(() => Assert.Equal("/receipts/receipt-1003.pdf", app.Find(".mud-dialog iframe").GetAttribute("src")));
 
             var client = Server.CreateClient();
             Assert.Equal("image/png", (await client.GetAsync("/receipts/receipt-1001.png")).Content.Headers.ContentType.MediaType);
@@ -151,9 +150,9 @@ namespace SelviNex.Tests
 
             Confirm(app, "Approve", "Do You Want to Approve?", "Confirm");
 
-            app.WaitForAssertion(() => Assert.Contains("Successfully Approved", app.Markup), Wait);
-            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")), Wait);
-            app.WaitForAssertion(() => Assert.Contains("M0001 15,000.00 Approved / Paid", Listed(app)), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Successfully Approved", app.Markup));
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")));
+            app.WaitForAssertion(() => Assert.Contains("M0001 15,000.00 Approved / Paid", Listed(app)));
             var request = Store.LoanPaymentRequests.Requests.Single(r => r.Id == 1);
             Assert.Equal(2, request.StatusId);
             Assert.Equal("LPV-0002", request.VoucherNo);
@@ -167,12 +166,12 @@ namespace SelviNex.Tests
 
             Confirm(app, "Approve", "Do You Want to Approve?", "Cancel");
             Confirm(app, "Reject", "Do You Want to Reject?", "Cancel");
-            app.WaitForAssertion(() => Assert.DoesNotContain("Do You Want to", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.DoesNotContain("Do You Want to", app.Markup));
             Assert.Equal(1, Store.LoanPaymentRequests.Requests.Single(r => r.Id == 2).StatusId);
 
             Confirm(app, "Reject", "Do You Want to Reject?", "Confirm");
-            app.WaitForAssertion(() => Assert.Contains("Loan Payment Rejected Successfully", app.Markup), Wait);
-            app.WaitForAssertion(() => Assert.Contains("M0002 8,000.00 Rejected / UnPaid", Listed(app)), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Payment Rejected Successfully", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("M0002 8,000.00 Rejected / UnPaid", Listed(app)));
             Assert.Equal(3, Store.LoanPaymentRequests.Requests.Single(r => r.Id == 2).StatusId);
         }
 
@@ -185,7 +184,7 @@ namespace SelviNex.Tests
 
             Confirm(app, "Approve", "Do You Want to Approve?", "Confirm");
 
-            app.WaitForAssertion(() => Assert.Contains("Request is not pending", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Request is not pending", app.Markup));
             Assert.DoesNotContain("Successfully Approved", app.Markup);
             Assert.Contains("Current Installments", app.Find(".mud-dialog").TextContent);
             Assert.Null(Store.LoanPaymentRequests.Requests.Single(r => r.Id == 6).VoucherNo);
@@ -200,7 +199,7 @@ namespace SelviNex.Tests
             app.Find("header button").Click();
             Pick(app, 0, "Pending");
             Click(app, "button", "View");
-            app.WaitForAssertion(() => Assert.Equal(new[] { "M0004", "M0004", "M0006" }, Rows(app).Select(r => r.Children[1].TextContent)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "M0004", "M0004", "M0006" }, Rows(app).Select(r => r.Children[1].TextContent)));
             OpenRequest(app, "M0004", 12000m);
             Assert.DoesNotContain(app.FindAll(".mud-dialog button"), b => b.TextContent.Trim() is "Approve" or "Reject");
         }

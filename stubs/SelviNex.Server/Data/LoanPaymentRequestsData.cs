@@ -6,7 +6,7 @@ namespace SelviNex.Server.Data
     /// <summary>Seed rows of area 07 loan payment requests.</summary>
     public class LoanPaymentRequestsData
     {
-        /// <summary>The account heads in the order installments are settled.</summary>
+        /// <summary>The account heads (the loan products the current installments carry as Acc_Head) in the order they are settled.</summary>
         public List<PriorityResponseModel> Priorities { get; set; } = new List<PriorityResponseModel>();
 
         public List<LoanPaymentRequestRow> Requests { get; set; } = new List<LoanPaymentRequestRow>();
