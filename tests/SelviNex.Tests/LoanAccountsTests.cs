@@ -21,8 +21,7 @@ namespace SelviNex.Tests
 
         private static async Task PickMember(IRenderedComponent<App> app, string text, string name)
         {
-            await app.Find(".mud-autocomplete input").InputAsync(new ChangeEventArgs { Value = text });
-            app.WaitForAssertion(() => Assert.Single(app.FindAll(".mud-popover-open .mud-list-item"), e => e.TextContent == name), Wait);
+            TypeUntil(app, ".mud-autocomplete input", text, () => Assert.Single(app.FindAll(".mud-popover-open .mud-list-item"), e => e.TextContent == name));
             await app.FindAll(".mud-popover-open .mud-list-item").Single(e => e.TextContent == name).ClickAsync(new MouseEventArgs());
         }
 
@@ -80,8 +79,7 @@ namespace SelviNex.Tests
             var app = OpenLoans();
             app.WaitForAssertion(() => Assert.True(app.Find(".mud-select:not(.mud-autocomplete) input").HasAttribute("disabled")), Wait);
 
-            await app.Find(".mud-autocomplete input").InputAsync(new ChangeEventArgs { Value = "a" });
-            app.WaitForAssertion(() => Assert.Equal(new[] { "Hari Prasad Poudel", "Kamala Gurung", "Bishnu Karki" }, app.FindAll(".mud-popover-open .mud-list-item").Select(e => e.TextContent)), Wait);
+            TypeUntil(app, ".mud-autocomplete input", "a", () => Assert.Equal(new[] { "Hari Prasad Poudel", "Kamala Gurung", "Bishnu Karki" }, app.FindAll(".mud-popover-open .mud-list-item").Select(e => e.TextContent)));
 
             await PickMember(app, "Bishnu", "Bishnu Karki");
             await View(app);

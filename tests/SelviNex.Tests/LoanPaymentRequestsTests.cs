@@ -68,7 +68,7 @@ namespace SelviNex.Tests
             Click(app, "button", "View");
             app.WaitForAssertion(() => Assert.Equal(new[] { "M0004 5,500.00 Pending / UnPaid", "M0004 12,000.00 Pending / UnPaid", "M0006 2,500.00 Pending / UnPaid" }, Listed(app)));
 
-            app.WaitForAssertion(() => app.Find(".mud-autocomplete input").Input("hari"));
+            TypeUntil(app, ".mud-autocomplete input", "hari", () => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == "Hari Prasad Poudel"));
             app.WaitForAssertion(() => Click(app, ".mud-popover-open .mud-list-item", "Hari Prasad Poudel"));
             app.Find("input[type='checkbox']").Change(true);
             app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input[placeholder='YY/MM/DD']").Count));

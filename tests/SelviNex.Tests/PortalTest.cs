@@ -60,6 +60,26 @@ namespace SelviNex.Tests
             return RenderComponent<App>();
         }
 
+        /// <summary>
+        /// Types <paramref name="text"/> into the element again until <paramref name="assertion"/> holds: a
+        /// member box offers nothing until the branch's members have come from the stand-in.
+        /// </summary>
+        protected static void TypeUntil(IRenderedFragment app, string selector, string text, Action assertion)
+        {
+            for (var tries = 0; ; tries++)
+            {
+                app.Find(selector).Input(text);
+                try
+                {
+                    app.WaitForAssertion(assertion, TimeSpan.FromSeconds(2));
+                    return;
+                }
+                catch (Bunit.Extensions.WaitForHelpers.WaitForFailedException) when (tries < 5)
+                {
+                }
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);

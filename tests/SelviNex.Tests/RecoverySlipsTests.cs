@@ -38,7 +38,7 @@ namespace SelviNex.Tests
             var app = Open("/RecoverySlip");
             app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
 
-            app.FindAll("input")[1].Input("hari");
+            TypeUntil(app, ".mud-autocomplete input", "hari", () => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == "Hari Prasad Poudel"));
             Pick(app, "Hari Prasad Poudel");
             Button(app, "View").Click();
 
