@@ -23,9 +23,6 @@ namespace SelviNex.Tests
 
         private static string BsMonth(DateTime date) => ConvertNE.ConvertEToNWithDash(date).Substring(0, 7);
 
-        /// <summary>The first page of a test starts the stand-in, its hub and the JIT: more than bUnit's one second.</summary>
-        private static void Wait(IRenderedFragment fragment, Action assertion) => fragment.WaitForAssertion(assertion, TimeSpan.FromSeconds(15));
-
         /// <summary>Types the name in the member box until the branch's members have come and it is offered, then picks it.</summary>
         private static void PickMember(IRenderedFragment app, string name)
         {
@@ -59,7 +56,7 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = Open("/CurrentInstallment");
 
-            Wait(app, () => Assert.Contains("L-1-0002", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("L-1-0002", app.Markup));
             Assert.Contains($"Current Installment({BsMonth(Store.OperatingDate)})", app.Markup);
             Assert.Contains("Current Installment Report", app.Markup);
             var dues = InstallmentsApi.CurrentDues(Store, "M0001");
@@ -69,10 +66,10 @@ namespace SelviNex.Tests
             Assert.DoesNotContain(app.FindAll("button"), b => b.TextContent.Trim() == "View");
 
             app.Find("button[title='Print']").Click();
-            Wait(app, () => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader", "PrintCurrentInstallment" })));
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader", "PrintCurrentInstallment" })));
             app.Find("button[title='Export To Excel']").Click();
-            Wait(app, () => AssertDownload("currentinstallmentlist"));
-            Wait(app, () => Assert.Contains("Current Installment List Exported", app.Markup));
+            app.WaitForAssertion(() => AssertDownload("currentinstallmentlist"));
+            app.WaitForAssertion(() => Assert.Contains("Current Installment List Exported", app.Markup));
         }
 
         [Fact]
@@ -81,23 +78,23 @@ namespace SelviNex.Tests
             await SignIn("staff", "Staff@123");
             var app = Open("/NextInstallment");
 
-            Wait(app, () => Assert.Contains($"Next Installments ({BsMonth(Store.OperatingDate.AddMonths(1))})", app.Markup));
-            Wait(app, () => Assert.True(app.Find(".mud-select input").HasAttribute("disabled")));
+            app.WaitForAssertion(() => Assert.Contains($"Next Installments ({BsMonth(Store.OperatingDate.AddMonths(1))})", app.Markup));
+            app.WaitForAssertion(() => Assert.True(app.Find(".mud-select input").HasAttribute("disabled")));
             PickMember(app, "Hari Prasad Poudel");
             app.FindAll("button").Single(b => b.TextContent.Trim() == "View").Click();
 
-            Wait(app, () => Assert.Contains("L-2-0002", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("L-2-0002", app.Markup));
             Assert.DoesNotContain("L-2-0003", app.Markup);
             var loan = Store.Installments.Loans.Single(l => l.LoanNo == "L-2-0002");
             var remaining = loan.Balance - loan.OverduePrincipal - loan.MonthlyPrincipal;
             Assert.Contains(Rs(Math.Round(remaining * loan.Rate / 1200, 2) + loan.MonthlyPrincipal + loan.Fine), app.Markup);
 
             app.Find("button[title='Print']").Click();
-            Wait(app, () => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader" })));
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader" })));
             Assert.Contains("Next Installment Report", app.Markup);
             app.Find("button[title='Export To Excel']").Click();
-            Wait(app, () => AssertDownload("nextinstallmentlist"));
-            Wait(app, () => Assert.Contains("Next Installment List Exported", app.Markup));
+            app.WaitForAssertion(() => AssertDownload("nextinstallmentlist"));
+            app.WaitForAssertion(() => Assert.Contains("Next Installment List Exported", app.Markup));
         }
 
         [Fact]
@@ -106,11 +103,11 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = Open("/MonthlyLoanStatement");
 
-            Wait(app, () => Assert.Contains("View", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("View", app.Markup));
             app.FindAll("button").Single(b => b.TextContent.Trim() == "View").Click();
 
-            Wait(app, () => Assert.Contains("Loan Collection Receipt", app.Markup));
-            Wait(app, () => Assert.Contains("Regular Saving", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("Loan Collection Receipt", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("Regular Saving", app.Markup));
             var loans = Store.Installments.Loans.Where(l => l.MemberId == "M0001").Select(l => l.LoanNo).ToList();
             var paid = Store.Installments.Receipts.Where(r => r.Day == 0 && loans.Contains(r.LoanNo)).ToList();
             Assert.Contains("Rs." + Rs(paid.Sum(r => r.Principal + r.Interest + r.Fine - r.Rebate)), app.Markup);
@@ -118,7 +115,7 @@ namespace SelviNex.Tests
             Assert.Contains("NextpayMent Date", app.Markup);
 
             app.Find("button[title='Print']").Click();
-            Wait(app, () => Assert.Contains(Js.Calls, c => c.Identifier == "Print"));
+            app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print"));
         }
 
         private async Task<(IRenderedFragment Host, IDialogReference Dialog)> ShowModal(decimal validAmount, List<CurrentInstallmentList> loanList)
@@ -141,7 +138,7 @@ namespace SelviNex.Tests
                 { nameof(LoanPaymentRequestModal.AdditionalLoanRequestModel), new AdditionalLoanRequestModel() },
             };
             var dialog = await host.InvokeAsync(() => Services.GetRequiredService<IDialogService>().ShowAsync<LoanPaymentRequestModal>("Loan Payment", parameters));
-            Wait(host, () => Assert.Contains("L-1-0001", host.Markup));
+            host.WaitForAssertion(() => Assert.Contains("L-1-0001", host.Markup));
             return (host, dialog);
         }
 
@@ -174,7 +171,7 @@ namespace SelviNex.Tests
             Assert.Contains("173000", host.Markup);
             Tick(host, 0);
             Type(host, 0, "15000");
-            Wait(host, () => Assert.Contains("You can Pay Amount Upto Rs.5000", host.Markup));
+            host.WaitForAssertion(() => Assert.Contains("You can Pay Amount Upto Rs.5000", host.Markup));
             host.FindAll("button").Single(b => b.TextContent.Trim() == "Add").Click();
 
             var result = await dialog.Result;
@@ -191,10 +188,10 @@ namespace SelviNex.Tests
             Tick(host, 1);
 
             Type(host, 0, "400000");
-            Wait(host, () => Assert.Contains("Insufficient Balance", host.Markup));
+            host.WaitForAssertion(() => Assert.Contains("Insufficient Balance", host.Markup));
             Type(host, 0, "15000");
             Type(host, 1, "8000");
-            Wait(host, () => Assert.Contains("You can Pay Amount Upto Rs.5000", host.Markup));
+            host.WaitForAssertion(() => Assert.Contains("You can Pay Amount Upto Rs.5000", host.Markup));
             host.FindAll("button").Single(b => b.TextContent.Trim() == "Add").Click();
 
             var rows = Assert.IsType<List<CurrentInstallmentList>>((await dialog.Result).Data);
@@ -226,7 +223,7 @@ namespace SelviNex.Tests
             foreach (var (url, title) in new[] { ("/CurrentInstallment", "Current Installment("), ("/NextInstallment", "Next Installments ("), ("/MonthlyLoanStatement", "Monthly Loan Statement") })
             {
                 var app = Open(url);
-                Wait(app, () => Assert.Contains("CBS and eBanking are not in Same Date", app.Markup));
+                app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date", app.Markup));
                 Assert.Contains(title, app.Markup);
                 Assert.DoesNotContain("L-1-0001", app.Markup);
                 Assert.Empty(app.FindAll("button[title='Print']"));

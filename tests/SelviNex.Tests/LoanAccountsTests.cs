@@ -10,12 +10,11 @@ namespace SelviNex.Tests
 {
     public class LoanAccountsTests : PortalTest
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
         private IRenderedComponent<App> OpenLoans()
         {
             var app = Open("/loanaccount");
-            app.WaitForAssertion(() => Assert.Contains("Loan Account", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Account", app.Markup));
             return app;
         }
 
@@ -35,7 +34,7 @@ namespace SelviNex.Tests
         private static async Task CloseDialog(IRenderedComponent<App> app)
         {
             await app.Find(".mud-dialog button[title='Cancel']").ClickAsync(new MouseEventArgs());
-            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")), Wait);
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")));
         }
 
         /// <summary>The last Download call: its file name and the first sheet's rows.</summary>
@@ -51,13 +50,13 @@ namespace SelviNex.Tests
         {
             await SignIn("approver", "Approver@123");
             var app = OpenLoans();
-            app.WaitForElement(".mud-select:not(.mud-autocomplete) .mud-input-control", Wait).Click();
-            app.WaitForAssertion(() => app.FindAll(".mud-popover-open .mud-list-item").Single(e => e.TextContent == "Narayangarh Branch").Click(), Wait);
+            app.WaitForElement(".mud-select:not(.mud-autocomplete) .mud-input-control").Click();
+            app.WaitForAssertion(() => app.FindAll(".mud-popover-open .mud-list-item").Single(e => e.TextContent == "Narayangarh Branch").Click());
 
             await PickMember(app, "hari", "Hari Prasad Poudel");
             await View(app);
 
-            app.WaitForAssertion(() => Assert.Equal(2, Rows(app).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(2, Rows(app).Count));
             Assert.Equal(new[] { "1", "Housing Loan", "L-02-0001", "7,50,000.00", "", "8,00,000.00", "6,90,000.00" }, Rows(app)[0].Take(7));
             Assert.Equal(new[] { "2", "L-02-0002" }, new[] { Rows(app)[1][0], Rows(app)[1][2] });
             var footer = app.Find(".mud-main-content .mud-table-root tfoot").TextContent;
@@ -67,7 +66,7 @@ namespace SelviNex.Tests
 
             // A second search starts the numbers and the totals again.
             await View(app);
-            app.WaitForAssertion(() => Assert.Equal(new[] { "1", "2" }, Rows(app).Select(r => r[0])), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "1", "2" }, Rows(app).Select(r => r[0])));
             Assert.Contains("Rs. 9,20,000.00", app.Find(".mud-main-content .mud-table-root tfoot").TextContent);
             Assert.DoesNotContain("Rs. 18,40,000.00", app.Markup);
         }
@@ -77,13 +76,13 @@ namespace SelviNex.Tests
         {
             await SignIn("staff", "Staff@123");
             var app = OpenLoans();
-            app.WaitForAssertion(() => Assert.True(app.Find(".mud-select:not(.mud-autocomplete) input").HasAttribute("disabled")), Wait);
+            app.WaitForAssertion(() => Assert.True(app.Find(".mud-select:not(.mud-autocomplete) input").HasAttribute("disabled")));
 
             TypeUntil(app, ".mud-autocomplete input", "a", () => Assert.Equal(new[] { "Hari Prasad Poudel", "Kamala Gurung", "Bishnu Karki" }, app.FindAll(".mud-popover-open .mud-list-item").Select(e => e.TextContent)));
 
             await PickMember(app, "Bishnu", "Bishnu Karki");
             await View(app);
-            app.WaitForAssertion(() => Assert.Contains("Data Not Found", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Data Not Found", app.Markup));
             Assert.Empty(Rows(app));
         }
 
@@ -93,7 +92,7 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = OpenLoans();
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "L-01-0001", "L-01-0002", "L-01-0004" }, Rows(app).Select(r => r[2])), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "L-01-0001", "L-01-0002", "L-01-0004" }, Rows(app).Select(r => r[2])));
             Assert.Empty(app.FindAll(".mud-select"));
             Assert.DoesNotContain(app.FindAll("button"), b => b.TextContent.Trim() == "View");
             Assert.Equal(2, app.FindAll(".mud-main-content .mud-chip button").Count);
@@ -110,7 +109,7 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = OpenLoans();
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "1 L-01-0001", "2 L-01-0004" }, Rows(app).Select(r => $"{r[0]} {r[2]}")), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "1 L-01-0001", "2 L-01-0004" }, Rows(app).Select(r => $"{r[0]} {r[2]}")));
             var footer = app.Find(".mud-main-content .mud-table-root tfoot").TextContent;
             Assert.Contains("Rs. 19,00,000.00", footer);
             Assert.Contains("Rs. 20,00,000.00", footer);
@@ -122,16 +121,16 @@ namespace SelviNex.Tests
         {
             await SignIn("M0001", "Member@123");
             var app = OpenLoans();
-            app.WaitForAssertion(() => Assert.Equal(3, Rows(app).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, Rows(app).Count));
 
             app.Find("td[data-label='Times'] button").Click();
-            app.WaitForAssertion(() => Assert.Contains("Loan Disbursement", Dialog(app).TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Disbursement", Dialog(app).TextContent));
             Assert.Equal(new[] { "3,00,000.00", "2,00,000.00" }, Rows(app, "#PrintLoanDisbursment > table").Select(r => r[2]));
             Assert.Contains("Rs.5,00,000.00", Dialog(app).QuerySelector("table tfoot").TextContent);
             await CloseDialog(app);
 
             app.Find("button[title='View Statement']").Click();
-            app.WaitForAssertion(() => Assert.Equal(6, Rows(app, ".mud-dialog .mud-table-root").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(6, Rows(app, ".mud-dialog .mud-table-root").Count));
             var statement = Rows(app, ".mud-dialog .mud-table-root");
             Assert.Equal(new[] { "Loan Disbursed", "Loan Repayment", "Loan Repayment", "Loan Disbursed", "Loan Repayment", "Loan Repayment" }, statement.Select(r => r[2]));
             Assert.Equal("3,70,000.00", statement[5][9]);
@@ -142,7 +141,7 @@ namespace SelviNex.Tests
             await CloseDialog(app);
 
             app.Find("button[title='View Projection']").Click();
-            app.WaitForAssertion(() => Assert.Contains("Loan Projection", Dialog(app).TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Projection", Dialog(app).TextContent));
             var projection = Rows(app, "#PrintLoanProjection > table");
             Assert.Equal(Enumerable.Range(1, projection.Count).Select(n => n.ToString()), projection.Select(r => r[0]));
             Assert.Equal("0.00", projection.Last()[6]);
@@ -155,35 +154,35 @@ namespace SelviNex.Tests
         {
             await SignIn("M0001", "Member@123");
             var app = OpenLoans();
-            app.WaitForAssertion(() => Assert.Equal(3, Rows(app).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, Rows(app).Count));
 
             await app.Find(".mud-main-content .mud-chip button[title='Print']").ClickAsync(new MouseEventArgs());
             Assert.Equal("PrintHeader", Js.Calls.Single(c => c.Identifier == "Print").Args[0]);
             Assert.Contains("Loan Report", app.Find("#PrintHeader").TextContent);
             await app.Find(".mud-main-content .mud-chip button[title='Export To Excel']").ClickAsync(new MouseEventArgs());
-            app.WaitForAssertion(() => Assert.Contains("Loan Accounts Exported", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Accounts Exported", app.Markup));
             var (name, rows) = LastDownload();
             Assert.Matches(@"^loanaccounts_\d{14}\.xlsx$", name);
             Assert.Equal(new[] { "L-01-0001", "L-01-0002", "L-01-0003", "L-01-0004" }, rows.Select(r => r["LoanNo"]));
 
             app.Find("button[title='View Statement']").Click();
-            app.WaitForAssertion(() => Assert.Contains("Loan Statement Report", Dialog(app).TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Statement Report", Dialog(app).TextContent));
             await Dialog(app).QuerySelector("button[title='Print']").ClickAsync(new MouseEventArgs());
             Assert.Equal(2, Js.Calls.Count(c => c.Identifier == "Print"));
             await app.Find(".mud-dialog button[title='Export To Excel']").ClickAsync(new MouseEventArgs());
-            app.WaitForAssertion(() => Assert.Contains("Loan Statement Exported", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Statement Exported", app.Markup));
             (name, rows) = LastDownload();
             Assert.Matches(@"^loan statement_\d{14}\.xlsx$", name);
             Assert.Equal(6, rows.Count);
             await CloseDialog(app);
 
             app.Find("button[title='View Projection']").Click();
-            app.WaitForAssertion(() => Assert.Contains("Loan Projection Report", Dialog(app).TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Projection Report", Dialog(app).TextContent));
             var shown = Rows(app, "#PrintLoanProjection > table").Count;
             await Dialog(app).QuerySelector("button[title='Print']").ClickAsync(new MouseEventArgs());
             Assert.Equal(3, Js.Calls.Count(c => c.Identifier == "Print"));
             await app.Find(".mud-dialog button[title='Export To Excel']").ClickAsync(new MouseEventArgs());
-            app.WaitForAssertion(() => Assert.Contains("Loan Projection Exported", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Loan Projection Exported", app.Markup));
             (name, rows) = LastDownload();
             Assert.Matches(@"^loan projection_\d{14}\.xlsx$", name);
             Assert.Equal(shown, rows.Count);
@@ -196,12 +195,12 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = OpenLoans();
 
-            app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date.Please Login Again...", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date.Please Login Again...", app.Markup));
             Assert.Empty(app.FindAll(".mud-main-content .mud-table-root"));
             app.Find(".mud-main-content .mud-progress-circular");
             app.FindAll(".mud-dialog button").Single(b => b.TextContent.Trim() == "OK").Click();
 
-            app.WaitForAssertion(() => Assert.EndsWith("/login", Navigation.Uri), Wait);
+            app.WaitForAssertion(() => Assert.EndsWith("/login", Navigation.Uri));
             Assert.Empty(Js.SessionStorage);
         }
     }

@@ -4,7 +4,6 @@ namespace SelviNex.Tests
 {
     public class ManualActivationTests : PortalTest
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
         private static List<string> Names(IRenderedComponent<SelviNex.Client.App> app) =>
             app.FindAll("tbody tr td:nth-child(3)").Select(c => c.TextContent.Trim()).ToList();
@@ -15,13 +14,13 @@ namespace SelviNex.Tests
             await SignIn("approver", "Approver@123");
             var app = Open("/MannualActivationPost");
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "Sita Sharma", "Gita Adhikari", "Kamala Gurung" }, Names(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "Sita Sharma", "Gita Adhikari", "Kamala Gurung" }, Names(app)));
             Assert.Contains("Mannual Activation", app.Markup);
 
             app.Find(".mud-select .mud-input-control").Click();
-            app.WaitForAssertion(() => app.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Narayangarh Branch")).Click(), Wait);
+            app.WaitForAssertion(() => app.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Narayangarh Branch")).Click());
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "Kamala Gurung" }, Names(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "Kamala Gurung" }, Names(app)));
         }
 
         [Fact]
@@ -30,7 +29,7 @@ namespace SelviNex.Tests
             await SignIn("staff", "Staff@123");
             var app = Open("/MannualActivationPost");
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "Kamala Gurung" }, Names(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "Kamala Gurung" }, Names(app)));
             Assert.NotNull(app.Find(".mud-select .mud-disabled"));
         }
 
@@ -39,20 +38,20 @@ namespace SelviNex.Tests
         {
             await SignIn("staff", "Staff@123");
             var app = Open("/MannualActivationPost");
-            app.WaitForAssertion(() => Assert.Single(Names(app)), Wait);
+            app.WaitForAssertion(() => Assert.Single(Names(app)));
 
             var inputs = app.FindAll("input");
             inputs[0].Change("M0006");
             app.FindAll("input")[1].Change("9811000006");
             app.FindAll("button").Single(b => b.TextContent.Trim() == "Save").Click();
 
-            app.WaitForAssertion(() => Assert.Contains("Activated Successfully", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Activated Successfully", app.Markup));
             var saved = Store.ManualActivation.Activations.Last();
             Assert.Equal(("M0006", "9811000006"), (saved.MemberId, saved.PhoneNumber));
 
             DisposeComponents();
             app = Open("/MannualActivationPost");
-            app.WaitForAssertion(() => Assert.Equal(new[] { "Kamala Gurung", "Bishnu Karki" }, Names(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "Kamala Gurung", "Bishnu Karki" }, Names(app)));
         }
 
         [Theory]
@@ -62,13 +61,13 @@ namespace SelviNex.Tests
         {
             await SignIn("approver", "Approver@123");
             var app = Open("/MannualActivationPost");
-            app.WaitForAssertion(() => Assert.Equal(3, Names(app).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, Names(app).Count));
 
             app.FindAll("input")[0].Change(memberId);
             app.FindAll("input")[1].Change(phone);
             app.FindAll("button").Single(b => b.TextContent.Trim() == "Save").Click();
 
-            app.WaitForAssertion(() => Assert.Contains(message, app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains(message, app.Markup));
             Assert.Equal(3, Store.ManualActivation.Activations.Count);
         }
     }

@@ -10,7 +10,6 @@ namespace SelviNex.Tests
 {
     public class MemberBankSetupTests : PortalTest
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
         private readonly List<string> _requests = new List<string>();
 
@@ -31,7 +30,7 @@ namespace SelviNex.Tests
                 Assert.NotNull(Input(app, "Bank Branch"));
                 var branch = Input(app, "Branch");
                 Assert.True(userName == "approver" ? Requested("/api/clientinfo/members/0") : userName == "staff" ? branch.HasAttribute("disabled") : branch == null);
-            }, Wait);
+            });
             return app;
         }
 
@@ -101,7 +100,7 @@ namespace SelviNex.Tests
         private static void Submit(IRenderedComponent<App> app) => app.Find(".mud-dialog form").Submit();
 
         private static void See(IRenderedComponent<App> app, string text) =>
-            app.WaitForAssertion(() => Assert.Contains(text, string.Concat(app.Nodes.Select(n => n.TextContent))), Wait);
+            app.WaitForAssertion(() => Assert.Contains(text, string.Concat(app.Nodes.Select(n => n.TextContent))));
 
         [Fact]
         public async Task A_member_adds_a_bank_after_the_match_is_shown()
@@ -116,7 +115,7 @@ namespace SelviNex.Tests
             Submit(app);
 
             See(app, "Bank Added Successfully");
-            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")), Wait);
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")));
             var saved = Store.MemberBankSetup.MemberBanks.Last();
             Assert.Equal(("M0001", 1, 1, "NEBLNPKA", "Bharatpur"), (saved.MemberId, saved.BranchId, saved.BankId.Value, saved.ConnectIPSBankCode, saved.BankBranch));
         }
@@ -175,7 +174,7 @@ namespace SelviNex.Tests
             Submit(app);
 
             See(app, "The match did not meet threshold. Please verify and try again.");
-            app.WaitForAssertion(() => Assert.NotNull(Input(app, "Account Number")), Wait);
+            app.WaitForAssertion(() => Assert.NotNull(Input(app, "Account Number")));
             Assert.Single(Store.MemberBankSetup.MemberBanks);
         }
 
@@ -188,7 +187,7 @@ namespace SelviNex.Tests
             Submit(app);
             See(app, "The provided Bank cannot be verified, do you wish to save anyway?");
             app.FindAll(".mud-dialog button").Single(b => b.TextContent.Trim() == "Cancel").Click();
-            app.WaitForAssertion(() => Assert.Equal("555", Input(app, "Account Number").GetAttribute("value")), Wait);
+            app.WaitForAssertion(() => Assert.Equal("555", Input(app, "Account Number").GetAttribute("value")));
             Submit(app);
             See(app, "cannot be verified");
             Submit(app);

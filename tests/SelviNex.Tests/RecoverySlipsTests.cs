@@ -11,7 +11,6 @@ namespace SelviNex.Tests
 {
     public class RecoverySlipsTests : PortalTest
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
         private static string[] BillNumbers(IRenderedComponent<App> app) =>
             app.FindAll(".mud-table-body tr").Select(r => r.QuerySelector("a").TextContent.Trim()).ToArray();
@@ -25,7 +24,7 @@ namespace SelviNex.Tests
 
         private static void Pick(IRenderedComponent<App> app, string text)
         {
-            app.WaitForAssertion(() => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == text), Wait);
+            app.WaitForAssertion(() => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == text));
             app.FindAll(".mud-popover-open .mud-list-item").Single(i => i.TextContent.Trim() == text).Click();
         }
 
@@ -36,7 +35,7 @@ namespace SelviNex.Tests
         {
             await SignIn("staff", "Staff@123");
             var app = Open("/RecoverySlip");
-            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count));
 
             TypeUntil(app, ".mud-autocomplete input", "hari", () => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == "Hari Prasad Poudel"));
             Pick(app, "Hari Prasad Poudel");
@@ -44,7 +43,7 @@ namespace SelviNex.Tests
 
             var expected = BillsFrom(Store.Day(-30), "M0004");
             Assert.NotEmpty(expected);
-            app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)));
             var row = app.Find(".mud-table-body tr").TextContent;
             Assert.Contains("M0004", row);
             Assert.Contains("Hari Prasad Poudel", row);
@@ -55,7 +54,7 @@ namespace SelviNex.Tests
             app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader"));
 
             app.Find("button[title='Export To Excel']").Click();
-            app.WaitForAssertion(() => Assert.Contains("Recent Transaction Exported", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Recent Transaction Exported", app.Markup));
             var download = Js.Calls.Single(c => c.Identifier == "Download").Args[0];
             Assert.Matches(@"^recenttransactionlist_\d{14}\.xlsx$", (string)Arg(download, "FileName"));
             using var file = new MemoryStream(Convert.FromBase64String((string)Arg(download, "ByteArray")));
@@ -69,15 +68,15 @@ namespace SelviNex.Tests
             var app = Open("/RecoverySlip");
 
             var expected = BillsFrom(Store.Day(-30), "M0001");
-            app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)));
             Assert.Equal(2, app.FindAll("input").Count);
 
             var bill = Store.RecoverySlips.Bills.Single(b => b.BillNo == "B-0010");
             var link = app.FindAll(".mud-table-body a").Single(a => a.TextContent.Trim() == "B-0010").GetAttribute("href");
             await app.InvokeAsync(() => Navigation.NavigateTo(link));
 
-            app.WaitForAssertion(() => Assert.Contains("Recovery Slip Details.", app.Markup), Wait);
-            app.WaitForAssertion(() => Assert.Contains("Payment Mode: Cash", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Recovery Slip Details.", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("Payment Mode: Cash", app.Markup));
             Assert.Contains("Amount:Rs." + bill.Amount.ToString(CultureInfo.CurrentCulture), app.Markup);
             Assert.Contains("Receipt Date: " + ConvertNE.ConvertEToNWithDash(Store.Day(bill.Day)), app.Markup);
             var loans = app.FindAll("#PrintRecentTransactionDetils > table")[0].QuerySelectorAll("tbody tr");
@@ -101,13 +100,13 @@ namespace SelviNex.Tests
                 .First(d => !DateTime.TryParseExact(ConvertNE.ConvertEToNWithSlash(d), "yyyy/MM/dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _));
             await SignIn("approver", "Approver@123");
             var app = Open("/RecoverySlip");
-            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count));
 
             app.FindAll("input")[2].Change(ConvertNE.ConvertEToN(day));
             Button(app, "View").Click();
 
             Assert.NotEmpty(BillsFrom(day));
-            app.WaitForAssertion(() => Assert.Equal(BillsFrom(day), BillNumbers(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(BillsFrom(day), BillNumbers(app)));
             Assert.DoesNotContain("Error While Fetching The Data", app.Markup);
         }
 
@@ -116,14 +115,14 @@ namespace SelviNex.Tests
         {
             await SignIn("approver", "Approver@123");
             var app = Open("/RecoverySlip");
-            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(4, app.FindAll("input").Count));
 
             app.Find(".mud-select > .mud-input-control").Click();
             Pick(app, "Narayangarh Branch");
             app.FindAll("input")[1].Click();
 
             app.WaitForAssertion(() => Assert.Equal(new[] { "Hari Prasad Poudel", "Kamala Gurung", "Bishnu Karki" },
-                app.FindAll(".mud-popover-open .mud-list-item").Select(i => i.TextContent.Trim())), Wait);
+                app.FindAll(".mud-popover-open .mud-list-item").Select(i => i.TextContent.Trim())));
         }
 
         [Fact]
@@ -132,8 +131,8 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = Open("/RecentTransactionDetails/B-9999");
 
-            app.WaitForAssertion(() => Assert.Contains("Error While Fetching The Data", app.Markup), Wait);
-            app.WaitForAssertion(() => Assert.Contains("Receipt Date:", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Error While Fetching The Data", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("Receipt Date:", app.Markup));
             Assert.DoesNotContain("L-01-", app.Markup);
         }
     }

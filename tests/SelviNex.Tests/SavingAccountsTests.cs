@@ -9,20 +9,19 @@ namespace SelviNex.Tests
 {
     public class SavingAccountsTests : PortalTest
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
         private async Task<IRenderedComponent<App>> OpenAs(string userName, string password)
         {
             await SignIn(userName, password);
             var app = Open("/savingaccount");
-            app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll("button[title='Print']")), Wait);
+            app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll("button[title='Print']")));
             return app;
         }
 
         /// <summary>Waits for the element with that text to show, then clicks it.</summary>
         private static void Click(IRenderedComponent<App> app, string selector, string text = null)
         {
-            app.WaitForAssertion(() => Assert.Contains(app.FindAll(selector), e => text == null || e.TextContent.Trim() == text), Wait);
+            app.WaitForAssertion(() => Assert.Contains(app.FindAll(selector), e => text == null || e.TextContent.Trim() == text));
             app.FindAll(selector).First(e => text == null || e.TextContent.Trim() == text).Click();
         }
 
@@ -32,11 +31,11 @@ namespace SelviNex.Tests
         /// <summary>Clicks and types into the Member box, waits for exactly <paramref name="offered"/> and picks the first.</summary>
         private static void PickMember(IRenderedComponent<App> app, string typed, params string[] offered)
         {
-            app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll(".mud-autocomplete input")), Wait);
+            app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll(".mud-autocomplete input")));
             app.Find(".mud-autocomplete input").Click();
-            app.WaitForAssertion(() => Assert.NotEmpty(Items(app)), Wait);
+            app.WaitForAssertion(() => Assert.NotEmpty(Items(app)));
             app.Find(".mud-autocomplete input").Input(typed);
-            app.WaitForAssertion(() => Assert.Equal(offered, Items(app)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(offered, Items(app)));
             Click(app, ".mud-popover-open .mud-list-item", offered[0]);
         }
 
@@ -45,9 +44,9 @@ namespace SelviNex.Tests
 
         private static IRenderedComponent<App> Statement(IRenderedComponent<App> app, int row)
         {
-            app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll("button[title='View Saving Statememt']")), Wait);
+            app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll("button[title='View Saving Statememt']")));
             app.FindAll("button[title='View Saving Statememt']")[row].Click();
-            app.WaitForAssertion(() => Assert.Contains("Since 6 Months", app.Find(".mud-dialog").TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Since 6 Months", app.Find(".mud-dialog").TextContent));
             return app;
         }
 
@@ -68,7 +67,7 @@ namespace SelviNex.Tests
         {
             var app = await OpenAs("M0001", "Member@123");
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "CS-01-0001", "VS-01-0001", "KS-01-0001" }, Column(app, "#table tbody tr", 2)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "CS-01-0001", "VS-01-0001", "KS-01-0001" }, Column(app, "#table tbody tr", 2)));
             Assert.Equal(new[] { "18,680.71", "32,167.81", "28,030.56" }, Column(app, "#table tbody tr", 3));
             Assert.Equal(new[] { "3", "Child Saving", "KS-01-0001", "28,030.56", "1,000.00", "285.86" },
                 app.FindAll("#table tbody tr")[2].Children.Take(6).Select(c => c.TextContent.Trim()));
@@ -88,7 +87,7 @@ namespace SelviNex.Tests
             PickMember(app, "hari", "Hari Prasad Poudel");
             Click(app, "button", "View");
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { "CS-02-0004", "VS-02-0004", "KS-02-0004" }, Column(app, "#table tbody tr", 2)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "CS-02-0004", "VS-02-0004", "KS-02-0004" }, Column(app, "#table tbody tr", 2)));
             Assert.Contains("Rs. 60,277.49", app.Find("#table tfoot").TextContent);
             Assert.Contains("Rs. 829.61", app.Find("#table tfoot").TextContent);
         }
@@ -102,10 +101,10 @@ namespace SelviNex.Tests
 
             PickMember(app, "k", "Kamala Gurung", "Bishnu Karki");
             Click(app, "button", "View");
-            app.WaitForAssertion(() => Assert.Equal(new[] { "CS-02-0005", "VS-02-0005" }, Column(app, "#table tbody tr", 2)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "CS-02-0005", "VS-02-0005" }, Column(app, "#table tbody tr", 2)));
 
             Click(app, "button", "View");
-            app.WaitForAssertion(() => Assert.Equal(new[] { "1", "2" }, Column(app, "#table tbody tr", 0)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { "1", "2" }, Column(app, "#table tbody tr", 0)));
             Assert.Contains("Rs. 71,090.77", app.Find("#table tfoot").TextContent);
         }
 
@@ -114,7 +113,7 @@ namespace SelviNex.Tests
         {
             var app = Statement(await OpenAs("M0001", "Member@123"), 1);
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { Bs(-21), Bs(-20), Bs(-3) }, Column(app, StatementRows, 0)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { Bs(-21), Bs(-20), Bs(-3) }, Column(app, StatementRows, 0)));
             Assert.Equal("32,167.81", Column(app, StatementRows, 4).Last());
             Assert.Contains("Voluntary Saving", app.Find(".mud-dialog #PrintHeader").TextContent);
 
@@ -122,27 +121,27 @@ namespace SelviNex.Tests
             Assert.Equal(3, app.FindAll(StatementRows).Count);
             Click(app, ".mud-dialog button", "View");
 
-            app.WaitForAssertion(() => Assert.Contains("1-10 of 12", app.Find(".mud-dialog .mud-table-pagination").TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains("1-10 of 12", app.Find(".mud-dialog .mud-table-pagination").TextContent));
             Assert.Equal(Bs(-137), Column(app, StatementRows, 0).First());
             var printed = app.Find(".mud-dialog #PrintHeader").TextContent;
             Assert.Contains($"From: {ConvertNE.ConvertEToNWithDash(Store.OperatingDate.AddMonths(-6))} To: {Bs(0)}", printed);
 
             app.FindAll(".mud-dialog input[type='radio']")[0].Click();
             Click(app, ".mud-dialog button", "View");
-            app.WaitForAssertion(() => Assert.Equal(new[] { Bs(-21), Bs(-20), Bs(-3) }, Column(app, StatementRows, 0)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { Bs(-21), Bs(-20), Bs(-3) }, Column(app, StatementRows, 0)));
         }
 
         [Fact]
         public async Task Typed_dates_reload_the_statement_for_that_range_with_both_ends_included_and_earlier_movements_in_the_balance()
         {
             var app = Statement(await OpenAs("M0001", "Member@123"), 2);
-            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count));
 
             app.FindAll(".mud-dialog input[placeholder='YY/MM/DD']")[0].Change(ConvertNE.ConvertEToN(Store.Day(-61)));
             app.FindAll(".mud-dialog input[placeholder='YY/MM/DD']")[1].Change(ConvertNE.ConvertEToN(Store.Day(-19)));
             Click(app, ".mud-dialog button", "View");
 
-            app.WaitForAssertion(() => Assert.Equal(new[] { Bs(-61), Bs(-19) }, Column(app, StatementRows, 0)), Wait);
+            app.WaitForAssertion(() => Assert.Equal(new[] { Bs(-61), Bs(-19) }, Column(app, StatementRows, 0)));
             Assert.Equal(new[] { "2,600.00", "3,900.00" }, Column(app, StatementRows, 2));
             Assert.Equal(new[] { "", "" }, Column(app, StatementRows, 3));
             Assert.Equal(new[] { "28,330.56", "24,430.56" }, Column(app, StatementRows, 4));
@@ -152,7 +151,7 @@ namespace SelviNex.Tests
         public async Task A_range_with_no_movements_shows_no_rows()
         {
             var app = Statement(await OpenAs("M0004", "Member@123"), 0);
-            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count));
 
             app.FindAll(".mud-dialog input[placeholder='YY/MM/DD']")[0].Change(ConvertNE.ConvertEToN(Store.Day(-400)));
             app.FindAll(".mud-dialog input[placeholder='YY/MM/DD']")[1].Change(ConvertNE.ConvertEToN(Store.Day(-370)));
@@ -162,7 +161,7 @@ namespace SelviNex.Tests
             {
                 Assert.NotEmpty(app.FindAll(".mud-dialog #PrintHeader"));
                 Assert.Empty(app.FindAll(StatementRows));
-            }, Wait);
+            });
             Assert.Contains($"From: {Bs(-400)} To: {Bs(-370)}", app.Find(".mud-dialog #PrintHeader").TextContent);
         }
 
@@ -179,7 +178,7 @@ namespace SelviNex.Tests
             Assert.Equal("6,956.93", report.QuerySelectorAll("tbody tr")[2].Children[2].TextContent);
 
             app.Find("button[title='Export To Excel']").Click();
-            app.WaitForAssertion(() => Assert.Contains("Saving Accounts Exported", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Saving Accounts Exported", app.Markup));
             var (fileName, rows) = Download();
             Assert.Matches(new Regex(@"^savingaccountlist_\d{14}\.xlsx$"), fileName);
             Assert.Equal(new[] { "CS-02-0004", "VS-02-0004", "KS-02-0004" }, rows.Select(r => (string)r["AccountNo"]));
@@ -189,7 +188,7 @@ namespace SelviNex.Tests
         public async Task The_statement_prints_exports_and_cancels()
         {
             var app = Statement(await OpenAs("M0001", "Member@123"), 2);
-            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count), Wait);
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count));
 
             app.Find(".mud-dialog button[title='Print']").Click();
             Assert.Contains(Js.Calls, c => c.Identifier == "Print" && c.Args.SequenceEqual(new object[] { "PrintHeader" }));
@@ -198,13 +197,13 @@ namespace SelviNex.Tests
             Assert.Contains($"M0001   KS-01-0001   Child Saving   From: {Bs(-30)} To: {Bs(0)}", report);
 
             app.Find(".mud-dialog button[title='Export To Excel']").Click();
-            app.WaitForAssertion(() => Assert.Contains("Saving Statement Exported", app.Markup), Wait);
+            app.WaitForAssertion(() => Assert.Contains("Saving Statement Exported", app.Markup));
             var (fileName, rows) = Download();
             Assert.Matches(new Regex(@"^saving statement_\d{14}\.xlsx$"), fileName);
             Assert.Equal(new[] { Bs(-19), Bs(-8), Bs(-6) }, rows.Select(r => (string)r["SystemDate"]));
 
             app.Find(".mud-dialog button[title='Cancel']").Click();
-            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")), Wait);
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")));
         }
     }
 }
