@@ -62,7 +62,7 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public async Task A_members_list_loads_at_once_and_a_bill_number_opens_its_details()
+        public async Task A_members_list_loads_at_once_for_the_dates_shown_and_a_bill_number_opens_its_details()
         {
             await SignIn("M0001", "Member@123");
             var app = Open("/RecoverySlip");
@@ -70,6 +70,7 @@ namespace SelviNex.Tests
             var expected = BillsFrom(Store.Day(-30), "M0001");
             app.WaitForAssertion(() => Assert.Equal(expected, BillNumbers(app)));
             Assert.Equal(2, app.FindAll("input").Count);
+            app.WaitForAssertion(() => Assert.Equal(new[] { ConvertNE.ConvertEToN(DateTime.Now.AddDays(-30)), ConvertNE.ConvertEToN(DateTime.Now) }, app.FindAll("input").Select(i => i.GetAttribute("value"))));
 
             var bill = Store.RecoverySlips.Bills.Single(b => b.BillNo == "B-0010");
             var link = app.FindAll(".mud-table-body a").Single(a => a.TextContent.Trim() == "B-0010").GetAttribute("href");

@@ -80,6 +80,7 @@ namespace SelviNex.Client.Shared.Components
                 if (_value == value) { return; }
                 _value = value;
                 ValueChanged.InvokeAsync(value);
+                StateHasChanged();
             }
         }
 
