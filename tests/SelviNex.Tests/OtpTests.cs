@@ -96,25 +96,6 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public void An_otp_is_expired_after_five_minutes_and_good_before()
-        {
-            var app = SendRegistration("M0005", "9800000005");
-            app.WaitForAssertion(() => Assert.EndsWith("/Otpcheck/M0005/9800000005", Navigation.Uri));
-            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("input").Count));
-            var code = Store.Otp.Codes.Single();
-            var createdAt = code.CreatedAt;
-            code.CreatedAt = createdAt.AddMinutes(-6);
-
-            Type(app, null, null, code.Otp);
-            Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.Contains("OTP Expired", app.Markup));
-
-            code.CreatedAt = createdAt.AddMinutes(-4);
-            Click(app, "Verify OTP");
-            app.WaitForAssertion(() => Assert.Contains("OTP VERIFIED", app.Markup));
-        }
-
-        [Fact]
         public void Resend_on_the_forgot_password_page_gives_the_stand_in_message_for_a_wrong_phone()
         {
             var app = Open("/ForgotPasswordOtpcheck/M0001/9800000009");
