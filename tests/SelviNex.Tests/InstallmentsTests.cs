@@ -98,12 +98,14 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public async Task The_monthly_loan_statement_shows_this_months_receipts_with_their_total_and_prints_them()
+        public async Task The_monthly_loan_statement_shows_the_preset_month_and_its_receipts_with_their_total_and_prints_them()
         {
             await SignIn("M0001", "Member@123");
             var app = Open("/MonthlyLoanStatement");
 
             app.WaitForAssertion(() => Assert.Contains("View", app.Markup));
+            var now = ConvertNE.ConvertEToNWithDash(DateTime.Now).Split('-');
+            app.WaitForAssertion(() => Assert.Equal(new[] { now[0], int.Parse(now[1]).ToString() }, app.FindAll(".mud-select-input").Select(i => i.GetAttribute("value")).Where(v => !string.IsNullOrEmpty(v))));
             app.FindAll("button").Single(b => b.TextContent.Trim() == "View").Click();
 
             app.WaitForAssertion(() => Assert.Contains("Loan Collection Receipt", app.Markup));

@@ -88,6 +88,7 @@ namespace SelviNex.Client.Shared.Components
                 // The returned task is not awaited, so the setter finishes before the parent
                 // handles the change.
                 ValueChanged.InvokeAsync(value);
+                StateHasChanged();
             }
         }
 
