@@ -1,5 +1,4 @@
 using Bunit;
-using Bunit.Extensions.WaitForHelpers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
@@ -8,46 +7,25 @@ using SelviNex.Application.Responses.Installments;
 using SelviNex.Client.Pages.LoanPaymentRequest;
 using SelviNex.Server.Api;
 using SelviNex.Shared.Settings;
-using System.Globalization;
 
 namespace SelviNex.Tests
 {
     public class InstallmentsTests : PortalTest
     {
-        private static string Rs(decimal amount)
-        {
-            var format = new CultureInfo("ne-NP", false).NumberFormat;
-            format.NumberGroupSizes = new[] { 3, 2 };
-            return amount.ToString("#,##,##0.00", format);
-        }
-
         private static string BsMonth(DateTime date) => ConvertNE.ConvertEToNWithDash(date).Substring(0, 7);
 
-        /// <summary>Types the name in the member box until the branch's members have come and it is offered, then picks it.</summary>
+        /// <summary>Types the name in the member box until it is offered, then picks it.</summary>
         private static void PickMember(IRenderedFragment app, string name)
         {
-            for (var tries = 0; ; tries++)
-            {
-                app.Find(".mud-autocomplete input").Input(tries % 2 == 0 ? name : name.ToLower());
-                try
-                {
-                    app.WaitForAssertion(() => Assert.Contains(app.FindAll(".mud-list-item"), i => i.TextContent.Contains(name)), TimeSpan.FromSeconds(2));
-                    break;
-                }
-                catch (WaitForFailedException) when (tries < 5)
-                {
-                }
-            }
+            TypeUntil(app, ".mud-autocomplete input", name, () => Assert.Contains(app.FindAll(".mud-list-item"), i => i.TextContent.Contains(name)));
             app.FindAll(".mud-list-item").First(i => i.TextContent.Contains(name)).Click();
         }
 
-        private static object Arg(object value, string name) => value.GetType().GetProperty(name).GetValue(value);
-
         private void AssertDownload(string prefix)
         {
-            var args = Js.Calls.Single(c => c.Identifier == "Download").Args[0];
-            Assert.StartsWith(prefix + "_", (string)Arg(args, "FileName"));
-            Assert.Equal((byte)'P', Convert.FromBase64String((string)Arg(args, "ByteArray"))[0]);
+            var (fileName, rows) = Downloads().Single();
+            Assert.StartsWith(prefix + "_", fileName);
+            Assert.NotEmpty(rows);
         }
 
         [Fact]

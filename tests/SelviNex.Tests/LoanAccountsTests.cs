@@ -2,9 +2,7 @@ using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using MiniExcelLibs;
 using SelviNex.Client;
-using System.Text.Json;
 
 namespace SelviNex.Tests
 {
@@ -35,14 +33,6 @@ namespace SelviNex.Tests
         {
             await app.Find(".mud-dialog button[title='Cancel']").ClickAsync(new MouseEventArgs());
             app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")));
-        }
-
-        /// <summary>The last Download call: its file name and the first sheet's rows.</summary>
-        private (string FileName, List<IDictionary<string, object>> Rows) LastDownload()
-        {
-            var options = JsonSerializer.SerializeToElement(Js.Calls.Last(c => c.Identifier == "Download").Args[0]);
-            using var stream = new MemoryStream(Convert.FromBase64String(options.GetProperty("ByteArray").GetString()));
-            return (options.GetProperty("FileName").GetString(), stream.Query(useHeaderRow: true).Cast<IDictionary<string, object>>().ToList());
         }
 
         [Fact]
@@ -161,7 +151,7 @@ namespace SelviNex.Tests
             Assert.Contains("Loan Report", app.Find("#PrintHeader").TextContent);
             await app.Find(".mud-main-content .mud-chip button[title='Export To Excel']").ClickAsync(new MouseEventArgs());
             app.WaitForAssertion(() => Assert.Contains("Loan Accounts Exported", app.Markup));
-            var (name, rows) = LastDownload();
+            var (name, rows) = Downloads().Last();
             Assert.Matches(@"^loanaccounts_\d{14}\.xlsx$", name);
             Assert.Equal(new[] { "L-01-0001", "L-01-0002", "L-01-0003", "L-01-0004" }, rows.Select(r => r["LoanNo"]));
 
@@ -171,7 +161,7 @@ namespace SelviNex.Tests
             Assert.Equal(2, Js.Calls.Count(c => c.Identifier == "Print"));
             await app.Find(".mud-dialog button[title='Export To Excel']").ClickAsync(new MouseEventArgs());
             app.WaitForAssertion(() => Assert.Contains("Loan Statement Exported", app.Markup));
-            (name, rows) = LastDownload();
+            (name, rows) = Downloads().Last();
             Assert.Matches(@"^loan statement_\d{14}\.xlsx$", name);
             Assert.Equal(6, rows.Count);
             await CloseDialog(app);
@@ -183,7 +173,7 @@ namespace SelviNex.Tests
             Assert.Equal(3, Js.Calls.Count(c => c.Identifier == "Print"));
             await app.Find(".mud-dialog button[title='Export To Excel']").ClickAsync(new MouseEventArgs());
             app.WaitForAssertion(() => Assert.Contains("Loan Projection Exported", app.Markup));
-            (name, rows) = LastDownload();
+            (name, rows) = Downloads().Last();
             Assert.Matches(@"^loan projection_\d{14}\.xlsx$", name);
             Assert.Equal(shown, rows.Count);
         }

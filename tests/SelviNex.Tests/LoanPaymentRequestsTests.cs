@@ -1,22 +1,11 @@
 using Bunit;
 using SelviNex.Client;
 using SelviNex.Server.Api;
-using SelviNex.Shared.Settings;
-using System.Globalization;
 
 namespace SelviNex.Tests
 {
     public class LoanPaymentRequestsTests : PortalTest
     {
-        private static string Rs(decimal amount)
-        {
-            var format = new CultureInfo("ne-NP", false).NumberFormat;
-            format.NumberGroupSizes = new[] { 3, 2 };
-            return amount.ToString("#,##,##0.00", format);
-        }
-
-        private string Bs(int day) => ConvertNE.ConvertEToNWithDash(Store.Day(day));
-
         private async Task<IRenderedComponent<App>> OpenList(string userName, string password)
         {
             await SignIn(userName, password);

@@ -8,6 +8,9 @@ using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.JSInterop;
+using MiniExcelLibs;
+using SelviNex.Shared.Settings;
+using System.Globalization;
 using SelviNex.Application.Requests.Identity;
 using SelviNex.Client;
 using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
@@ -60,6 +63,27 @@ namespace SelviNex.Tests
             return RenderComponent<App>();
         }
 
+        /// <summary>An amount as the pages show it: Nepali digit grouping, two decimals.</summary>
+        protected static string Rs(decimal amount)
+        {
+            var format = new CultureInfo("ne-NP", false).NumberFormat;
+            format.NumberGroupSizes = new[] { 3, 2 };
+            return amount.ToString("#,##,##0.00", format);
+        }
+
+        /// <summary>The BS date (yyyy-MM-dd) <paramref name="day"/> days from the stand-in's operating date.</summary>
+        protected string Bs(int day) => ConvertNE.ConvertEToNWithDash(Store.Day(day));
+
+        /// <summary>Each Download call so far: its file name and the first sheet's rows.</summary>
+        protected List<(string FileName, List<IDictionary<string, object>> Rows)> Downloads() =>
+            Js.Calls.Where(c => c.Identifier == "Download").Select(c =>
+            {
+                var options = c.Args[0];
+                string Value(string name) => (string)options.GetType().GetProperty(name).GetValue(options);
+                using var stream = new MemoryStream(Convert.FromBase64String(Value("ByteArray")));
+                return (Value("FileName"), stream.Query(useHeaderRow: true).Cast<IDictionary<string, object>>().ToList());
+            }).ToList();
+
         /// <summary>
         /// Types <paramref name="text"/> into the element again until <paramref name="assertion"/> holds: a
         /// member box offers nothing until the branch's members have come from the stand-in.
@@ -76,6 +100,8 @@ namespace SelviNex.Tests
                 }
                 catch (Bunit.Extensions.WaitForHelpers.WaitForFailedException) when (tries < 5)
                 {
+                    // Emptied first, so that the same text starts a new search.
+                    app.Find(selector).Input("");
                 }
             }
         }

@@ -1,9 +1,6 @@
 using AngleSharp.Dom;
 using Bunit;
-using Microsoft.Extensions.DependencyInjection;
-using MiniExcelLibs;
 using SelviNex.Client;
-using SelviNex.Client.Infrastructure.Managers.Transaction;
 using SelviNex.Shared.Settings;
 using System.Globalization;
 
@@ -27,8 +24,6 @@ namespace SelviNex.Tests
             app.WaitForAssertion(() => Assert.Contains(app.FindAll(".mud-popover-open .mud-list-item"), i => i.TextContent.Trim() == text));
             app.FindAll(".mud-popover-open .mud-list-item").Single(i => i.TextContent.Trim() == text).Click();
         }
-
-        private static object Arg(object args, string name) => args.GetType().GetProperty(name).GetValue(args);
 
         [Fact]
         public async Task Staff_view_a_members_bills_in_the_range_then_print_and_export()
@@ -55,10 +50,9 @@ namespace SelviNex.Tests
 
             app.Find("button[title='Export To Excel']").Click();
             app.WaitForAssertion(() => Assert.Contains("Recent Transaction Exported", app.Markup));
-            var download = Js.Calls.Single(c => c.Identifier == "Download").Args[0];
-            Assert.Matches(@"^recenttransactionlist_\d{14}\.xlsx$", (string)Arg(download, "FileName"));
-            using var file = new MemoryStream(Convert.FromBase64String((string)Arg(download, "ByteArray")));
-            Assert.Equal(expected, file.Query(useHeaderRow: true).Select(r => (string)((IDictionary<string, object>)r)["BillNo"]).ToArray());
+            var (fileName, rows) = Downloads().Single();
+            Assert.Matches(@"^recenttransactionlist_\d{14}\.xlsx$", fileName);
+            Assert.Equal(expected, rows.Select(r => (string)r["BillNo"]).ToArray());
         }
 
         [Fact]

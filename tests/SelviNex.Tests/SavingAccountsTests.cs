@@ -1,6 +1,5 @@
 using AngleSharp.Dom;
 using Bunit;
-using MiniExcelLibs;
 using SelviNex.Client;
 using SelviNex.Shared.Settings;
 using System.Text.RegularExpressions;
@@ -63,15 +62,6 @@ namespace SelviNex.Tests
 
         private const string StatementRows = ".mud-dialog tbody.mud-table-body tr";
 
-        private string Bs(int day) => ConvertNE.ConvertEToNWithDash(Store.Day(day));
-
-        private (string FileName, IDictionary<string, object>[] Rows) Download()
-        {
-            var args = Js.Calls.Single(c => c.Identifier == "Download").Args[0];
-            var value = (string name) => (string)args.GetType().GetProperty(name).GetValue(args);
-            using var stream = new MemoryStream(Convert.FromBase64String(value("ByteArray")));
-            return (value("FileName"), stream.Query(useHeaderRow: true).Cast<IDictionary<string, object>>().ToArray());
-        }
 
         [Fact]
         public async Task A_member_sees_their_own_accounts_and_totals_at_once()
@@ -190,7 +180,7 @@ namespace SelviNex.Tests
 
             app.Find("button[title='Export To Excel']").Click();
             app.WaitForAssertion(() => Assert.Contains("Saving Accounts Exported", app.Markup));
-            var (fileName, rows) = Download();
+            var (fileName, rows) = Downloads().Single();
             Assert.Matches(new Regex(@"^savingaccountlist_\d{14}\.xlsx$"), fileName);
             Assert.Equal(new[] { "CS-02-0004", "VS-02-0004", "KS-02-0004" }, rows.Select(r => (string)r["AccountNo"]));
         }
@@ -209,7 +199,7 @@ namespace SelviNex.Tests
 
             app.Find(".mud-dialog button[title='Export To Excel']").Click();
             app.WaitForAssertion(() => Assert.Contains("Saving Statement Exported", app.Markup));
-            var (fileName, rows) = Download();
+            var (fileName, rows) = Downloads().Single();
             Assert.Matches(new Regex(@"^saving statement_\d{14}\.xlsx$"), fileName);
             Assert.Equal(new[] { Bs(-19), Bs(-8), Bs(-6) }, rows.Select(r => (string)r["SystemDate"]));
 
