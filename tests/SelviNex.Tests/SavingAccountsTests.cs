@@ -27,25 +27,11 @@ namespace SelviNex.Tests
         private static string[] Items(IRenderedComponent<App> app) =>
             app.FindAll(".mud-popover-open .mud-list-item").Select(i => i.TextContent.Trim()).ToArray();
 
-        /// <summary>Clicks and types into the Member box until it offers exactly <paramref name="offered"/> (the branch's members come over HTTP), and picks the first.</summary>
+        /// <summary>Types into the Member box until it offers exactly <paramref name="offered"/>, and picks the first.</summary>
         private static void PickMember(IRenderedComponent<App> app, string typed, params string[] offered)
         {
             app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll(".mud-autocomplete input")));
-            for (var tries = 0; ; tries++)
-            {
-                try
-                {
-                    app.Find(".mud-autocomplete input").Click();
-                    app.WaitForAssertion(() => Assert.NotEmpty(Items(app)), TimeSpan.FromSeconds(2));
-                    app.Find(".mud-autocomplete input").Input(typed);
-                    app.WaitForAssertion(() => Assert.Equal(offered, Items(app)), TimeSpan.FromSeconds(2));
-                    break;
-                }
-                catch (Bunit.Extensions.WaitForHelpers.WaitForFailedException) when (tries < 5)
-                {
-                    app.Find(".mud-autocomplete input").Input("");
-                }
-            }
+            TypeUntil(app, ".mud-autocomplete input", typed, () => Assert.Equal(offered, Items(app)));
             Click(app, ".mud-popover-open .mud-list-item", offered[0]);
         }
 
