@@ -57,7 +57,8 @@ namespace SelviNex.Server.Data
         public static Store Load(string path, DateTime operatingDate)
         {
             var store = JsonSerializer.Deserialize<Store>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerDefaults.Web));
-            store.OperatingDate = operatingDate.Date;
+            // Unspecified, not local: the dates it gives are sent without an offset, as the client compares them.
+            store.OperatingDate = DateTime.SpecifyKind(operatingDate.Date, DateTimeKind.Unspecified);
             foreach (var branch in store.Branches)
             {
                 store.DayClose[branch.Id] = store.OperatingDate;
