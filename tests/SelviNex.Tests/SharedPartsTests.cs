@@ -8,7 +8,7 @@ namespace SelviNex.Tests
     public class SharedPartsTests : PortalTest
     {
         [Fact]
-        public async Task Interest_rate_lists_the_products_and_prints_them()
+        public async Task Interest_rate_lists_the_products_prints_and_exports_them()
         {
             await SignIn("M0001", "Member@123");
             var app = Open("/InterestRate");
@@ -21,6 +21,12 @@ namespace SelviNex.Tests
 
             app.Find("button[title='Print']").Click();
             app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader"));
+
+            app.Find("button[title='Export To Excel']").Click();
+            app.WaitForAssertion(() => Assert.Contains("Interest Rate Exported", app.Markup));
+            var (fileName, sheet) = Downloads().Single();
+            Assert.Matches(@"^interestrate_\d{14}\.xlsx$", fileName);
+            Assert.Equal(rows.Select(r => r.QuerySelectorAll("td")[1].TextContent), sheet.Select(r => (string)r["ProductName"]));
         }
 
         [Fact]

@@ -9,5 +9,7 @@ namespace SelviNex.Shared.Routes
         public static string MembersByBranch(int branchId) => $"api/clientinfo/members/{branchId}";
 
         public const string InterestRate = "api/loanlist/interestrate";
+
+        public const string ExportInterestRate = InterestRate + "/export";
     }
 }

@@ -135,6 +135,18 @@ namespace SelviNex.Client.Pages.Interest_Rate
             }
 
         }
+
+        public async Task ExportToExcel()
+        {
+            var base64 = await loanListManager.ExportInterestRate();
+            await _jsRuntime.InvokeVoidAsync("Download", new
+            {
+                ByteArray = base64,
+                FileName = $"{"InterestRate".ToLower()}_{DateTime.Now.ToString("ddMMyyyyHHmmss")}.xlsx",
+                MimeType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet"
+            });
+            _snackBar.Add("Interest Rate Exported", Severity.Success);
+        }
         #endregion
     }
 }

@@ -29,11 +29,13 @@ namespace SelviNex.Server.Api
                     .Where(m => branchId == -1 || m.BranchId == branchId)
                     .Select(m => new MemberByBranchResponseModel { MemberId = m.MemberId, MemberName = m.MemberName })
                     .ToList()));
-            api.MapGet("loanlist/interestrate", (Store store) =>
-                Result<List<InterestRateResponse>>.Success(store.InterestRates
-                    .Select((r, i) => new InterestRateResponse { SN = i + 1, ProductName = r.ProductName, InterestRate = r.InterestRate, RebatePercent = r.RebatePercent })
-                    .ToList()));
+            api.MapGet("loanlist/interestrate", (Store store) => Result<List<InterestRateResponse>>.Success(InterestRates(store)));
+            api.MapGet("loanlist/interestrate/export", (Store store) => Excel(InterestRates(store)));
         }
+
+        private static List<InterestRateResponse> InterestRates(Store store) => store.InterestRates
+            .Select((r, i) => new InterestRateResponse { SN = i + 1, ProductName = r.ProductName, InterestRate = r.InterestRate, RebatePercent = r.RebatePercent })
+            .ToList();
 
         /// <summary>The rows as a one-sheet .xlsx (header row from the property names), base64.</summary>
         public static string Excel<T>(IEnumerable<T> rows)

@@ -8,6 +8,8 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanList
     {
         Task<IResult<List<InterestRateResponse>>> GetInterestRate();
 
+        Task<string> ExportInterestRate();
+
         Task<IResult<List<LoanListResponse>>> GetById(string memberId, string branchId);
 
         Task<string> ExportToExcelAsync(string memberId, string branchId);

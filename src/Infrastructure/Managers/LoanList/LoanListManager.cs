@@ -21,6 +21,11 @@ namespace SelviNex.Client.Infrastructure.Managers.LoanList
             return await response.ToResult<List<InterestRateResponse>>();
         }
 
+        public async Task<string> ExportInterestRate()
+        {
+            return await _httpClient.GetStringAsync(SharedEndpoints.ExportInterestRate);
+        }
+
         public async Task<IResult<List<LoanListResponse>>> GetById(string memberId, string branchId)
         {
             var response = await _httpClient.GetAsync(LoanListEndpoints.GetById(memberId, branchId));
