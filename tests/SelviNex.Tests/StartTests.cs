@@ -66,12 +66,16 @@ namespace SelviNex.Tests
             Assert.DoesNotContain("Manual Activation", app.Markup);
         }
 
-        [Fact]
-        public async Task Sign_out_asks_then_returns_to_login()
+        [Theory]
+        [InlineData("/", "Anil Shrestha")]
+        [InlineData("/MannualActivationPost", "Sita Sharma")]
+        [InlineData("/loanaccount", "Loan Account")]
+        [InlineData("/CurrentInstallment", "Current Installment(")]
+        public async Task Sign_out_asks_then_returns_to_login(string page, string shown)
         {
             await SignIn("approver", "Approver@123");
-            var app = Open("/");
-            app.WaitForAssertion(() => Assert.Contains("Anil Shrestha", app.Markup));
+            var app = Open(page);
+            app.WaitForAssertion(() => Assert.Contains(shown, app.Markup));
 
             app.Find("button[title='Sign Out']").Click();
             app.WaitForAssertion(() => Assert.Contains("Do you want to sign out?", app.Markup));
@@ -79,7 +83,10 @@ namespace SelviNex.Tests
 
             app.WaitForAssertion(() => Assert.EndsWith("/login", Navigation.Uri));
             Assert.Empty(Js.SessionStorage);
-            app.WaitForAssertion(() => Assert.DoesNotContain("Anil Shrestha", app.Markup));
+            app.WaitForAssertion(() => Assert.DoesNotContain(shown, app.Markup));
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count));
+            // The page left behind is not set up again once its user's claims are gone.
+            Assert.False(Renderer.UnhandledException.IsCompleted, Renderer.UnhandledException.IsCompleted ? Renderer.UnhandledException.Result.ToString() : null);
         }
     }
 }
