@@ -34,11 +34,11 @@ namespace SelviNex.Tests
             await SignIn("M0001", "Member@123");
             var app = Open("/CurrentInstallment");
 
-            app.WaitForAssertion(() => Assert.Contains("L-1-0002", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("L-01-0002", app.Markup));
             Assert.Contains($"Current Installment({BsMonth(Store.OperatingDate)})", app.Markup);
             Assert.Contains("Current Installment Report", app.Markup);
             var dues = InstallmentsApi.CurrentDues(Store, "M0001");
-            var row = dues.Single(d => d.LoanNo == "L-1-0002");
+            var row = dues.Single(d => d.LoanNo == "L-01-0002");
             Assert.Contains(Rs(row.Principal + row.Interest + row.OverduePrincipal + row.Fine), app.Markup);
             Assert.Contains("Rs. " + Rs(dues.Sum(d => d.Principal + d.Interest + d.OverduePrincipal + d.Fine)), app.Markup);
             Assert.DoesNotContain(app.FindAll("button"), b => b.TextContent.Trim() == "View");
@@ -61,9 +61,9 @@ namespace SelviNex.Tests
             PickMember(app, "Hari Prasad Poudel");
             app.FindAll("button").Single(b => b.TextContent.Trim() == "View").Click();
 
-            app.WaitForAssertion(() => Assert.Contains("L-2-0002", app.Markup));
-            Assert.DoesNotContain("L-2-0003", app.Markup);
-            var loan = Store.Installments.Loans.Single(l => l.LoanNo == "L-2-0002");
+            app.WaitForAssertion(() => Assert.Contains("L-02-0002", app.Markup));
+            Assert.DoesNotContain("L-02-0004", app.Markup);
+            var loan = Store.Installments.Loans.Single(l => l.LoanNo == "L-02-0002");
             var remaining = loan.Balance - loan.OverduePrincipal - loan.MonthlyPrincipal;
             Assert.Contains(Rs(Math.Round(remaining * loan.Rate / 1200, 2) + loan.MonthlyPrincipal + loan.Fine), app.Markup);
 
@@ -87,7 +87,7 @@ namespace SelviNex.Tests
             app.FindAll("button").Single(b => b.TextContent.Trim() == "View").Click();
 
             app.WaitForAssertion(() => Assert.Contains("Loan Collection Receipt", app.Markup));
-            app.WaitForAssertion(() => Assert.Contains("Regular Saving", app.Markup));
+            app.WaitForAssertion(() => Assert.Contains("Compulsory Saving", app.Markup));
             var loans = Store.Installments.Loans.Where(l => l.MemberId == "M0001").Select(l => l.LoanNo).ToList();
             var paid = Store.Installments.Receipts.Where(r => r.Day == 0 && loans.Contains(r.LoanNo)).ToList();
             Assert.Contains("Rs." + Rs(paid.Sum(r => r.Principal + r.Interest + r.Fine - r.Rebate)), app.Markup);
@@ -118,7 +118,7 @@ namespace SelviNex.Tests
                 { nameof(LoanPaymentRequestModal.AdditionalLoanRequestModel), new AdditionalLoanRequestModel() },
             };
             var dialog = await host.InvokeAsync(() => Services.GetRequiredService<IDialogService>().ShowAsync<LoanPaymentRequestModal>("Loan Payment", parameters));
-            host.WaitForAssertion(() => Assert.Contains("L-1-0001", host.Markup));
+            host.WaitForAssertion(() => Assert.Contains("L-01-0001", host.Markup));
             return (host, dialog);
         }
 
@@ -205,7 +205,7 @@ namespace SelviNex.Tests
                 var app = Open(url);
                 app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date", app.Markup));
                 Assert.Contains(title, app.Markup);
-                Assert.DoesNotContain("L-1-0001", app.Markup);
+                Assert.DoesNotContain("L-01-0001", app.Markup);
                 Assert.Empty(app.FindAll("button[title='Print']"));
                 DisposeComponents();
             }

@@ -80,7 +80,7 @@ namespace SelviNex.Tests
             Assert.Equal("1,62,000.00", loans[0].Children[8].TextContent);
             Assert.Equal(ConvertNE.ConvertEToNWithDash(Store.Day(bill.Loans[0].NextPaymentDay)), loans[0].Children[11].TextContent);
             var deposits = app.FindAll("#PrintRecentTransactionDetils > table")[2].QuerySelectorAll("tbody tr");
-            Assert.Equal(new[] { "S-01-0001 2,000.00", "S-01-0002 500.00" }, deposits.Select(r => r.Children[0].TextContent + " " + r.Children[1].TextContent));
+            Assert.Equal(new[] { "CS-01-0001 2,000.00", "VS-01-0001 500.00" }, deposits.Select(r => r.Children[0].TextContent + " " + r.Children[1].TextContent));
 
             app.Find("button[title='Print']").Click();
             app.WaitForAssertion(() => Assert.Contains(Js.Calls, c => c.Identifier == "Print" && (string)c.Args[0] == "PrintHeader"));
