@@ -11,5 +11,9 @@ namespace SelviNex.Shared.Routes
         public const string VerifyOtp = "api/identity/user/verify-otp";
 
         public const string OtpCheck = "api/identity/user/otpcheck";
+
+        public const string InsertUser = "api/identity/user/insert-user";
+
+        public const string ForgotPasswordUser = "api/identity/user/forgot-password-user";
     }
 }

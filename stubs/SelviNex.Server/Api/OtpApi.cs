@@ -65,6 +65,7 @@ namespace SelviNex.Server.Api
                         return Answer("OTP Expired");
                     }
                     store.Otp.Codes.Remove(code);
+                    store.Otp.Verified[request.PhoneNumber] = DateTime.Now;
                     return Answer("OTP VERIFIED");
                 }
             });
@@ -86,7 +87,55 @@ namespace SelviNex.Server.Api
                 }
                 return Answer("SUCCESS");
             });
+            api.MapPost(OtpEndpoints.InsertUser.Substring(4), (ForgotPasswordInsertUser request, Store store) =>
+            {
+                lock (store.Sync)
+                {
+                    if (store.Users.Any(u => u.ClientId != null && u.ClientId == request.ClientId))
+                    {
+                        return Answer("User Already Registered");
+                    }
+                    var member = store.Member(request.ClientId);
+                    if (member == null || !Verified(store, member.PhoneNumber))
+                    {
+                        return Answer("OTP Not Verified");
+                    }
+                    store.Users.Add(new UserRow
+                    {
+                        UserId = "U" + (store.Users.Count + 1),
+                        UserName = member.MemberId,
+                        Password = request.Password,
+                        UserTypeId = 3,
+                        BranchId = member.BranchId,
+                        ClientId = member.MemberId,
+                        Name = member.MemberName,
+                        Email = "",
+                        Phone = member.PhoneNumber,
+                    });
+                    return Answer("User Registered");
+                }
+            });
+            api.MapPost(OtpEndpoints.ForgotPasswordUser.Substring(4), (ForgotPasswordInsertUser request, Store store) =>
+            {
+                lock (store.Sync)
+                {
+                    var user = store.Users.FirstOrDefault(u => u.ClientId != null && u.ClientId == request.ClientId);
+                    if (user == null)
+                    {
+                        return Answer("User Not Found");
+                    }
+                    if (!Verified(store, user.Phone))
+                    {
+                        return Answer("OTP Not Verified");
+                    }
+                    user.Password = request.Password;
+                    return Answer("Password Changed");
+                }
+            });
         }
+
+        private static bool Verified(Store store, string phoneNumber) =>
+            store.Otp.Verified.TryGetValue(phoneNumber, out var verifiedAt) && DateTime.Now - verifiedAt <= OtpLifetime;
 
         private static void Keep(Store store, string phoneNumber, string otp)
         {

@@ -8,6 +8,9 @@ namespace SelviNex.Server.Data
 
         /// <summary>Every SMS taken in place of the SMS gateway.</summary>
         public List<SmsRow> Outbox { get; set; } = new List<SmsRow>();
+
+        /// <summary>When each phone number last passed the verify call.</summary>
+        public Dictionary<string, DateTime> Verified { get; set; } = new Dictionary<string, DateTime>();
     }
 
     public class OtpRow

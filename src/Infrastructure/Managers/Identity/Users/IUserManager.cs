@@ -13,5 +13,9 @@ namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
         Task<RegisterResponseModel> CheckUserAvailability(RegisterRequest request);
 
         Task<RegisterResponseModel> ForgotPasswordOTP(RegisterRequest request, string otp);
+
+        Task<RegisterResponseModel> InsertUser(ForgotPasswordInsertUser request);
+
+        Task<RegisterResponseModel> ForgotPasswordUser(ForgotPasswordInsertUser request);
     }
 }

@@ -42,5 +42,17 @@ namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
             var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.ForgotPasswordOtp(otp), request);
             return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
         }
+
+        public async Task<RegisterResponseModel> InsertUser(ForgotPasswordInsertUser request)
+        {
+            var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.InsertUser, request);
+            return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
+        }
+
+        public async Task<RegisterResponseModel> ForgotPasswordUser(ForgotPasswordInsertUser request)
+        {
+            var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.ForgotPasswordUser, request);
+            return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
+        }
     }
 }
