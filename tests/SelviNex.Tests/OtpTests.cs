@@ -1,5 +1,8 @@
 using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using SelviNex.Application.Requests.Identity;
 using SelviNex.Client;
+using SelviNex.Client.Infrastructure.Managers.Identity.Authentication;
 
 namespace SelviNex.Tests
 {
@@ -21,6 +24,15 @@ namespace SelviNex.Tests
             app.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
 
         private string KeptOtp(string phone) => Store.Otp.Codes.Single(c => c.PhoneNumber == phone).Otp;
+
+        private static void SetPasswords(IRenderedComponent<App> app, string password, string confirm)
+        {
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input[type=password]").Count));
+            var inputs = app.FindAll("input[type=password]");
+            inputs[0].Change(password);
+            inputs[1].Change(confirm);
+            app.Find("form").Submit();
+        }
 
         private IRenderedComponent<App> SendRegistration(string clientId, string phone)
         {
@@ -105,6 +117,54 @@ namespace SelviNex.Tests
 
             app.WaitForAssertion(() => Assert.Contains("Phone Number Does Not Match", app.Markup));
             Assert.Empty(Store.Otp.Outbox);
+        }
+
+        [Fact]
+        public async Task Member_registers_with_a_password_set_after_the_otp_and_signs_in_to_his_accounts()
+        {
+            var app = SendRegistration("M0002", "9800000002");
+            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Register)", app.Markup));
+            Type(app, null, null, KeptOtp("9800000002"));
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.Equal(new[] { "M0002", "9800000002" }, app.FindAll("input").Take(2).Select(i => i.GetAttribute("value"))));
+
+            SetPasswords(app, "Ram@1234", "Ram@4321");
+            app.WaitForAssertion(() => Assert.Contains("Please Enter Matching Passwords", app.Markup));
+            Assert.DoesNotContain(Store.Users, u => u.ClientId == "M0002");
+            SetPasswords(app, "Ram@1234", "Ram@1234");
+            app.WaitForAssertion(() => Assert.EndsWith("/login", Navigation.Uri));
+            Assert.Contains("User Registered", app.Markup);
+
+            await SignIn("M0002", "Ram@1234");
+            await app.InvokeAsync(() => Navigation.NavigateTo("/savingaccount"));
+            app.WaitForAssertion(() => Assert.Contains("VS-01-0002", app.Markup));
+            Assert.DoesNotContain("VS-01-0001", app.Markup);
+        }
+
+        [Fact]
+        public async Task Forgot_password_sets_a_new_password_only_after_the_otp()
+        {
+            var app = Open("/forgotPasswordUser/M0001");
+            SetPasswords(app, "Sita@1234", "Sita@1234");
+            app.WaitForAssertion(() => Assert.Contains("OTP Not Verified", app.Markup));
+
+            await app.InvokeAsync(() => Navigation.NavigateTo("/ForgotPassword"));
+            app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("input").Count));
+            Type(app, "M0001", "9800000001");
+            app.Find("form").Submit();
+            app.WaitForAssertion(() => Assert.Contains("OTP Verification (Forgot Password)", app.Markup));
+            Type(app, null, null, KeptOtp("9800000001"));
+            Click(app, "Verify OTP");
+            app.WaitForAssertion(() => Assert.EndsWith("/forgotPasswordUser/M0001", Navigation.Uri));
+
+            SetPasswords(app, "Sita@1234", "Sita@4321");
+            app.WaitForAssertion(() => Assert.Contains("Please Enter Matching Passwords", app.Markup));
+            SetPasswords(app, "Sita@1234", "Sita@1234");
+            app.WaitForAssertion(() => Assert.EndsWith("/login", Navigation.Uri));
+            Assert.Contains("Password Changed", app.Markup);
+
+            await SignIn("M0001", "Sita@1234");
+            Assert.False((await Services.GetRequiredService<IAuthenticationManager>().Login(new TokenRequest { UserName = "M0001", Password = "Member@123" })).Succeeded);
         }
     }
 }
