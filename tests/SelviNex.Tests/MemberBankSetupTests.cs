@@ -103,6 +103,22 @@ namespace SelviNex.Tests
             app.WaitForAssertion(() => Assert.Contains(text, string.Concat(app.Nodes.Select(n => n.TextContent))));
 
         [Fact]
+        public async Task Opened_from_the_menu_the_dialog_stays_closes_on_cancel_and_opens_again()
+        {
+            await SignIn("M0001", "Member@123");
+            var app = Open("/");
+            app.WaitForAssertion(() => Assert.Contains("Member Bank Setup", app.Markup));
+
+            await app.InvokeAsync(() => Navigation.NavigateTo("/memberbanksetup"));
+            app.WaitForAssertion(() => Assert.NotNull(Input(app, "Bank Branch")));
+            app.FindAll(".mud-dialog button").Single(b => b.TextContent.Trim() == "Cancel").Click();
+            app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mud-dialog")));
+
+            app.FindAll("button").Single(b => b.TextContent.Trim() == "Add Member Bank").Click();
+            app.WaitForAssertion(() => Assert.NotNull(Input(app, "Bank Branch")));
+        }
+
+        [Fact]
         public async Task A_member_adds_a_bank_after_the_match_is_shown()
         {
             var app = await OpenDialog("M0001", "Member@123");
