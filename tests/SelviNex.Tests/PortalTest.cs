@@ -59,7 +59,8 @@ namespace SelviNex.Tests
         /// <summary>Opens <paramref name="url"/> in the client's App, as a browser would.</summary>
         protected IRenderedComponent<App> Open(string url)
         {
-            Navigation.NavigateTo(url);
+            // On the renderer's thread: a dialog provider of a page rendered before still hears of it.
+            Renderer.Dispatcher.InvokeAsync(() => Navigation.NavigateTo(url)).Wait();
             return RenderComponent<App>();
         }
 
