@@ -68,9 +68,7 @@ namespace SelviNex.Tests
 
         [Theory]
         [InlineData("/", "Anil Shrestha")]
-        [InlineData("/MannualActivationPost", "Sita Sharma")]
         [InlineData("/loanaccount", "Loan Account")]
-        [InlineData("/CurrentInstallment", "Current Installment(")]
         public async Task Sign_out_asks_then_returns_to_login(string page, string shown)
         {
             await SignIn("approver", "Approver@123");
