@@ -205,6 +205,9 @@ namespace SelviNex.Tests
                 var app = Open(url);
                 app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date", app.Markup));
                 Assert.Contains(title, app.Markup);
+                var dialog = app.FindComponent<SelviNex.Client.Shared.Dialogs.ValidateDayClose>().Instance;
+                Assert.Equal("U3", dialog.CurrentUserId);
+                Assert.NotNull(dialog.HubConnection);
                 Assert.DoesNotContain("L-01-0001", app.Markup);
                 Assert.Empty(app.FindAll("button[title='Print']"));
                 DisposeComponents();

@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using SelviNex.Client;
+using SelviNex.Client.Shared.Dialogs;
 
 namespace SelviNex.Tests
 {
@@ -47,6 +48,7 @@ namespace SelviNex.Tests
             await View(app);
 
             app.WaitForAssertion(() => Assert.Equal(2, Rows(app).Count));
+            Assert.Equal(new[] { "SN", "Loan Type", "Loan No", "Issued Amount", "Loan Times", "Approved Amount", "Outstanding Amount" }, app.FindAll(".mud-main-content .mud-table-root thead th").Take(7).Select(h => h.TextContent.Trim()));
             Assert.Equal(new[] { "1", "Housing Loan", "L-02-0001", "7,50,000.00", "", "8,00,000.00", "6,90,000.00" }, Rows(app)[0].Take(7));
             Assert.Equal(new[] { "2", "L-02-0002" }, new[] { Rows(app)[1][0], Rows(app)[1][2] });
             var footer = app.Find(".mud-main-content .mud-table-root tfoot").TextContent;
@@ -62,13 +64,17 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public async Task Branch_staff_keep_their_branch_and_a_member_without_loans_gives_Data_Not_Found()
+        public async Task Branch_staff_keep_their_branch_and_a_member_without_loans_gives_Data_Not_Found_and_no_rows_of_the_member_before()
         {
             await SignIn("staff", "Staff@123");
             var app = OpenLoans();
             app.WaitForAssertion(() => Assert.True(app.Find(".mud-select:not(.mud-autocomplete) input").HasAttribute("disabled")));
 
             TypeUntil(app, ".mud-autocomplete input", "a", () => Assert.Equal(new[] { "Hari Prasad Poudel", "Kamala Gurung", "Bishnu Karki" }, app.FindAll(".mud-popover-open .mud-list-item").Select(e => e.TextContent)));
+
+            await PickMember(app, "hari", "Hari Prasad Poudel");
+            await View(app);
+            app.WaitForAssertion(() => Assert.Equal(2, Rows(app).Count));
 
             await PickMember(app, "Bishnu", "Bishnu Karki");
             await View(app);
@@ -186,6 +192,9 @@ namespace SelviNex.Tests
             var app = OpenLoans();
 
             app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date.Please Login Again...", app.Markup));
+            var dialog = app.FindComponent<ValidateDayClose>().Instance;
+            Assert.Equal("U3", dialog.CurrentUserId);
+            Assert.NotNull(dialog.HubConnection);
             Assert.Empty(app.FindAll(".mud-main-content .mud-table-root"));
             app.Find(".mud-main-content .mud-progress-circular");
             app.FindAll(".mud-dialog button").Single(b => b.TextContent.Trim() == "OK").Click();

@@ -153,6 +153,20 @@ namespace SelviNex.Tests
         }
 
         [Fact]
+        public async Task A_reload_the_server_refuses_shows_its_message_and_no_rows_of_the_range_before()
+        {
+            var app = Statement(await OpenAs("M0001", "Member@123"), 2);
+            app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(StatementRows).Count));
+            Store.SavingAccounts.Accounts.RemoveAll(a => a.MemberId == "M0001");
+
+            app.FindAll(".mud-dialog input[placeholder='YY/MM/DD']")[0].Change(ConvertNE.ConvertEToN(Store.Day(-61)));
+            Click(app, ".mud-dialog button", "View");
+
+            app.WaitForAssertion(() => Assert.Contains("Account not found", app.Markup));
+            Assert.Empty(app.FindAll(StatementRows));
+        }
+
+        [Fact]
         public async Task The_accounts_print_and_export_with_their_rows()
         {
             var app = await OpenAs("M0004", "Member@123");

@@ -123,6 +123,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
             BranchId = _currentUser.Claims
                              .Where(c => c.Type == "BranchId")
                              .Select(c => c.Value)
@@ -207,7 +208,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
             parameters.Add("ButtonText", @"OK");
             parameters.Add("Color", Color.Error);
             parameters.Add("CurrentUserId", CurrentUserId);
-            parameters.Add("HubConnection", hubConnection);
+            parameters.Add("HubConnection", HubConnection);
             var options = new DialogOptions
             {
                 BackdropClick = false,
@@ -220,11 +221,12 @@ namespace SelviNex.Client.Pages.CurrentInstallment
         private async Task GetCurrentInstallment()
         {
             // Setting _loaded to false first makes the next render show the spinner in place of
-            // the table while the request is pending. Every running total is zeroed before the
-            // loop so that a second View click does not add onto the figures from the previous
-            // fetch.
+            // the table while the request is pending. The rows are dropped and every running total
+            // is zeroed before the loop so that a second View click neither shows nor adds onto
+            // the figures from the previous fetch.
             _loaded = false;
             value = 1;
+            _CurrentInstallmentList = new();
             TotalRebate = 0;
             TotalFine = 0;
             TotalPrinciple = 0;
@@ -331,7 +333,6 @@ namespace SelviNex.Client.Pages.CurrentInstallment
             // to two decimals.
             return value.ToString("#,##,##0.00", nepaliFormat);
         }
-        HubConnection? hubConnection { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

@@ -87,7 +87,6 @@ namespace SelviNex.Client.Pages.LoanAccounts
         private List<MemberByBranchResponseModel> _memberListByBranch { get; set; } = new();
         [CascadingParameter]
         private HubConnection HubConnection { get; set; }
-        private HubConnection hubConnection;
         public List<HeaderName> _headerNameList { get; set; } = new();
         bool _canCreateLoanAccount;
         bool _canEditLoanAccount;
@@ -115,6 +114,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
             // The day-close check compares these two values. DateTime.Parse throws if the OPDate
             // claim is missing or not a valid date.
             BranchId = _currentUser.Claims.Where(c => c.Type == "BranchId").Select(c => c.Value).SingleOrDefault();
@@ -199,7 +199,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
                 { nameof(ValidateDayClose.ButtonText), "OK" },
                 { nameof(ValidateDayClose.Color), Color.Error },
                 { nameof(ValidateDayClose.CurrentUserId), CurrentUserId },
-                { nameof(ValidateDayClose.HubConnection), hubConnection }
+                { nameof(ValidateDayClose.HubConnection), HubConnection }
             };
             _dialogService.Show<Shared.Dialogs.ValidateDayClose>("OK", parameters, dialogOptions);
         }
@@ -209,8 +209,9 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // finishes.
             _loaded = false;
             value = 1;
-            // Totals and the SN counter are reset before each fetch, so a new search does not add
-            // to the previous member's figures.
+            // Rows, totals and the SN counter are reset before each fetch, so a new search neither
+            // shows nor adds to the previous member's figures.
+            _LoanList = new();
             TotalApproveAmount = 0;
             TotalRemainingAmount = 0;
             TotalRevolvingAmount = 0;
@@ -533,9 +534,9 @@ namespace SelviNex.Client.Pages.LoanAccounts
             RenderHeaderCell(builder, "1%", "SN");
             RenderHeaderCell(builder, "28%", "Loan Type");
             RenderHeaderCell(builder, "10%", "Loan No");
-            RenderHeaderCell(builder, "10%", "Approved Amount");
-            RenderHeaderCell(builder, "1%", "Loan Times");
             RenderHeaderCell(builder, "10%", "Issued Amount");
+            RenderHeaderCell(builder, "1%", "Loan Times");
+            RenderHeaderCell(builder, "10%", "Approved Amount");
             RenderHeaderCell(builder, "10%", "Outstanding Amount");
             RenderHeaderCell(builder, "10%", "Approved Date");
             RenderHeaderCell(builder, "10%", "Statement");

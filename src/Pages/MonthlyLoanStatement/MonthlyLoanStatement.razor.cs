@@ -90,13 +90,13 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
         private string ToDate = "01/01/1753";
         private bool _loaded = false;
         private ClaimsPrincipal _currentUser;
-        private HubConnection hubConnection;
         [CascadingParameter] private HubConnection HubConnection { get; set; }
         private string OPDate { get; set; }
         private string CurrentUserId { get; set; }
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
             // SingleOrDefault returns null when the claim is absent and throws when it appears
             // more than once. A null BranchId or OPDate then makes the day-close call and
             // DateTime.Parse below fail.
@@ -212,7 +212,7 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
             parameters.Add(nameof(ValidateDayClose.ButtonText), "OK");
             parameters.Add(nameof(ValidateDayClose.Color), Color.Error);
             parameters.Add(nameof(ValidateDayClose.CurrentUserId), CurrentUserId);
-            parameters.Add(nameof(ValidateDayClose.HubConnection), hubConnection);
+            parameters.Add(nameof(ValidateDayClose.HubConnection), HubConnection);
 
             var options = new DialogOptions
             {
@@ -226,27 +226,33 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
         public async Task GetUnifiedLoan()
         {
             // Clearing _loaded makes BuildRenderTree show only the spinner while the statement is
-            // fetched. It is set back whether or not the call succeeds.
+            // fetched. It is set back whether or not the call succeeds, and also when it throws.
             _loaded = false;
 
-            // Year is looked up by the selected YearId. If no row matches, Year is null and the
-            // string building below throws.
-            Year = _YearList.Where(x => x.Id == int.Parse(YearId)).Select(x => x.Name).FirstOrDefault();
-            FromDate = "01/01/1753";
-            ToDate = "01/01/1753";
-            // The range runs from day 1 of the chosen Nepali month to that month's closing day.
-            // The start is converted to a Gregorian date and sent as M/dd/yyyy, e.g. a start that
-            // converts to 4 March 2024 goes out as "3/04/2024".
-            FromDate = ConvertNE.convertNepaliToEnglish(Year.ToString() + "/" + MonthId.ToString() + "/" + "01").ToString("M/dd/yyyy");
-            ToDate = ConvertNE.GetMonthClosing(int.Parse(Year), int.Parse(MonthId));
-            // MemberId is either the value picked in the autocomplete or, for user type 3, the
-            // ClientId claim.
-            var response = await LoanListManager.GetUnifiedLoanPaymentStatement(MemberId, FromDate, ToDate);
-            if (response.Succeeded)
+            try
             {
-                unifiedLoan = response.Data;
+                // Year is looked up by the selected YearId. If no row matches, Year is null and the
+                // string building below throws.
+                Year = _YearList.Where(x => x.Id == int.Parse(YearId)).Select(x => x.Name).FirstOrDefault();
+                FromDate = "01/01/1753";
+                ToDate = "01/01/1753";
+                // The range runs from day 1 of the chosen Nepali month to that month's closing day.
+                // The start is converted to a Gregorian date and sent as M/dd/yyyy, e.g. a start that
+                // converts to 4 March 2024 goes out as "3/04/2024".
+                FromDate = ConvertNE.convertNepaliToEnglish(Year.ToString() + "/" + MonthId.ToString() + "/" + "01").ToString("M/dd/yyyy");
+                ToDate = ConvertNE.GetMonthClosing(int.Parse(Year), int.Parse(MonthId));
+                // MemberId is either the value picked in the autocomplete or, for user type 3, the
+                // ClientId claim.
+                var response = await LoanListManager.GetUnifiedLoanPaymentStatement(MemberId, FromDate, ToDate);
+                if (response.Succeeded)
+                {
+                    unifiedLoan = response.Data;
+                }
             }
-            _loaded = true;
+            finally
+            {
+                _loaded = true;
+            }
         }
         private async Task GetMemberbyBranch(string BranchId)
         {
@@ -582,8 +588,8 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
                 }));
                 builder.AddAttribute(74, "RowTemplate", (RenderFragment<SavingDetails>)(context => row =>
                 {
-                    AddCell(row, 0, null, "SNO", context.PaymentMode);
-                    AddCell(row, 1, null, "LoanNo", getNepaliFormat(context.Amount));
+                    AddCell(row, 0, null, "PaymentMode", context.PaymentMode);
+                    AddCell(row, 1, null, "Amount", getNepaliFormat(context.Amount));
                 }));
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -606,11 +612,11 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
                 }));
                 builder.AddAttribute(84, "RowTemplate", (RenderFragment<BankDetails>)(context => row =>
                 {
-                    AddCell(row, 0, "Row", "SNO", context.PaymentMode);
-                    AddCell(row, 1, "Row", "LoanNo", getNepaliFormat(context.Amount));
+                    AddCell(row, 0, "Row", "PaymentMode", context.PaymentMode);
+                    AddCell(row, 1, "Row", "Amount", getNepaliFormat(context.Amount));
                     // Balance arrives as a string and is parsed with the current culture. A
                     // non-numeric value throws during rendering.
-                    AddCell(row, 2, "Row", "LoanNo", getNepaliFormat(decimal.Parse(context.Balance)));
+                    AddCell(row, 2, "Row", "Balance", getNepaliFormat(decimal.Parse(context.Balance)));
                 }));
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -635,10 +641,10 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
                 builder.AddAttribute(93, "RowTemplate", (RenderFragment<LoanReceipt>)(context => row =>
                 {
                     AddCell(row, 0, "Row", "SNO", context.SNO);
-                    AddCell(row, 1, "Row", "LoanNo", context.LoanType);
-                    AddCell(row, 2, "Row", "LoanType", context.LoanNo);
-                    AddCell(row, 3, "Row", "PreviousBalance", context.PaymentDate);
-                    AddCell(row, 4, "Row", "Rate", getNepaliFormat(context.Amount));
+                    AddCell(row, 1, "Row", "LoanType", context.LoanType);
+                    AddCell(row, 2, "Row", "LoanNo", context.LoanNo);
+                    AddCell(row, 3, "Row", "PaymentDate", context.PaymentDate);
+                    AddCell(row, 4, "Row", "Amount", getNepaliFormat(context.Amount));
                 }));
                 // The footer has five cells to line up with the five columns. The label sits under
                 // Sn and the total under Amount.

@@ -43,7 +43,6 @@ namespace SelviNex.Client.Pages.NextInstallment
         [Inject] private IClientInfoManager clientInfoManager { get; set; }
         [Inject] private IValidateDayCloseLogsManager validateDayClose { get; set; }
         [CascadingParameter] private HubConnection HubConnection { get; set; }
-        private HubConnection hubConnection;
         private string OPDate { get; set; }
         private string CurrentUserId { get; set; }
         private List<MemberByBranchResponseModel> _memberListByBranch { get; set; } = new List<MemberByBranchResponseModel>();
@@ -106,6 +105,7 @@ namespace SelviNex.Client.Pages.NextInstallment
         {
 
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
             // SingleOrDefault throws if the claim appears more than once and yields null if it is
             // absent. A null OPDate makes DateTime.Parse below throw.
             BranchId = _currentUser.Claims.Where(c => c.Type == "BranchId")
@@ -208,7 +208,7 @@ namespace SelviNex.Client.Pages.NextInstallment
             parametersview1.Add(nameof(ValidateDayClose.ButtonText), "OK");
             parametersview1.Add(nameof(ValidateDayClose.Color), Color.Error);
             parametersview1.Add(nameof(ValidateDayClose.CurrentUserId), CurrentUserId);
-            parametersview1.Add(nameof(ValidateDayClose.HubConnection), hubConnection);
+            parametersview1.Add(nameof(ValidateDayClose.HubConnection), HubConnection);
             var options1 = new DialogOptions
             {
                 BackdropClick = false,
@@ -220,10 +220,11 @@ namespace SelviNex.Client.Pages.NextInstallment
         }
         private async Task GetNextInstallment()
         {
-            // Every total is reset before each fetch. Without this, pressing View again would add
-            // the new rows on top of the previous sums.
+            // The rows and every total are reset before each fetch. Without this, pressing View
+            // again would show the previous rows or add the new rows on top of the previous sums.
             _loaded = false;
             value = 1;
+            _NextInstallmentList = new();
             Fine = 0;
             NextMonthTotalPay = 0;
             NextMonthTotalInterest = 0;
@@ -282,8 +283,7 @@ namespace SelviNex.Client.Pages.NextInstallment
                 }
                 else
                 {
-                    // A successful call with no data leaves the previous list in place and only
-                    // shows a notice.
+                    // A successful call with no data leaves the list empty and only shows a notice.
                     _snackBar.Add("Data Not Found", Severity.Normal);
                 }
             }

@@ -163,7 +163,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
 
         /// <summary>
         /// _loaded is cleared first so the spinner replaces the table while the request is pending.
-        /// When the response has not succeeded, SavingStatementList keeps its previous rows and no
+        /// When the response has not succeeded, SavingStatementList is emptied and each server
         /// message is shown.
         /// </summary>
         public async Task GetSavingStatement()
@@ -175,6 +175,14 @@ namespace SelviNex.Client.Pages.SavingAccounts
             if (response.Succeeded)
             {
                 SavingStatementList = response.Data.ToList();
+            }
+            else
+            {
+                SavingStatementList = new List<SavingStatementResponse>();
+                foreach (var message in response.Messages)
+                {
+                    _snackBar.Add(message, Severity.Error);
+                }
             }
 
             _loaded = true;
@@ -364,10 +372,10 @@ namespace SelviNex.Client.Pages.SavingAccounts
             builder.AddAttribute(156, "RowTemplate", (RenderFragment<SavingStatementResponse>)(context => row =>
             {
                 AddRowCell(row, 157, "DATE", context.SystemDate);
-                AddRowCell(row, 163, "IssuedAmount", context.Remarks);
-                AddRowCell(row, 169, "ValueDate", string.IsNullOrEmpty(context.WithdrawAmount) ? "" : getNepaliFormat(decimal.Parse(context.WithdrawAmount)));
-                AddRowCell(row, 175, "ValueDate", string.IsNullOrEmpty(context.DepositAmount) ? "" : getNepaliFormat(decimal.Parse(context.DepositAmount)));
-                AddRowCell(row, 181, "ValueDate", string.IsNullOrEmpty(context.Balance) ? "" : getNepaliFormat(decimal.Parse(context.Balance)));
+                AddRowCell(row, 163, "Particulars", context.Remarks);
+                AddRowCell(row, 169, "DrAmount", string.IsNullOrEmpty(context.WithdrawAmount) ? "" : getNepaliFormat(decimal.Parse(context.WithdrawAmount)));
+                AddRowCell(row, 175, "CrAmount", string.IsNullOrEmpty(context.DepositAmount) ? "" : getNepaliFormat(decimal.Parse(context.DepositAmount)));
+                AddRowCell(row, 181, "Balance", string.IsNullOrEmpty(context.Balance) ? "" : getNepaliFormat(decimal.Parse(context.Balance)));
             }));
             builder.AddAttribute(186, "PagerContent", (RenderFragment)(pager =>
             {
