@@ -30,7 +30,7 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public async Task Branch_dropdown_lists_the_branches_and_reports_the_picked_id()
+        public async Task Branch_dropdown_lists_the_branches_and_reports_the_picked_id_which_the_unchanged_preset_does_not_undo()
         {
             await SignIn("approver", "Approver@123");
             string picked = null;
@@ -42,8 +42,10 @@ namespace SelviNex.Tests
                 builder.AddAttribute(2, nameof(GenericSelectDropDown.TableName), "Branch");
                 builder.AddAttribute(3, nameof(GenericSelectDropDown.All), true);
                 builder.AddAttribute(4, nameof(GenericSelectDropDown.ValueChanged), Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, value => picked = value));
+                builder.AddAttribute(5, nameof(GenericSelectDropDown.InitialValue), "1");
                 builder.CloseComponent();
             });
+            cut.WaitForAssertion(() => Assert.Equal("1", picked));
 
             cut.Find(".mud-input-control.mud-select").Click();
             cut.WaitForAssertion(() => Assert.Contains("Narayangarh Branch", cut.Markup));
@@ -52,6 +54,27 @@ namespace SelviNex.Tests
 
             items[2].Click();
             cut.WaitForAssertion(() => Assert.Equal("2", picked));
+            // The renders after the pick fetch the list again; the preset "1" stays applied once.
+            await Task.Delay(1000);
+            Assert.Equal("2", picked);
+            Assert.Equal("2", cut.FindComponent<GenericSelectDropDown>().Instance.BindingValue);
+        }
+
+        [Fact]
+        public void Nepali_date_box_keeps_a_typed_date_while_the_parent_passes_the_same_preset()
+        {
+            var sent = new List<string>();
+            var cut = RenderComponent<NepaliDate>(parameters => parameters
+                .Add(p => p.LabelName, "From Date")
+                .Add(p => p.InitialValue, "2081/01/01")
+                .Add(p => p.ValueChanged, value => sent.Add(value)));
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "2081/01/01" }, sent));
+
+            cut.Find("input").Change("2081/02/05");
+
+            cut.SetParametersAndRender(parameters => parameters.Add(p => p.InitialValue, "2081/01/01"));
+            Assert.Equal(new[] { "2081/01/01", "2081/02/05" }, sent);
+            Assert.Equal("2081/02/05", cut.Find("input").GetAttribute("value"));
         }
 
         [Theory]

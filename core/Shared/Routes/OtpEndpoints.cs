@@ -4,9 +4,9 @@ namespace SelviNex.Shared.Routes
     {
         public const string CheckUserAvailability = "api/identity/user/check-availability";
 
-        public static string RegistrationOtp(string otp) => $"api/identity/user/registration-otp?otp={otp}";
+        public const string RegistrationOtp = "api/identity/user/registration-otp";
 
-        public static string ForgotPasswordOtp(string otp) => $"api/identity/user/forgot-password-otp?otp={otp}";
+        public const string ForgotPasswordOtp = "api/identity/user/forgot-password-otp";
 
         public const string VerifyOtp = "api/identity/user/verify-otp";
 

@@ -19,7 +19,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Net.Http;
-using System.Security.Cryptography;
 using System.Threading.Tasks;
 
 namespace SelviNex.Client.Pages.Authentication
@@ -90,7 +89,6 @@ namespace SelviNex.Client.Pages.Authentication
             request.ClientId = ClientId;
             request.PhoneNumber = PhoneNumber;
 
-            var otpValue = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6");
             System.Collections.Generic.List<Jsondata> objList = new System.Collections.Generic.List<Jsondata>();
 
             Jsondata data = new Jsondata
@@ -98,7 +96,8 @@ namespace SelviNex.Client.Pages.Authentication
                 COMPANYCODE = "eldania",
                 MEMBERNO = "",
                 PHONENO = PhoneNumber,
-                SMS= "Your verification OTP code is : " + otpValue,
+                // The server that sends the SMS adds the OTP it made for this phone.
+                SMS= "Your verification OTP code is : ",
                 MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString(),
                 CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString(),
                 BRANCH_ID = 0,
@@ -109,14 +108,12 @@ namespace SelviNex.Client.Pages.Authentication
 
             SmsOtpRequestModel otpRequest = new SmsOtpRequestModel
             {
-                username = "<SMS_GATEWAY_USERNAME>",
-                password = "<SMS_GATEWAY_PASSWORD>",
                 jsondata = objList,
                 companycode = "31",
 
             };
 
-            var response1 = await UserManager.RegistrationOTP(request, otpValue);
+            var response1 = await UserManager.RegistrationOTP(request);
 
             if (response1.Message == "Phone Number Verified")
             {
@@ -178,7 +175,7 @@ namespace SelviNex.Client.Pages.Authentication
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(heading =>
             {
                 heading.OpenElement(3, "div");
-                heading.AddAttribute(4, "class", "text-align:center");
+                heading.AddAttribute(4, "style", "text-align:center");
                 heading.OpenComponent<MudText>(5);
                 heading.AddAttribute(6, "Class", "heading");
                 heading.AddAttribute(7, "Style", "font-family:'Nunito';font-weight:bold;");

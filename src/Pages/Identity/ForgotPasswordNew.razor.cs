@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using Blazored.FluentValidation;
 using Blazored.SessionStorage;
 using Microsoft.AspNetCore.Authorization;
@@ -68,18 +67,13 @@ namespace SelviNex.Client.Pages.Identity
             var response0 = await UserManager.CheckUserAvailability(_ForgotPasswordUserModel);
             if (response0.Message == "OK")
             {
-                // Generate a random integer value between 0 and 999999
-                int otp = RandomNumberGenerator.GetInt32(0, 1000000);
-
-                // Format the OTP as a 6-digit string
-                string formattedOtp = otp.ToString("D6");
-
                 List<Jsondata> items1 = new List<Jsondata>();
                 Jsondata item1 = new Jsondata();
                 item1.COMPANYCODE = "eldania";
                 item1.MEMBERNO = "";
                 item1.PHONENO = _ForgotPasswordUserModel.PhoneNumber;
-                item1.SMS = "Your verification OTP code is : " + formattedOtp;
+                // The server that sends the SMS adds the OTP it made for this phone.
+                item1.SMS = "Your verification OTP code is : ";
                 item1.MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString();
                 item1.CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString();
                 item1.BRANCH_ID = 0;
@@ -89,13 +83,11 @@ namespace SelviNex.Client.Pages.Identity
 
                 SmsOtpRequestModel model1 = new SmsOtpRequestModel
                 {
-                    username = "SyneVia",
-                    password = "<sms-gateway-password>",
                     jsondata = items1,
                     companycode = "31"
                 };
 
-                RegisterResponseModel response = await UserManager.ForgotPasswordOTP(_ForgotPasswordUserModel, formattedOtp);
+                RegisterResponseModel response = await UserManager.ForgotPasswordOTP(_ForgotPasswordUserModel);
                 if (response.Message == "Not Registered User")
                 {
                     _snackBar.Add("Please Check Credentials Again.(User may not be registered)", Severity.Error);

@@ -7,7 +7,6 @@ using SelviNex.Client.Infrastructure.Managers.Identity.Users;
 using Microsoft.Extensions.Localization;
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Threading.Tasks;
 
 namespace SelviNex.Client.Pages.Identity
@@ -51,14 +50,13 @@ namespace SelviNex.Client.Pages.Identity
             request.ClientId = ClientId;
             request.PhoneNumber = PhoneNumber;
 
-            String otp = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6");
-
             List<Jsondata> jsondata1 = new List<Jsondata>();
             Jsondata smsRequest = new Jsondata();
             smsRequest.COMPANYCODE = "eldania";
             smsRequest.MEMBERNO = "";
             smsRequest.PHONENO = PhoneNumber;
-            smsRequest.SMS = $"Your verification OTP code is : {otp}";
+            // The server that sends the SMS adds the OTP it made for this phone.
+            smsRequest.SMS = "Your verification OTP code is : ";
             smsRequest.MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString();
             smsRequest.CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString();
             smsRequest.BRANCH_ID = 0;
@@ -68,12 +66,10 @@ namespace SelviNex.Client.Pages.Identity
 
 
             SmsOtpRequestModel model = new SmsOtpRequestModel();
-            model.username = "<SMS_USERNAME>";
-            model.password = "<SMS_PASSWORD>";
             model.jsondata = jsondata1;
             model.companycode = "31";
 
-            var response = await UserManager.ForgotPasswordOTP(request, otp);
+            var response = await UserManager.ForgotPasswordOTP(request);
             if (response.Message == "Phone Number Verified")
             {
                 var responseNew = await UserManager.OTPCHECK(model);

@@ -76,13 +76,13 @@ namespace SelviNex.Client.Shared.Components
         [Inject] private IAuthenticationManager _authenticationManager { get; set; }
 
         private string _value;
+        private string _initialValue;
         public string BindingValue
         {
             get { return _value; }
             set
             {
-                // This guard keeps the callback silent when the value is unchanged. Reassigning
-                // InitialValue after each render therefore repeats no notification.
+                // This guard keeps the callback silent when the value is unchanged.
                 if (_value == value) { return; }
                 _value = value;
                 // The returned task is not awaited, so the setter finishes before the parent
@@ -119,18 +119,19 @@ namespace SelviNex.Client.Shared.Components
                 LabelName = TableName;
             }
 
-            // An empty InitialValue leaves the current selection as it is.
-            if (!string.IsNullOrEmpty(InitialValue))
+            // An empty InitialValue, or one already applied, leaves the current selection as it is,
+            // so a parent passing the same value again does not undo the user's pick.
+            if (!string.IsNullOrEmpty(InitialValue) && InitialValue != _initialValue)
             {
-                BindingValue = InitialValue;
+                BindingValue = _initialValue = InitialValue;
             }
         }
 
         private async Task LoadDropDown()
         {
             var response = await TableSetupManager.GetAllAsync(TableName);
-            // On failure _items keeps what it held before, and each server message is shown as an
-            // error toast.
+            // On failure _items keeps what it held before, with its All and Select entries, and each
+            // server message is shown as an error toast.
             if (response.Succeeded)
             {
                 _items = response.Data.ToList();
@@ -145,12 +146,12 @@ namespace SelviNex.Client.Shared.Components
 
             // Both entries are inserted at index 0. With both flags set, the order is Select (Id
             // 0), All (Id -1), then the table rows, and the parent receives these as "0" and "-1".
-            if (All)
+            if (All && response.Succeeded)
             {
                 _items.Insert(0, new GetAllTableSetupResponse() { Id = -1, Name = "All" });
             }
 
-            if (Select)
+            if (Select && response.Succeeded)
             {
                 _items.Insert(0, new GetAllTableSetupResponse() { Id = 0, Name = "Select" });
             }

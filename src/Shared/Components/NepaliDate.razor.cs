@@ -70,6 +70,7 @@ namespace SelviNex.Client.Shared.Components
         };
 
         private string _value;
+        private string _initialValue;
 
         public string BindingValue
         {
@@ -104,11 +105,11 @@ namespace SelviNex.Client.Shared.Components
                 await JSRuntime.InvokeVoidAsync("LoadDatePicker", id);
             }
 
-            // While non-empty, this is reapplied after every render. The setter's equality check
-            // suppresses repeat callbacks.
-            if (!string.IsNullOrEmpty(InitialValue))
+            // A non-empty InitialValue is applied when it differs from the one applied before, so
+            // a parent passing the same value again does not undo the user's edit.
+            if (!string.IsNullOrEmpty(InitialValue) && InitialValue != _initialValue)
             {
-                BindingValue = InitialValue;
+                BindingValue = _initialValue = InitialValue;
             }
         }
 

@@ -1,6 +1,7 @@
 using SelviNex.Application.Requests.Identity;
 using SelviNex.Server.Data;
 using SelviNex.Shared.Routes;
+using System.Security.Cryptography;
 
 namespace SelviNex.Server.Api
 {
@@ -13,7 +14,7 @@ namespace SelviNex.Server.Api
         {
             api.MapPost(OtpEndpoints.CheckUserAvailability.Substring(4), (RegisterRequest request, Store store) =>
                 Answer(store.Users.Any(u => u.ClientId != null && u.ClientId == request.ClientId && u.Phone == request.PhoneNumber) ? "OK" : "User Not Found"));
-            api.MapPost("identity/user/registration-otp", (RegisterRequest request, string otp, Store store) =>
+            api.MapPost(OtpEndpoints.RegistrationOtp.Substring(4), (RegisterRequest request, Store store) =>
             {
                 lock (store.Sync)
                 {
@@ -30,11 +31,11 @@ namespace SelviNex.Server.Api
                     {
                         return Answer("User Already Registered");
                     }
-                    Keep(store, request.PhoneNumber, otp);
+                    Keep(store, request.PhoneNumber);
                     return Answer("Phone Number Verified");
                 }
             });
-            api.MapPost("identity/user/forgot-password-otp", (RegisterRequest request, string otp, Store store) =>
+            api.MapPost(OtpEndpoints.ForgotPasswordOtp.Substring(4), (RegisterRequest request, Store store) =>
             {
                 lock (store.Sync)
                 {
@@ -47,7 +48,7 @@ namespace SelviNex.Server.Api
                     {
                         return Answer("Phone Number Does Not Match");
                     }
-                    Keep(store, request.PhoneNumber, otp);
+                    Keep(store, request.PhoneNumber);
                     return Answer("Phone Number Verified");
                 }
             });
@@ -69,7 +70,8 @@ namespace SelviNex.Server.Api
                     return Answer("OTP VERIFIED");
                 }
             });
-            // Taken in place of the SMS gateway: nothing is sent anywhere, each SMS is printed here.
+            // Each SMS ends with the OTP kept for its phone, which only the server knows; in place of
+            // the SMS gateway (whose credentials stay on the server) nothing is sent, it is printed here.
             api.MapPost(OtpEndpoints.OtpCheck.Substring(4), (SmsOtpRequestModel model, Store store) =>
             {
                 if (model.jsondata == null || model.jsondata.Count == 0)
@@ -78,9 +80,14 @@ namespace SelviNex.Server.Api
                 }
                 lock (store.Sync)
                 {
-                    foreach (var item in model.jsondata)
+                    var codes = model.jsondata.Select(item => store.Otp.Codes.FirstOrDefault(c => c.PhoneNumber == item.PHONENO)).ToList();
+                    if (codes.Contains(null))
                     {
-                        var sms = new SmsRow { PhoneNumber = item.PHONENO, Text = item.SMS, SentAt = DateTime.Now };
+                        return Answer("FAILED");
+                    }
+                    foreach (var (item, code) in model.jsondata.Zip(codes))
+                    {
+                        var sms = new SmsRow { PhoneNumber = item.PHONENO, Text = item.SMS + code.Otp, SentAt = DateTime.Now };
                         store.Otp.Outbox.Add(sms);
                         Console.WriteLine($"SMS to {sms.PhoneNumber} at {sms.SentAt:yyyy-MM-dd HH:mm:ss}: {sms.Text}");
                     }
@@ -137,10 +144,11 @@ namespace SelviNex.Server.Api
         private static bool Verified(Store store, string phoneNumber) =>
             store.Otp.Verified.TryGetValue(phoneNumber, out var verifiedAt) && DateTime.Now - verifiedAt <= OtpLifetime;
 
-        private static void Keep(Store store, string phoneNumber, string otp)
+        /// <summary>Makes a new 6-digit OTP for the phone and keeps it in place of the last one.</summary>
+        private static void Keep(Store store, string phoneNumber)
         {
             store.Otp.Codes.RemoveAll(c => c.PhoneNumber == phoneNumber);
-            store.Otp.Codes.Add(new OtpRow { PhoneNumber = phoneNumber, Otp = otp, CreatedAt = DateTime.Now });
+            store.Otp.Codes.Add(new OtpRow { PhoneNumber = phoneNumber, Otp = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6"), CreatedAt = DateTime.Now });
         }
 
         private static RegisterResponseModel Answer(string message) => new RegisterResponseModel { Message = message };

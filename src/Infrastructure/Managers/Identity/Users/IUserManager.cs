@@ -6,13 +6,13 @@ namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
     {
         Task<RegisterResponseModel> VerifyOTP(string phoneNumber, string otp);
 
-        Task<RegisterResponseModel> RegistrationOTP(RegisterRequest request, string otp);
+        Task<RegisterResponseModel> RegistrationOTP(RegisterRequest request);
 
         Task<RegisterResponseModel> OTPCHECK(SmsOtpRequestModel model);
 
         Task<RegisterResponseModel> CheckUserAvailability(RegisterRequest request);
 
-        Task<RegisterResponseModel> ForgotPasswordOTP(RegisterRequest request, string otp);
+        Task<RegisterResponseModel> ForgotPasswordOTP(RegisterRequest request);
 
         Task<RegisterResponseModel> InsertUser(ForgotPasswordInsertUser request);
 

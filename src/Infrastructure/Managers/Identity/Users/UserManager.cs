@@ -19,9 +19,9 @@ namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
             return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
         }
 
-        public async Task<RegisterResponseModel> RegistrationOTP(RegisterRequest request, string otp)
+        public async Task<RegisterResponseModel> RegistrationOTP(RegisterRequest request)
         {
-            var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.RegistrationOtp(otp), request);
+            var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.RegistrationOtp, request);
             return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
         }
 
@@ -37,9 +37,9 @@ namespace SelviNex.Client.Infrastructure.Managers.Identity.Users
             return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
         }
 
-        public async Task<RegisterResponseModel> ForgotPasswordOTP(RegisterRequest request, string otp)
+        public async Task<RegisterResponseModel> ForgotPasswordOTP(RegisterRequest request)
         {
-            var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.ForgotPasswordOtp(otp), request);
+            var response = await _httpClient.PostAsJsonAsync(OtpEndpoints.ForgotPasswordOtp, request);
             return await response.Content.ReadFromJsonAsync<RegisterResponseModel>();
         }
 
