@@ -203,5 +203,25 @@ namespace SelviNex.Tests
             OpenRequest(app, "M0001", 15000m);
             Assert.DoesNotContain(app.FindAll(".mud-dialog button"), b => b.TextContent.Trim() is "Approve" or "Reject");
         }
+
+        [Fact]
+        public async Task A_day_close_date_other_than_the_operating_date_gives_the_sign_out_dialog_the_connection_and_the_user()
+        {
+            var app = await OpenList("approver", "Approver@123");
+            Store.DayClose[1] = Store.OperatingDate.AddDays(-1);
+            app.WaitForAssertion(() => Rows(app)[0].QuerySelector("button[title='View']").Click());
+            SignOutShown(app);
+
+            DisposeComponents();
+            SignOutShown(Open("/viewloanaccount"));
+        }
+
+        private static void SignOutShown(IRenderedComponent<App> app)
+        {
+            app.WaitForAssertion(() => Assert.Contains("CBS and eBanking are not in Same Date", app.Markup));
+            var signOut = app.FindComponent<SelviNex.Client.Shared.Dialogs.ValidateDayClose>().Instance;
+            Assert.NotNull(signOut.HubConnection);
+            Assert.Equal("U1", signOut.CurrentUserId);
+        }
     }
 }

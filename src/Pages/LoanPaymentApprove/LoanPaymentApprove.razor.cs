@@ -161,6 +161,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
 
             BranchId = _currentUser.Claims.Where(c => c.Type == "BranchId").Select(c => c.Value).SingleOrDefault();
             OPDate = _currentUser.Claims.Where(c => c.Type == "OPDate").Select(c => c.Value).SingleOrDefault();
@@ -200,14 +201,15 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             {
                 await HubConnection.StartAsync();
             }
-            // These loads run in sequence on purpose: Priority reads the loan request, the saving
-            // list and the installments filled by the earlier calls.
+            // These loads run in sequence on purpose: Priority reads the loan request, the
+            // installments and the priority list filled by the earlier calls.
             await LoanRequestList();
             await LoadPaymentList();
             await LoadSavingList();
             await LoadCurrentInstallment();
             await GetAmountFromSaving();
             await GetLoanBanking();
+            await GetPriorityList();
             await Priority();
             // Until this is set, the dialog shows only the title and a spinner.
             _loaded = true;
@@ -226,7 +228,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             parameters.Add(nameof(ValidateDayClose.ButtonText), "OK");
             parameters.Add(nameof(ValidateDayClose.Color), Color.Error);
             parameters.Add(nameof(ValidateDayClose.CurrentUserId), CurrentUserId);
-            parameters.Add(nameof(ValidateDayClose.HubConnection), hubConnection);
+            parameters.Add(nameof(ValidateDayClose.HubConnection), HubConnection);
             var options = new DialogOptions { BackdropClick = false, CloseButton = false, MaxWidth = MaxWidth.Small, FullWidth = false };
 
             _dialogService.Show<ValidateDayClose>("OK", parameters, options);
@@ -241,7 +243,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             }
             else
             {
-                _priorityList = null;
+                _priorityList = new List<PriorityResponseModel>();
             }
         }
 
@@ -286,7 +288,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             }
             else
             {
-                _paymentList = null;
+                _amountfromsavinglist = new List<PaymentFromSavingResponseModel>();
             }
         }
 
@@ -302,7 +304,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             }
             else
             {
-                _paymentList = null;
+                _loanBanking = null;
             }
         }
         public async Task LoanRequestList()
@@ -344,7 +346,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             else
             {
                 _LoanPaymentList = null;
-                _LoanPayment = null;
+                _LoanPayment = new LoanPaymentResponseModel();
             }
         }
 
@@ -378,7 +380,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             }
             else
             {
-                _CurrentInstallmentList.CurrentInstallmentList = null;
+                _CurrentInstallmentList.CurrentInstallmentList = new List<CurrentInstallmentList>();
             }
         }
 
@@ -489,8 +491,8 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
 
         /// <summary>
         /// Copies each matched head's priority onto its installment row, then spreads the paid
-        /// amount over the rows in that order. This must run after the loan request, saving list
-        /// and current installments are loaded, because it reads all three.
+        /// amount over the rows in that order. This must run after the loan request, current
+        /// installments and priority list are loaded, because it reads all three.
         /// </summary>
         private async Task Priority()
         {
@@ -508,12 +510,12 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             if (_MorePayList.Count == 0)
             {
 
-                // The pool starts at the requested payment. When any saving amount is involved,
-                // every saving balance of the member is added to it.
+                // The pool starts at the requested payment. When the request takes an amount from
+                // savings, that amount is added to it.
                 TotalAmount = _LoanPayment.Amount;
                 if (_LoanPayment.SavingAmount != 0)
                 {
-                    _SavingList.ToList().ForEach(s => { TotalAmount += s.Balance; });
+                    TotalAmount += _LoanPayment.SavingAmount;
                 }
 
                 // Rows are paid in ascending priority. A row whose head had no match in the

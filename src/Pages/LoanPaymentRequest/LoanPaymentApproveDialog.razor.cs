@@ -199,6 +199,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
 
             BranchId = _currentUser.Claims.Where(c => c.Type == "BranchId").Select(c => c.Value).SingleOrDefault();
             OPDate = _currentUser.Claims.Where(c => c.Type == "OPDate").Select(c => c.Value).SingleOrDefault();
@@ -251,6 +252,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             await LoadCurrentInstallment();
             await GetAmountFromSaving(); //for saving amount
             await GetLoanBanking(); //load banking amount;
+            await GetPriorityList();
             // Priority is computed on the client for display only. ApproveAsync sends just Id.
             await Priority();
             _loaded = true;
@@ -259,8 +261,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
 
         /// <summary>
         /// Shows a dialog with no close button and no backdrop dismissal, so the user can only
-        /// confirm. The ValidateDayClose dialog receives CurrentUserId and hubConnection, which are
-        /// not assigned anywhere in this class.
+        /// confirm. The ValidateDayClose dialog receives the signed-in user's id and the cascaded
+        /// hub connection.
         /// </summary>
         private void ValidateDayCloseSignOut()
         {
@@ -270,7 +272,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             parameters.Add("ButtonText", "OK");
             parameters.Add("Color", Color.Error);
             parameters.Add("CurrentUserId", CurrentUserId);
-            parameters.Add("HubConnection", hubConnection);
+            parameters.Add("HubConnection", HubConnection);
 
             var options = new DialogOptions()
             {
@@ -287,7 +289,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         #region GetAllPriorityList
         /// <summary>
         /// Loads the account-head priorities used to order installment settlement. On failure the
-        /// list becomes null.
+        /// list is left empty.
         /// </summary>
         public async Task GetPriorityList()
         {
@@ -298,7 +300,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             }
             else
             {
-                _priorityList = null;
+                _priorityList = new List<PriorityResponseModel>();
             }
         }
         #endregion
@@ -349,9 +351,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             }
             else
             {
-                // This failure branch clears _paymentList rather than the saving list, so
-                // _amountfromsavinglist keeps its earlier contents.
-                _paymentList = null;
+                // Emptied rather than nulled, because the saving table's footer sums it.
+                _amountfromsavinglist = new List<PaymentFromSavingResponseModel>();
             }
         }
         #endregion
@@ -370,7 +371,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             }
             else
             {
-                _paymentList = null;
+                _loanBanking = null;
             }
         }
         #endregion
@@ -406,8 +407,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             }
             else
             {
-                _LoanPaymentList = null;
-                _LoanPayment = null;
+                _LoanPaymentList = new List<LoanPaymentResponseModel>();
+                _LoanPayment = new LoanPaymentResponseModel();
             }
         }
         #endregion
@@ -445,9 +446,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             }
             else
             {
-                // A failed load sets the list to null, and Priority then throws when it enumerates
-                // it.
-                _CurrentInstallmentList.CurrentInstallmentList = null;
+                // A failed load leaves the list empty, so Priority has nothing to allocate.
+                _CurrentInstallmentList.CurrentInstallmentList = new List<CurrentInstallmentList>();
             }
         }
         #endregion
@@ -609,9 +609,9 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         #region Priority
         /// <summary>
         /// Allocates the paid amount across the current installments and fills the C* columns. It
-        /// reads _CurrentInstallmentList, _priorityList, _MorePayList, _LoanPayment and
-        /// _SavingList, so it must run after the loaders in OnInitializedAsync. If any of those
-        /// lists was set to null by a failed load, this method throws.
+        /// reads _CurrentInstallmentList, _priorityList, _MorePayList and _LoanPayment, so it must
+        /// run after the loaders in OnInitializedAsync. A failed load leaves these empty, not
+        /// null.
         /// </summary>
         private async Task Priority()
         {
@@ -631,17 +631,14 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             // runs.
             if (_MorePayList.Count == 0)
             {
-                // The amount to allocate is the request amount, plus every saving balance when the
-                // request includes a saving amount. Example: request 5,000 with savings of 1,200
-                // and 800 gives 7,000 to spread.
+                // The amount to allocate is the request amount, plus the saving amount when the
+                // request includes one. Example: request 5,000 with 2,000 from savings gives 7,000
+                // to spread.
                 TotalAmount = _LoanPayment.Amount;
 
                 if (_LoanPayment.SavingAmount != 0)
                 {
-                    _SavingList.ToList().ForEach(s =>
-                    {
-                        TotalAmount += s.Balance;
-                    });
+                    TotalAmount += _LoanPayment.SavingAmount;
                 }
 
                 // Installments are settled in ascending priority. An installment whose Acc_Head

@@ -103,6 +103,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
+            CurrentUserId = _currentUser.GetUserId();
             // SingleOrDefault yields null when the claim is absent and throws when the claim type
             // appears more than once. Every claim lookup on this page follows that rule.
             UserTypeId = _currentUser.Claims.Where(c => c.Type == "UserTypeId").Select(c => c.Value).SingleOrDefault();
@@ -225,7 +226,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             parameters.Add("ButtonText", $@"OK");
             parameters.Add("Color", Color.Error);
             parameters.Add("CurrentUserId", CurrentUserId);
-            parameters.Add("HubConnection", hubConnection);
+            parameters.Add("HubConnection", HubConnection);
             var options = new DialogOptions { BackdropClick = false, CloseButton = false, MaxWidth = MaxWidth.Small, FullWidth = false };
             _dialogService.Show<ValidateDayClose>("OK", parameters, options);
         }
@@ -613,7 +614,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         private void BuildTableRow(RenderTreeBuilder builder, LoanPaymentResponseModel context)
         {
             AddRowCell(builder, 0, "SN", cell => cell.AddContent(0, context.SN));
-            AddRowCell(builder, 4, "Loan Number", cell => cell.AddContent(0, context.MemberId));
+            AddRowCell(builder, 4, "Client_Id", cell => cell.AddContent(0, context.MemberId));
             AddRowCell(builder, 8, "Branch Name", cell => cell.AddContent(0, context.BranchName));
             AddRowCell(builder, 12, "Member Name", cell => cell.AddContent(0, context.MemberName));
             AddRowCell(builder, 16, "Date", cell => cell.AddContent(0, context.RequestedDateTime));
@@ -621,7 +622,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             // The amount is rounded to two places before grouping, so the displayed value matches
             // the printed format.
             AddRowCell(builder, 24, "Requested Amount", cell => cell.AddContent(0, getNepaliFormat(Math.Round(context.RequestedAmount, 2))));
-            AddRowCell(builder, 28, "Member Name", cell => cell.AddContent(0, context.DepositPurpose));
+            AddRowCell(builder, 28, "Purpose", cell => cell.AddContent(0, context.DepositPurpose));
             AddRowCell(builder, 32, "Status", cell =>
             {
                 cell.AddContent(0, context.Status);
