@@ -194,7 +194,9 @@ namespace SelviNex.Client.Pages.MemberBankSetup
                         _confirmValidation = false;
                         return;
                     }
+                    _loading = true;
                     var result = await BankSetupManager.SaveMemberBankDetails(memberBank);
+                    _loading = false;
                     if (result.Succeeded)
                     {
                         _snackBar.Add("Bank Added Successfully", Severity.Success);
@@ -479,7 +481,7 @@ namespace SelviNex.Client.Pages.MemberBankSetup
 
         /// <summary>
         /// While _loading is true the buttons are replaced by a spinner, so no second submit or
-        /// cancel is possible during the bank check.
+        /// cancel is possible during the bank check or the save.
         /// </summary>
         private void BuildDialogActions(RenderTreeBuilder actions)
         {
