@@ -327,7 +327,7 @@ namespace SelviNex.Client.Pages.MannualActivation
         /// The manager's response string is shown as-is. The model is not cleared and the table is
         /// not reloaded after saving, so a new entry appears only after the next reload.
         /// </summary>
-        async void SaveData()
+        async Task SaveData()
         {
             string response = await mannualActivationManager.AddMannualActivation(model);
             _snackBar.Add(response, Severity.Normal);
