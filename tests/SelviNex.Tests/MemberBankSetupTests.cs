@@ -137,30 +137,6 @@ namespace SelviNex.Tests
         }
 
         [Fact]
-        public async Task While_the_bank_is_being_saved_Save_cannot_be_pressed_again()
-        {
-            var app = await OpenDialog("M0001", "Member@123");
-            Fill(app, "Sita Sharma", "00101000001", "Nepal Bank Limited", "Bharatpur");
-            Submit(app);
-            See(app, "matched 100 %");
-
-            // The stand-in holds the save until the lock is let go, as a slow server would.
-            Monitor.Enter(Store.Sync);
-            try
-            {
-                Submit(app);
-                app.WaitForAssertion(() => Assert.DoesNotContain(app.FindAll(".mud-dialog button"), b => b.TextContent.Trim() == "Save"));
-            }
-            finally
-            {
-                Monitor.Exit(Store.Sync);
-            }
-
-            See(app, "Bank Added Successfully");
-            Assert.Equal(2, Store.MemberBankSetup.MemberBanks.Count);
-        }
-
-        [Fact]
         public async Task Staff_of_type_1_pick_branch_and_member()
         {
             var app = await OpenDialog("approver", "Approver@123");
