@@ -10,7 +10,7 @@ using System.Security.Claims;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 01: sign-in token, menu, profile picture, organisation details.</summary>
+    /// <summary>Routes: sign-in token, menu, profile picture, organisation details.</summary>
     public static class IdentityApi
     {
         public static void Map(RouteGroupBuilder api)

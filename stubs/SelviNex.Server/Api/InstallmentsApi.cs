@@ -8,7 +8,7 @@ using System.Globalization;
 namespace SelviNex.Server.Api
 {
     /// <summary>
-    /// Routes of area 05 installments: the current and next month's dues of a member's running
+    /// Routes of installments: the current and next month's dues of a member's running
     /// loans, their Excel exports, and the monthly loan statement built from the receipts.
     /// </summary>
     public static class InstallmentsApi

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 03 loan accounts: a member's loans, their statement, projection and disbursements.</summary>
+    /// <summary>Routes of loan accounts: a member's loans, their statement, projection and disbursements.</summary>
     public static class LoanAccountsApi
     {
         public static void Map(RouteGroupBuilder api)

@@ -10,7 +10,7 @@ using SelviNex.Shared.Wrapper;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 07 loan payment requests: the list, their payment rows, approve and reject.</summary>
+    /// <summary>Routes of loan payment requests: the list, their payment rows, approve and reject.</summary>
     public static class LoanPaymentRequestsApi
     {
         private const string NotFound = "Loan payment request not found.";

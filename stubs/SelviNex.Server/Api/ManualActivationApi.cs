@@ -5,7 +5,7 @@ using SelviNex.Shared.Routes;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 08 manual activation.</summary>
+    /// <summary>Routes of manual activation.</summary>
     public static class ManualActivationApi
     {
         public static void Map(RouteGroupBuilder api)

@@ -7,7 +7,7 @@ using SelviNex.Shared.Wrapper;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 09 member bank setup: banks, account check, member banks, settings.</summary>
+    /// <summary>Routes of member bank setup: banks, account check, member banks, settings.</summary>
     public static class MemberBankSetupApi
     {
         public static void Map(RouteGroupBuilder api)

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 10 identity: OTP.</summary>
+    /// <summary>Routes of identity: OTP.</summary>
     public static class OtpApi
     {
         private static readonly TimeSpan OtpLifetime = TimeSpan.FromMinutes(5);

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 06 recovery slips: the bills of a date range, their export and one bill's details.</summary>
+    /// <summary>Routes of recovery slips: the bills of a date range, their export and one bill's details.</summary>
     public static class RecoverySlipsApi
     {
         public static void Map(RouteGroupBuilder api)

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 04 saving accounts: a member's saving accounts and an account's statement.</summary>
+    /// <summary>Routes of saving accounts: a member's saving accounts and an account's statement.</summary>
     public static class SavingAccountsApi
     {
         private static readonly CultureInfo EnUs = new CultureInfo("en-US");

@@ -8,7 +8,7 @@ using SelviNex.Shared.Wrapper;
 
 namespace SelviNex.Server.Api
 {
-    /// <summary>Routes of area 02: day close, lookup tables, members by branch, interest rates.</summary>
+    /// <summary>Routes: day close, lookup tables, members by branch, interest rates.</summary>
     public static class SharedApi
     {
         private static readonly string[] NepaliMonths = { "Baishakh", "Jestha", "Ashadh", "Shrawan", "Bhadra", "Ashwin", "Kartik", "Mangsir", "Poush", "Magh", "Falgun", "Chaitra" };

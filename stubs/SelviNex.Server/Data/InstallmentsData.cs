@@ -1,6 +1,6 @@
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 05 installments: the members' running loans and their receipts.</summary>
+    /// <summary>Seed rows of installments: the members' running loans and their receipts.</summary>
     public class InstallmentsData
     {
         public List<InstallmentLoanRow> Loans { get; set; } = new List<InstallmentLoanRow>();

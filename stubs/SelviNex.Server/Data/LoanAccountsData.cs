@@ -1,6 +1,6 @@
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 03 loan accounts.</summary>
+    /// <summary>Seed rows of loan accounts.</summary>
     public class LoanAccountsData
     {
         public List<LoanRow> Loans { get; set; } = new List<LoanRow>();

@@ -3,7 +3,7 @@ using SelviNex.Application.Responses.Priority;
 
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 07 loan payment requests.</summary>
+    /// <summary>Seed rows of loan payment requests.</summary>
     public class LoanPaymentRequestsData
     {
         /// <summary>The account heads (the loan products the current installments carry as Acc_Head) in the order they are settled.</summary>

@@ -1,6 +1,6 @@
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 08 manual activation.</summary>
+    /// <summary>Seed rows of manual activation.</summary>
     public class ManualActivationData
     {
         public List<ActivationRow> Activations { get; set; } = new List<ActivationRow>();

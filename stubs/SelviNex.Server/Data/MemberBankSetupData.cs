@@ -4,7 +4,7 @@ using SelviNex.Application.Responses.StaticVariable;
 
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 09 member bank setup.</summary>
+    /// <summary>Seed rows of member bank setup.</summary>
     public class MemberBankSetupData
     {
         public List<GetBankList> Banks { get; set; } = new List<GetBankList>();

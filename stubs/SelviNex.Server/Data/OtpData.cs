@@ -1,6 +1,6 @@
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 10 identity: OTP.</summary>
+    /// <summary>Seed rows of identity: OTP.</summary>
     public class OtpData
     {
         /// <summary>The last OTP given for each phone number, kept for the verify call.</summary>

@@ -1,6 +1,6 @@
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 06 recovery slips: the recovery receipts (bills) members paid.</summary>
+    /// <summary>Seed rows of recovery slips: the recovery receipts (bills) members paid.</summary>
     public class RecoverySlipsData
     {
         public List<BillRow> Bills { get; set; } = new List<BillRow>();

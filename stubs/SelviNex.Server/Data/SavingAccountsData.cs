@@ -1,6 +1,6 @@
 namespace SelviNex.Server.Data
 {
-    /// <summary>Seed rows of area 04 saving accounts.</summary>
+    /// <summary>Seed rows of saving accounts.</summary>
     public class SavingAccountsData
     {
         public List<SavingAccountRow> Accounts { get; set; } = new List<SavingAccountRow>();
