@@ -30,50 +30,50 @@ public class ValidateDayClose : ComponentBase
     /// renders. Keep each one constant and unique, and never compute or reuse one when editing this
     /// tree.
     /// </summary>
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<MudDialog>(0);
-        __builder.AddAttribute(1, "TitleContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-            __builder2.OpenComponent<MudText>(2);
-            __builder2.AddAttribute(3, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Typo.h5));
-            __builder2.AddAttribute(4, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                __builder3.OpenComponent<MudIcon>(5);
+        builder.OpenComponent<MudDialog>(0);
+        builder.AddAttribute(1, "TitleContent", (Microsoft.AspNetCore.Components.RenderFragment)((title) => {
+            title.OpenComponent<MudText>(2);
+            title.AddAttribute(3, "Typo", Typo.h5);
+            title.AddAttribute(4, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((text) => {
+                text.OpenComponent<MudIcon>(5);
                 // Icon holds raw SVG markup, not an icon name, and MudIcon places it inside its
                 // own svg element.
-                __builder3.AddAttribute(6, "Icon", "<g><rect fill=\u0022none\u0022 height=\u002224\u0022 width=\u002224\u0022/></g><g><g><path d=\u0022M14.17,13.71l1.4-2.42c0.09-0.15,0.05-0.34-0.08-0.45l-1.48-1.16c0.03-0.22,0.05-0.45,0.05-0.68s-0.02-0.46-0.05-0.69 l1.48-1.16c0.13-0.11,0.17-0.3,0.08-0.45l-1.4-2.42c-0.09-0.15-0.27-0.21-0.43-0.15L12,4.83c-0.36-0.28-0.75-0.51-1.18-0.69 l-0.26-1.85C10.53,2.13,10.38,2,10.21,2h-2.8C7.24,2,7.09,2.13,7.06,2.3L6.8,4.15C6.38,4.33,5.98,4.56,5.62,4.84l-1.74-0.7 c-0.16-0.06-0.34,0-0.43,0.15l-1.4,2.42C1.96,6.86,2,7.05,2.13,7.16l1.48,1.16C3.58,8.54,3.56,8.77,3.56,9s0.02,0.46,0.05,0.69 l-1.48,1.16C2,10.96,1.96,11.15,2.05,11.3l1.4,2.42c0.09,0.15,0.27,0.21,0.43,0.15l1.74-0.7c0.36,0.28,0.75,0.51,1.18,0.69 l0.26,1.85C7.09,15.87,7.24,16,7.41,16h2.8c0.17,0,0.32-0.13,0.35-0.3l0.26-1.85c0.42-0.18,0.82-0.41,1.18-0.69l1.74,0.7 C13.9,13.92,14.08,13.86,14.17,13.71z M8.81,11c-1.1,0-2-0.9-2-2c0-1.1,0.9-2,2-2s2,0.9,2,2C10.81,10.1,9.91,11,8.81,11z\u0022/><path d=\u0022M21.92,18.67l-0.96-0.74c0.02-0.14,0.04-0.29,0.04-0.44c0-0.15-0.01-0.3-0.04-0.44l0.95-0.74 c0.08-0.07,0.11-0.19,0.05-0.29l-0.9-1.55c-0.05-0.1-0.17-0.13-0.28-0.1l-1.11,0.45c-0.23-0.18-0.48-0.33-0.76-0.44l-0.17-1.18 C18.73,13.08,18.63,13,18.53,13h-1.79c-0.11,0-0.21,0.08-0.22,0.19l-0.17,1.18c-0.27,0.12-0.53,0.26-0.76,0.44l-1.11-0.45 c-0.1-0.04-0.22,0-0.28,0.1l-0.9,1.55c-0.05,0.1-0.04,0.22,0.05,0.29l0.95,0.74c-0.02,0.14-0.03,0.29-0.03,0.44 c0,0.15,0.01,0.3,0.03,0.44l-0.95,0.74c-0.08,0.07-0.11,0.19-0.05,0.29l0.9,1.55c0.05,0.1,0.17,0.13,0.28,0.1l1.11-0.45 c0.23,0.18,0.48,0.33,0.76,0.44l0.17,1.18c0.02,0.11,0.11,0.19,0.22,0.19h1.79c0.11,0,0.21-0.08,0.22-0.19l0.17-1.18 c0.27-0.12,0.53-0.26,0.75-0.44l1.12,0.45c0.1,0.04,0.22,0,0.28-0.1l0.9-1.55C22.03,18.86,22,18.74,21.92,18.67z M17.63,18.83 c-0.74,0-1.35-0.6-1.35-1.35s0.6-1.35,1.35-1.35s1.35,0.6,1.35,1.35S18.37,18.83,17.63,18.83z\u0022/></g></g>");
-                __builder3.AddAttribute(7, "Class", "mr-3 mb-n1");
-                __builder3.CloseComponent();
-                __builder3.AddMarkupContent(8, "\r\n            ");
-                __builder3.OpenElement(9, "b");
+                text.AddAttribute(6, "Icon", "<g><rect fill=\u0022none\u0022 height=\u002224\u0022 width=\u002224\u0022/></g><g><g><path d=\u0022M14.17,13.71l1.4-2.42c0.09-0.15,0.05-0.34-0.08-0.45l-1.48-1.16c0.03-0.22,0.05-0.45,0.05-0.68s-0.02-0.46-0.05-0.69 l1.48-1.16c0.13-0.11,0.17-0.3,0.08-0.45l-1.4-2.42c-0.09-0.15-0.27-0.21-0.43-0.15L12,4.83c-0.36-0.28-0.75-0.51-1.18-0.69 l-0.26-1.85C10.53,2.13,10.38,2,10.21,2h-2.8C7.24,2,7.09,2.13,7.06,2.3L6.8,4.15C6.38,4.33,5.98,4.56,5.62,4.84l-1.74-0.7 c-0.16-0.06-0.34,0-0.43,0.15l-1.4,2.42C1.96,6.86,2,7.05,2.13,7.16l1.48,1.16C3.58,8.54,3.56,8.77,3.56,9s0.02,0.46,0.05,0.69 l-1.48,1.16C2,10.96,1.96,11.15,2.05,11.3l1.4,2.42c0.09,0.15,0.27,0.21,0.43,0.15l1.74-0.7c0.36,0.28,0.75,0.51,1.18,0.69 l0.26,1.85C7.09,15.87,7.24,16,7.41,16h2.8c0.17,0,0.32-0.13,0.35-0.3l0.26-1.85c0.42-0.18,0.82-0.41,1.18-0.69l1.74,0.7 C13.9,13.92,14.08,13.86,14.17,13.71z M8.81,11c-1.1,0-2-0.9-2-2c0-1.1,0.9-2,2-2s2,0.9,2,2C10.81,10.1,9.91,11,8.81,11z\u0022/><path d=\u0022M21.92,18.67l-0.96-0.74c0.02-0.14,0.04-0.29,0.04-0.44c0-0.15-0.01-0.3-0.04-0.44l0.95-0.74 c0.08-0.07,0.11-0.19,0.05-0.29l-0.9-1.55c-0.05-0.1-0.17-0.13-0.28-0.1l-1.11,0.45c-0.23-0.18-0.48-0.33-0.76-0.44l-0.17-1.18 C18.73,13.08,18.63,13,18.53,13h-1.79c-0.11,0-0.21,0.08-0.22,0.19l-0.17,1.18c-0.27,0.12-0.53,0.26-0.76,0.44l-1.11-0.45 c-0.1-0.04-0.22,0-0.28,0.1l-0.9,1.55c-0.05,0.1-0.04,0.22,0.05,0.29l0.95,0.74c-0.02,0.14-0.03,0.29-0.03,0.44 c0,0.15,0.01,0.3,0.03,0.44l-0.95,0.74c-0.08,0.07-0.11,0.19-0.05,0.29l0.9,1.55c0.05,0.1,0.17,0.13,0.28,0.1l1.11-0.45 c0.23,0.18,0.48,0.33,0.76,0.44l0.17,1.18c0.02,0.11,0.11,0.19,0.22,0.19h1.79c0.11,0,0.21-0.08,0.22-0.19l0.17-1.18 c0.27-0.12,0.53-0.26,0.75-0.44l1.12,0.45c0.1,0.04,0.22,0,0.28-0.1l0.9-1.55C22.03,18.86,22,18.74,21.92,18.67z M17.63,18.83 c-0.74,0-1.35-0.6-1.35-1.35s0.6-1.35,1.35-1.35s1.35,0.6,1.35,1.35S18.37,18.83,17.63,18.83z\u0022/></g></g>");
+                text.AddAttribute(7, "Class", "mr-3 mb-n1");
+                text.CloseComponent();
+                text.AddMarkupContent(8, "\r\n            ");
+                text.OpenElement(9, "b");
                 // The literal, including its trailing period, is the lookup key in the resources
                 // for Logout. When no entry exists, the key text itself is shown.
-                __builder3.AddContent(10, ((Microsoft.Extensions.Localization.IStringLocalizer)localizer)["Conflicting Operation Dates."]);
-                __builder3.CloseElement();
+                text.AddContent(10, localizer["Conflicting Operation Dates."]);
+                text.CloseElement();
             }));
-            __builder2.CloseComponent();
+            title.CloseComponent();
         }));
-        __builder.AddAttribute(11, "DialogContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-            __builder2.OpenComponent<MudText>(12);
-            __builder2.AddAttribute(13, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
+        builder.AddAttribute(11, "DialogContent", (Microsoft.AspNetCore.Components.RenderFragment)((content) => {
+            content.OpenComponent<MudText>(12);
+            content.AddAttribute(13, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((text) => {
                 // A null ContentText renders no text and does not fail.
-                __builder3.AddContent(14, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(ContentText));
+                text.AddContent(14, ContentText);
             }));
-            __builder2.CloseComponent();
+            content.CloseComponent();
         }));
-        __builder.AddAttribute(15, "DialogActions", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-            __builder2.OpenComponent<MudButton>(16);
+        builder.AddAttribute(15, "DialogActions", (Microsoft.AspNetCore.Components.RenderFragment)((actions) => {
+            actions.OpenComponent<MudButton>(16);
             // If the caller sets no Color, the button gets the enum's default value.
-            __builder2.AddAttribute(17, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Color));
-            __builder2.AddAttribute(18, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Variant.Filled));
+            actions.AddAttribute(17, "Color", Color);
+            actions.AddAttribute(18, "Variant", Variant.Filled);
             // With this as the receiver, the component re-renders once the whole Submit task,
             // including the awaited Logout, completes.
-            __builder2.AddAttribute(19, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Func<Task>(Submit))));
-            __builder2.AddAttribute(20, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                __builder3.AddContent(21, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(ButtonText));
+            actions.AddAttribute(19, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new Func<Task>(Submit)));
+            actions.AddAttribute(20, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((text) => {
+                text.AddContent(21, ButtonText);
             }));
-            __builder2.CloseComponent();
+            actions.CloseComponent();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     /// <summary>
