@@ -98,8 +98,8 @@ namespace SelviNex.Client.Pages.Authentication
                 PHONENO = PhoneNumber,
                 // The server that sends the SMS adds the OTP it made for this phone.
                 SMS= "Your verification OTP code is : ",
-                MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString(),
-                CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString(),
+                MEETINGDATE = DateTime.Now.Date.ToShortDateString(),
+                CREATEDDATE = DateTime.Now.Date.ToShortDateString(),
                 BRANCH_ID = 0,
                 CENTERCODE = "",
                 STATUS = "false"
@@ -113,9 +113,9 @@ namespace SelviNex.Client.Pages.Authentication
 
             };
 
-            var response1 = await UserManager.RegistrationOTP(request);
+            var response = await UserManager.RegistrationOTP(request);
 
-            if (response1.Message == "Phone Number Verified")
+            if (response.Message == "Phone Number Verified")
             {
                 var otpResult = await UserManager.OTPCHECK(otpRequest);
 
@@ -135,7 +135,7 @@ namespace SelviNex.Client.Pages.Authentication
             else
             {
 
-                _snackBar.Add(response1.Message, Severity.Error);
+                _snackBar.Add(response.Message, Severity.Error);
 
             }
         }

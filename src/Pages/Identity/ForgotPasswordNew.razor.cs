@@ -64,26 +64,26 @@ namespace SelviNex.Client.Pages.Identity
         /// </summary>
         private async Task SubmitAsync()
         {
-            var response0 = await UserManager.CheckUserAvailability(_ForgotPasswordUserModel);
-            if (response0.Message == "OK")
+            var availability = await UserManager.CheckUserAvailability(_ForgotPasswordUserModel);
+            if (availability.Message == "OK")
             {
-                List<Jsondata> items1 = new List<Jsondata>();
-                Jsondata item1 = new Jsondata();
-                item1.COMPANYCODE = "eldania";
-                item1.MEMBERNO = "";
-                item1.PHONENO = _ForgotPasswordUserModel.PhoneNumber;
+                List<Jsondata> items = new List<Jsondata>();
+                Jsondata item = new Jsondata();
+                item.COMPANYCODE = "eldania";
+                item.MEMBERNO = "";
+                item.PHONENO = _ForgotPasswordUserModel.PhoneNumber;
                 // The server that sends the SMS adds the OTP it made for this phone.
-                item1.SMS = "Your verification OTP code is : ";
-                item1.MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString();
-                item1.CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString();
-                item1.BRANCH_ID = 0;
-                item1.CENTERCODE = "";
-                item1.STATUS = "false";
-                items1.Add(item1);
+                item.SMS = "Your verification OTP code is : ";
+                item.MEETINGDATE = DateTime.Now.Date.ToShortDateString();
+                item.CREATEDDATE = DateTime.Now.Date.ToShortDateString();
+                item.BRANCH_ID = 0;
+                item.CENTERCODE = "";
+                item.STATUS = "false";
+                items.Add(item);
 
-                SmsOtpRequestModel model1 = new SmsOtpRequestModel
+                SmsOtpRequestModel otpRequest = new SmsOtpRequestModel
                 {
-                    jsondata = items1,
+                    jsondata = items,
                     companycode = "31"
                 };
 
@@ -94,8 +94,8 @@ namespace SelviNex.Client.Pages.Identity
                 }
                 else if (response.Message == "Phone Number Verified")
                 {
-                    var response1 = await UserManager.OTPCHECK(model1);
-                    if (response1.Message == "SUCCESS")
+                    var otpResult = await UserManager.OTPCHECK(otpRequest);
+                    if (otpResult.Message == "SUCCESS")
                     {
                         _snackBar.Add("OTP SEND", Severity.Success);
                         _navigationManager.NavigateTo("ForgotPasswordOtpcheck/" + _ForgotPasswordUserModel.ClientId + "/" + _ForgotPasswordUserModel.PhoneNumber);

@@ -50,30 +50,30 @@ namespace SelviNex.Client.Pages.Identity
             request.ClientId = ClientId;
             request.PhoneNumber = PhoneNumber;
 
-            List<Jsondata> jsondata1 = new List<Jsondata>();
+            List<Jsondata> items = new List<Jsondata>();
             Jsondata smsRequest = new Jsondata();
             smsRequest.COMPANYCODE = "eldania";
             smsRequest.MEMBERNO = "";
             smsRequest.PHONENO = PhoneNumber;
             // The server that sends the SMS adds the OTP it made for this phone.
             smsRequest.SMS = "Your verification OTP code is : ";
-            smsRequest.MEETINGDATE = DateTime.Now.Date.ToShortDateString().ToString();
-            smsRequest.CREATEDDATE = DateTime.Now.Date.ToShortDateString().ToString();
+            smsRequest.MEETINGDATE = DateTime.Now.Date.ToShortDateString();
+            smsRequest.CREATEDDATE = DateTime.Now.Date.ToShortDateString();
             smsRequest.BRANCH_ID = 0;
             smsRequest.CENTERCODE = "";
             smsRequest.STATUS = "false";
-            jsondata1.Add(smsRequest);
+            items.Add(smsRequest);
 
 
             SmsOtpRequestModel model = new SmsOtpRequestModel();
-            model.jsondata = jsondata1;
+            model.jsondata = items;
             model.companycode = "31";
 
             var response = await UserManager.ForgotPasswordOTP(request);
             if (response.Message == "Phone Number Verified")
             {
-                var responseNew = await UserManager.OTPCHECK(model);
-                if (responseNew.Message == "SUCCESS")
+                var otpResult = await UserManager.OTPCHECK(model);
+                if (otpResult.Message == "SUCCESS")
                 {
                     _snackBar.Add("OTP SEND", Severity.Success);
                 }

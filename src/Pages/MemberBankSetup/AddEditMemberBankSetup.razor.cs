@@ -244,8 +244,8 @@ namespace SelviNex.Client.Pages.MemberBankSetup
             await GetBankList();
 
             HubConnection = HubConnection.TryInitialize(_navigationManager);
-            var _checkBankValid = await StaticVariableManager.GetByNameAsync("BANK_VALIDATION_THRESHOLD");
-            MatchThreshold = decimal.Parse(_checkBankValid.Data.Value.ToString());
+            var thresholdSetting = await StaticVariableManager.GetByNameAsync("BANK_VALIDATION_THRESHOLD");
+            MatchThreshold = decimal.Parse(thresholdSetting.Data.Value.ToString());
             if (HubConnection.State == HubConnectionState.Disconnected)
             {
                 await HubConnection.StartAsync();

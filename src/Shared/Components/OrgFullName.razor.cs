@@ -52,11 +52,11 @@ namespace SelviNex.Client.Shared.Components
 
         int UserType;
 
-        private bool _canCreateBranch;
-        private bool _canEditBranch;
-        private bool _canDeleteBranch;
-        private bool _canExportBranch;
-        private bool _canSearchBranch;
+        private bool _canCreateHome;
+        private bool _canEditHome;
+        private bool _canDeleteHome;
+        private bool _canExportHome;
+        private bool _canSearchHome;
 
         [Inject]
         private GlobalVariable _globalVariable { get; set; }
@@ -108,17 +108,17 @@ namespace SelviNex.Client.Shared.Components
         /// <summary>
         /// Reads the user's claims and permissions, then loads the header data. The claim reads and
         /// the load both use the principal from the authentication manager, so they must come after
-        /// line 110.
+        /// the CurrentUser call.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
             Visible = false;
             _currentUser = await _authenticationManager.CurrentUser();
-            _canCreateBranch = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Create")).Succeeded;
-            _canEditBranch = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Edit")).Succeeded;
-            _canDeleteBranch = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Delete")).Succeeded;
-            _canExportBranch = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Export")).Succeeded;
-            _canSearchBranch = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Search")).Succeeded;
+            _canCreateHome = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Create")).Succeeded;
+            _canEditHome = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Edit")).Succeeded;
+            _canDeleteHome = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Delete")).Succeeded;
+            _canExportHome = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Export")).Succeeded;
+            _canSearchHome = (await _authorizationService.AuthorizeAsync(_currentUser, "Home.Search")).Succeeded;
 
             UserTypeId = _currentUser.Claims
             .Where(x => x.Type == "UserTypeId")
@@ -146,7 +146,7 @@ namespace SelviNex.Client.Shared.Components
             var user = authState.User;
             ClientId = user.GetClientId();
             var userId = user.GetUserId();
-            var data = await _accountManager.GetProfilePictureAsync(userId);
+            await _accountManager.GetProfilePictureAsync(userId);
 
             // A blank client id means the user is not tied to an organisation, so the header uses
             // the user's own claims. Otherwise the organisation details are fetched with that id.
