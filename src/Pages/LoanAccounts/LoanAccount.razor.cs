@@ -102,7 +102,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
         private decimal TotalRemainingAmount;
         private decimal TotalRevolvingAmount;
         private decimal TotalAmount;
-        public int value;
+        public int serialNumber;
         private string BranchId;
         private string MemberId;
         private string ClientId;
@@ -134,7 +134,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             _canDeleteLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Delete")).Succeeded;
             _canExportLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Export")).Succeeded;
             _canSearchLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Search")).Succeeded;
-            value = 1;
+            serialNumber = 1;
             UserTypeId = _currentUser.Claims.Where(c => c.Type == "UserTypeId").Select(c => c.Value).SingleOrDefault();
             // User type 3 is tied to one member. Branch and member both come from claims, with the
             // ClientId claim used as MemberId, and the list loads at once with no search step.
@@ -208,7 +208,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // Clearing _loaded makes BuildRenderTree show only the spinner until the fetch
             // finishes.
             _loaded = false;
-            value = 1;
+            serialNumber = 1;
             // Rows, totals and the SN counter are reset before each fetch, so a new search neither
             // shows nor adds to the previous member's figures.
             _LoanList = new();
@@ -228,8 +228,8 @@ namespace SelviNex.Client.Pages.LoanAccounts
                     // changes the rows in _LoanList.
                     _LoanList.ToList().ForEach(x =>
                     {
-                        x.SN = value;
-                        value++;
+                        x.SN = serialNumber;
+                        serialNumber++;
                         // Date is filled from IssueDate because the row template casts Date to
                         // DateTime when it renders the issued-date cell.
                         x.Date = x.IssueDate;
@@ -283,7 +283,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // The backdrop click is disabled and there is no close button, so the dialog closes
             // only through its own controls.
             var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
-            var result = await _dialogService.Show<LoanStatement>(_localizer[""], parameters, options).Result;
+            await _dialogService.Show<LoanStatement>(_localizer[""], parameters, options).Result;
         }
 
         public async Task ViewProjection(string LoanNo)
@@ -295,7 +295,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             parameters.Add(nameof(LoanStatement.MemberId), MemberId);
             parameters.Add(nameof(LoanStatement.LoanNo), LoanNo);
             var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
-            var result = await _dialogService.Show<LoanProjection>(_localizer[""], parameters, options).Result;
+            await _dialogService.Show<LoanProjection>(_localizer[""], parameters, options).Result;
         }
         public async Task ViewLoanDisbursment(string LoanNo)
         {
@@ -305,7 +305,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             parameters.Add(nameof(LoanStatement.MemberId), MemberId);
             parameters.Add(nameof(LoanStatement.LoanNo), LoanNo);
             var options = new DialogOptions { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
-            var result = await _dialogService.Show<LoanDisbursment>(_localizer[""], parameters, options).Result;
+            await _dialogService.Show<LoanDisbursment>(_localizer[""], parameters, options).Result;
         }
         private async Task GetMemberbyBranch(string BranchId)
         {

@@ -95,7 +95,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
 
             // These headers go to PrintComponent. The on-screen table writes the same four names
             // separately, so the two lists must be kept in step.
-            var neList = new List<HeaderName>
+            var headerNames = new List<HeaderName>
             {
                 new HeaderName {Name = "SN"},
                 new HeaderName {Name = "Payment Date"},
@@ -105,7 +105,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             };
             // AddRange appends to the existing list. Running this method a second time on the same
             // instance would double the print headers.
-            _headerNameList.AddRange(neList);
+            _headerNameList.AddRange(headerNames);
             _loaded = true;
         }
 

@@ -54,12 +54,12 @@ namespace SelviNex.Client.Pages.LoanAccounts
         [Inject] private IAuthenticationManager _authenticationManager { get; set; }
 
         private ClaimsPrincipal _currentUser;
-        private bool _canCreateloanRequest;
-        private bool _canEditloanRequest;
-        private bool _canDeleteloanRequest;
-        private bool _canExportloanRequest;
-        private bool _canSearchloanRequest;
-        private bool _canMorePayLoanRequest;
+        private bool _canCreateLoanStatement;
+        private bool _canEditLoanStatement;
+        private bool _canDeleteLoanStatement;
+        private bool _canExportLoanStatement;
+        private bool _canSearchLoanStatement;
+        private bool _canMorePayLoanStatement;
         private List<HeaderName> _headerNameList { get; set; } = new List<HeaderName>();
         private bool _loaded;
         private decimal IssuedAmount;
@@ -85,12 +85,12 @@ namespace SelviNex.Client.Pages.LoanAccounts
             _currentUser = await _authenticationManager.CurrentUser();
             // Each permission comes from its own policy check against the current user, and every
             // check is awaited before the schedule is requested.
-            _canCreateloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Create")).Succeeded;
-            _canEditloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Edit")).Succeeded;
-            _canDeleteloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Delete")).Succeeded;
-            _canExportloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Export")).Succeeded;
-            _canSearchloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Search")).Succeeded;
-            _canMorePayLoanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.MorePay")).Succeeded;
+            _canCreateLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Create")).Succeeded;
+            _canEditLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Edit")).Succeeded;
+            _canDeleteLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Delete")).Succeeded;
+            _canExportLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Export")).Succeeded;
+            _canSearchLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Search")).Succeeded;
+            _canMorePayLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.MorePay")).Succeeded;
             // The hub connection is started only when it is disconnected, so reopening the dialog
             // over a connection that is already running does not start it a second time.
             HubConnection = HubConnection.TryInitialize(_navigationManager);
@@ -122,12 +122,12 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // instead of keeping values from an earlier schedule.
             PrincipalReduction = 0;
             DueAmount = 0;
-            var messages = await loanAccountManager.GetLoanProjection(LoanNo);
+            var response = await loanAccountManager.GetLoanProjection(LoanNo);
             // On failure the schedule object keeps its previous value, which starts as an empty
             // response, and no message is shown to the user.
-            if (messages.Succeeded)
+            if (response.Succeeded)
             {
-                loanProjection = messages.Data;
+                loanProjection = response.Data;
                 // The totals are computed once when the schedule loads and are then shown by the
                 // footer; the interest total is the exception and is summed again on every render.
                 PrincipalReduction = loanProjection.loanProjectionList.Sum(x => x.PReduction);
@@ -180,8 +180,7 @@ namespace SelviNex.Client.Pages.LoanAccounts
             // The pattern groups the first three digits and then every two, so 12345678.9 renders
             // as 1,23,45,678.90; the group-size arrays above repeat the same 3-then-2 rule for the
             // format info.
-            var formattedNumber = value.ToString("#,##,##0.00", formatInfo);
-            return formattedNumber;
+            return value.ToString("#,##,##0.00", formatInfo);
         }
 
         private const string PrintIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 8H5c-1.66 0-3 1.34-3 3v6h4v4h12v-4h4v-6c0-1.66-1.34-3-3-3zm-3 11H8v-5h8v5zm3-7c-.55 0-1-.45-1-1s.45-1 1-1 1 .45 1 1-.45 1-1 1zm-1-9H6v4h12V3z\"/>";

@@ -65,17 +65,17 @@ namespace SelviNex.Client.Pages.LoanAccounts
         #region Permission
         private ClaimsPrincipal _currentUser;
 
-        private bool _canCreateloanRequest;
+        private bool _canCreateLoanStatement;
 
-        private bool _canEditloanRequest;
+        private bool _canEditLoanStatement;
 
-        private bool _canDeleteloanRequest;
+        private bool _canDeleteLoanStatement;
 
-        private bool _canExportloanRequest;
+        private bool _canExportLoanStatement;
 
-        private bool _canSearchloanRequest;
+        private bool _canSearchLoanStatement;
 
-        private bool _canMorePayLoanRequest;
+        private bool _canMorePayLoanStatement;
         #endregion
 
         private bool _loaded;
@@ -93,12 +93,12 @@ namespace SelviNex.Client.Pages.LoanAccounts
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
-            _canCreateloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Create")).Succeeded;
-            _canEditloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Edit")).Succeeded;
-            _canDeleteloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Delete")).Succeeded;
-            _canExportloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Export")).Succeeded;
-            _canSearchloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Search")).Succeeded;
-            _canMorePayLoanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.MorePay")).Succeeded;
+            _canCreateLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Create")).Succeeded;
+            _canEditLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Edit")).Succeeded;
+            _canDeleteLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Delete")).Succeeded;
+            _canExportLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Export")).Succeeded;
+            _canSearchLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.Search")).Succeeded;
+            _canMorePayLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanStatement.MorePay")).Succeeded;
 
             HubConnection = HubConnection.TryInitialize(_navigationManager);
 

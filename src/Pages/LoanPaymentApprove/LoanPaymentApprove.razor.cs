@@ -151,7 +151,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
         private string UserTypeId;
         private string ImagePath;
         private int status;
-        private string Check;
+        private string LoanPaymentStatus;
         private decimal TotalAmount;
         private decimal TotalBalance;
         private string CurrentUserId { get; set; }
@@ -170,8 +170,8 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             // The core-banking day-close date must equal the OPDate claim. If it does not, the
             // user is sent to sign out and nothing else loads. DateTime.Parse throws when the
             // claim is missing or cannot be parsed.
-            var result3 = await validateDayClose.GetDayCloseLogs(BranchId);
-            if (result3.Data != DateTime.Parse(OPDate))
+            var dayCloseResult = await validateDayClose.GetDayCloseLogs(BranchId);
+            if (dayCloseResult.Data != DateTime.Parse(OPDate))
             {
                 ValidateDayCloseSignOut();
                 return;
@@ -330,7 +330,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
                 // FirstOrDefault returns null when no request has this Id, so the Status read on
                 // the next line requires a match.
                 _LoanPayment = _LoanPaymentList.FirstOrDefault();
-                Check = _LoanPayment.Status;
+                LoanPaymentStatus = _LoanPayment.Status;
                 // A non-zero saving amount marks the request as paid from savings, which also
                 // switches the right-hand panel to the saving table.
                 if (_LoanPayment.SavingAmount != 0)
@@ -408,7 +408,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             parameters.Add("ImagePath", ImagePath);
             var options = new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Medium, FullWidth = true, BackdropClick = false };
             var dialog = _dialogService.Show<ViewImage>(_localizer["Image"], parameters, options);
-            var result = await dialog.Result;
+            await dialog.Result;
         }
 
         /// <summary>
@@ -417,29 +417,29 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
         /// </summary>
         public async Task ApproveRequest()
         {
-            var result3 = await validateDayClose.GetDayCloseLogs(BranchId);
-            if (result3.Data != DateTime.Parse(OPDate))
+            var dayCloseResult = await validateDayClose.GetDayCloseLogs(BranchId);
+            if (dayCloseResult.Data != DateTime.Parse(OPDate))
             {
                 ValidateDayCloseSignOut();
                 return;
             }
 
-            var dialog3 = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(_localizer["Do You Want to Approve?"]) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, BackdropClick = false });
-            var result23 = await dialog3.Result;
-            if (!result23.Canceled)
+            var dialog = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(_localizer["Do You Want to Approve?"]) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, BackdropClick = false });
+            var dialogResult = await dialog.Result;
+            if (!dialogResult.Canceled)
             {
                 // Clearing _loaded shows the spinner beside the Approve button while the call is
                 // pending.
                 _loaded = false;
-                status = 2;
-                var result4 = await loanPaymentApproveManager.ApproveAsync(Id);
+                status = (int)Status.APPROVED;
+                var result = await loanPaymentApproveManager.ApproveAsync(Id);
                 _loaded = true;
 
-                if (result4.Succeeded)
+                if (result.Succeeded)
                 {
                     // Success is signalled per message. Only a message of exactly "OK" closes the
                     // dialog, and any other message is shown as an error.
-                    foreach (var message in result4.Messages)
+                    foreach (var message in result.Messages)
                     {
                         if (message == "OK")
                         {
@@ -454,7 +454,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
                 }
                 else
                 {
-                    foreach (var message in result4.Messages)
+                    foreach (var message in result.Messages)
                     {
                         _snackBar.Add(message, Severity.Error);
                     }
@@ -469,11 +469,11 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
         private async Task RejectLoanRequest()
         {
             // Status 3 is sent as the reject status, and 2 is set on approve.
-            status = 3;
+            status = (int)Status.REJECTED;
             var Reject = _localizer["Do You Want to Reject?"];
-            var dialog3 = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(Reject) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, BackdropClick = false });
-            var result23 = await dialog3.Result;
-            if (!result23.Canceled)
+            var dialog = _dialogService.Show<SaveConfirmation>(_localizer["Save"], new DialogParameters { { nameof(SaveConfirmation.ContentText), string.Format(Reject) } }, new DialogOptions { CloseButton = true, MaxWidth = MaxWidth.Small, FullWidth = true, BackdropClick = false });
+            var dialogResult = await dialog.Result;
+            if (!dialogResult.Canceled)
             {
                 var result = await loanPaymentRequestManager.RejectLoanPaymentRequest(int.Parse(Id),status);
                 if (result.Succeeded)
@@ -796,7 +796,7 @@ namespace SelviNex.Client.Pages.LoanPaymentApprove
             builder.CloseComponent();
             // Approve and Reject are shown only for pending requests and user type 1. int.Parse
             // requires the UserTypeId claim to be present and numeric.
-            if (Check == "Pending" && int.Parse(UserTypeId) == 1)
+            if (LoanPaymentStatus == "Pending" && int.Parse(UserTypeId) == 1)
             {
                 AddActionItem(builder, 2, 1, null, Color.Primary, ApproveRequest, "Approve");
                 if (!_loaded)

@@ -163,7 +163,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         private string ImagePath;
         #endregion
         private int status = 0;
-        private string Check;
+        private string LoanPaymentStatus;
 
         bool _loaded;
         private bool _canCreateloanRequest;
@@ -203,13 +203,13 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
 
             BranchId = _currentUser.Claims.Where(c => c.Type == "BranchId").Select(c => c.Value).SingleOrDefault();
             OPDate = _currentUser.Claims.Where(c => c.Type == "OPDate").Select(c => c.Value).SingleOrDefault();
-            var IsValidDay = await validateDayClose.GetDayCloseLogs(BranchId);
+            var dayCloseResult = await validateDayClose.GetDayCloseLogs(BranchId);
 
             // The business date from the day-close log must equal the OPDate claim. Otherwise the
             // user gets a blocking sign-out dialog and nothing else is loaded. Because of the
             // early return, _loaded stays false and the spinner remains. DateTime.Parse throws if
             // the claim is missing or unparsable.
-            if (IsValidDay.Data != DateTime.Parse(OPDate))
+            if (dayCloseResult.Data != DateTime.Parse(OPDate))
             {
                 ValidateDayCloseSignOut();
 
@@ -341,12 +341,12 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         #region GetAmountFromSaving 
         public async Task GetAmountFromSaving()
         {
-            var GetAmount = await loanPaymentApproveManager.GetAmountFromSaving(Id);
-            if (GetAmount.Succeeded)
+            var response = await loanPaymentApproveManager.GetAmountFromSaving(Id);
+            if (response.Succeeded)
             {
-                if (GetAmount.Data != null)
+                if (response.Data != null)
                 {
-                    _amountfromsavinglist = GetAmount.Data.ToList();
+                    _amountfromsavinglist = response.Data.ToList();
                 }
             }
             else
@@ -391,7 +391,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 _LoanPayment = _LoanPaymentList.FirstOrDefault();
                 // The Approve and Reject buttons appear only while this status is "Pending" and
                 // the user's UserTypeId claim is 1.
-                Check = _LoanPayment.Status;
+                LoanPaymentStatus = _LoanPayment.Status;
                 // A nonzero SavingAmount marks the request as paid from savings. This decides
                 // whether the savings balances are added in Priority, and whether the markup shows
                 // the saving table or the payment and banking tables.
@@ -489,7 +489,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 BackdropClick = false
             };
 
-            var result = await _dialogService.Show<Pages.LoanPaymentApprove.ViewImage>(@_localizer["Receipt"], parameters, options).Result;
+            await _dialogService.Show<Pages.LoanPaymentApprove.ViewImage>(@_localizer["Receipt"], parameters, options).Result;
 
         }
         #endregion
@@ -500,9 +500,9 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
 
             // The date check is repeated here because the core banking date may have moved on
             // while the dialog was open. Approval must not post against a stale business date.
-            var IsValidDay = await validateDayClose.GetDayCloseLogs(BranchId);
+            var dayCloseResult = await validateDayClose.GetDayCloseLogs(BranchId);
 
-            if (IsValidDay.Data != DateTime.Parse(OPDate))
+            if (dayCloseResult.Data != DateTime.Parse(OPDate))
             {
                 ValidateDayCloseSignOut();
 
@@ -523,8 +523,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 FullWidth = true,
                 BackdropClick = false
             };
-            var dialog = await _dialogService.Show<SaveConfirmation>(@_localizer["Save"], parameters, options).Result;
-            if (!dialog.Canceled)
+            var dialogResult = await _dialogService.Show<SaveConfirmation>(@_localizer["Save"], parameters, options).Result;
+            if (!dialogResult.Canceled)
             {
                 // The spinner shows while the approval call runs. _loaded is restored before the
                 // result is examined.
@@ -539,9 +539,9 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                     // A successful result can still carry error messages. Only the literal message
                     // "OK" counts as approved and closes the dialog, and every other message is
                     // shown as an error.
-                    foreach (var message1 in result.Messages)
+                    foreach (var resultMessage in result.Messages)
                     {
-                        if (message1 == "OK")
+                        if (resultMessage == "OK")
                         {
                             _snackBar.Add("Successfully Approved", Severity.Success);
 
@@ -549,16 +549,16 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                         }
                         else
                         {
-                            _snackBar.Add(message1, Severity.Error);
+                            _snackBar.Add(resultMessage, Severity.Error);
                         }
                     }
 
                 }
                 else
                 {
-                    foreach (var message1 in result.Messages)
+                    foreach (var resultMessage in result.Messages)
                     {
-                        _snackBar.Add(message1, Severity.Error);
+                        _snackBar.Add(resultMessage, Severity.Error);
                     }
                 }
             }
@@ -587,8 +587,8 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
                 BackdropClick = false
             };
 
-            var dialog = await _dialogService.Show<SaveConfirmation>(@_localizer["Save"], parameters, options).Result;
-            if (!dialog.Canceled)
+            var dialogResult = await _dialogService.Show<SaveConfirmation>(@_localizer["Save"], parameters, options).Result;
+            if (!dialogResult.Canceled)
             {
                 // int.Parse throws if Id is null or not numeric.
                 var result = await loanPaymentRequestManager.RejectLoanPaymentRequest(int.Parse(Id), status);
@@ -617,11 +617,11 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         {
             foreach (var item in _CurrentInstallmentList.CurrentInstallmentList)
             {
-                foreach (var item1 in _priorityList)
+                foreach (var priorityRow in _priorityList)
                 {
-                    if (item.Acc_Head == item1.ACC_Head)
+                    if (item.Acc_Head == priorityRow.ACC_Head)
                     {
-                        item.priority = item1.priority;
+                        item.priority = priorityRow.priority;
                     }
                 }
             }

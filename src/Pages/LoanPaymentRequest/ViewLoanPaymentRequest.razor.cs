@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
+using SelviNex.Application.Enums;
 using SelviNex.Application.Requests;
 using SelviNex.Application.Requests.LoanRequestModel;
 using SelviNex.Application.Responses.ClientInfo;
@@ -82,7 +83,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         private List<MemberByBranchResponseModel> _memberListByBranch { get; set; } = new ();
         public List<HeaderName> _headerNameList { get; set; } = new ();
         private MemberByBranchResponseModel _memberByBranch { get; set; } = new ();
-        private int FilterStatus = 1;
+        private int FilterStatus = (int)Status.PENDING;
         private string MemberId;
         private LoanPaymentRequestModel _loanPaymentRequest = new LoanPaymentRequestModel();
         private string ClientId;
@@ -108,7 +109,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             // appears more than once. Every claim lookup on this page follows that rule.
             UserTypeId = _currentUser.Claims.Where(c => c.Type == "UserTypeId").Select(c => c.Value).SingleOrDefault();
             OPDate = _currentUser.Claims.Where(c => c.Type == "OPDate").Select(c => c.Value).SingleOrDefault();
-            FilterStatus = 1;
+            FilterStatus = (int)Status.PENDING;
             // With no branch in the route, the user's own branch claim is used and the status
             // filter widens to -1, which means all statuses. A branch passed in the route keeps
             // the status filter at 1.
@@ -136,7 +137,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             _canExportLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Export")).Succeeded;
             _canSearchLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Search")).Succeeded;
             
-            StatusId = 1;
+            StatusId = (int)Status.PENDING;
             // These defaults are replaced by the wide bounds in GetPaymentList while IsDateRange
             // is false. They only matter if a range is switched on without reloading first.
             ToDate = DateTime.Now;
@@ -352,13 +353,11 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         /// </summary>
         private async Task LoanPaymentApproveDialog(int Id)
         {
-            var _Id = Id.ToString();
-
             var options = new DialogOptions { MaxWidth = MaxWidth.Large, CloseButton = true, CloseOnEscapeKey = true };
 
-            var paramaters = new DialogParameters { { "Id", _Id }, { "RequestModel", _loanPaymentRequest } };
+            var paramaters = new DialogParameters { { "Id", Id.ToString() }, { "RequestModel", _loanPaymentRequest } };
 
-            var dialog = await _dialogService.Show<LoanPaymentApproveDialog>("", paramaters, options).Result;
+            await _dialogService.Show<LoanPaymentApproveDialog>("", paramaters, options).Result;
 
 
             await GetPaymentList();
@@ -380,7 +379,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
         /// Toggling the range in either direction resets both dates to now. When the range is off,
         /// the next load replaces them with the wide bounds anyway.
         /// </summary>
-        private async Task getDate(bool check)
+        private async Task SetDateRange(bool check)
         {
             IsDateRange = check;
             FromDate = DateTime.Now;
@@ -539,7 +538,7 @@ namespace SelviNex.Client.Pages.LoanPaymentRequest
             {
                 dateRange.OpenComponent<MudCheckBox<bool>>(0);
                 dateRange.AddAttribute(1, "Value", IsDateRange);
-                dateRange.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(getDate)));
+                dateRange.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(SetDateRange)));
                 dateRange.AddAttribute(3, "ChildContent", (RenderFragment)(label => label.AddContent(0, "Date Range")));
                 dateRange.CloseComponent();
             });
