@@ -101,7 +101,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
         private bool DisableTextBox;
         private string BranchName;
         private decimal NetTotal;
-        public int value;
+        public int serialNumber;
         [Inject] private IAccountManager _accountManager { get; set; }
         [Inject] private IAuthenticationManager _authenticationManager { get; set; }
         private ClaimsPrincipal _currentUser;
@@ -146,7 +146,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
             _canDeleteCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "CurrentInstallment.Delete")).Succeeded;
             _canExportCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "CurrentInstallment.Export")).Succeeded;
             _canSearchCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "CurrentInstallment.Search")).Succeeded;
-            value = 1;
+            serialNumber = 1;
             UserTypeId = _currentUser.Claims
                                 .Where(c => c.Type == "UserTypeId")
                                 .Select(c => c.Value).SingleOrDefault();
@@ -189,11 +189,11 @@ namespace SelviNex.Client.Pages.CurrentInstallment
                 await HubConnection.StartAsync();
             }
 
-            var EDate = ConvertNE.ConvertEToNWithDash(DateTime.Parse(OPDate));
+            var nepaliDate = ConvertNE.ConvertEToNWithDash(DateTime.Parse(OPDate));
             // The last three characters of the converted date are dropped before it is shown in
             // the title. The result depends on the exact format that ConvertEToNWithDash returns.
-            EDate = EDate.Remove(EDate.Length - 3);
-            CurrentDate = EDate;
+            nepaliDate = nepaliDate.Remove(nepaliDate.Length - 3);
+            CurrentDate = nepaliDate;
             ViewFront = "Current Installment(" + CurrentDate + ")";
             // This header list only feeds PrintComponent. It includes SN and Payment Date, which
             // the on-screen table does not show.
@@ -216,7 +216,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
                 MaxWidth = MaxWidth.Small,
                 FullWidth = false
             };
-            var dialog = _dialogService.Show<ValidateDayClose>("OK", parameters, options);
+            _dialogService.Show<ValidateDayClose>("OK", parameters, options);
         }
         private async Task GetCurrentInstallment()
         {
@@ -225,7 +225,7 @@ namespace SelviNex.Client.Pages.CurrentInstallment
             // is zeroed before the loop so that a second View click neither shows nor adds onto
             // the figures from the previous fetch.
             _loaded = false;
-            value = 1;
+            serialNumber = 1;
             _CurrentInstallmentList = new();
             TotalRebate = 0;
             TotalFine = 0;
@@ -250,9 +250,9 @@ namespace SelviNex.Client.Pages.CurrentInstallment
                         // not part of it. For example, 1,000.00 + 120.50 + 200.00 + 15.00 gives
                         // 1,335.50.
                         x.NetTotal = x.Principal + x.Interest + x.OverduePrincipal + x.Fine;
-                        // value was reset to 1 above, so serial numbers restart at 1 on every
+                        // serialNumber was reset to 1 above, so serial numbers restart at 1 on every
                         // fetch and follow the order of the server's list.
-                        x.SN = value++;
+                        x.SN = serialNumber++;
                         TotalBalance += x.Balance;
                         TotalInterest += x.Interest;
                         TotalFine += x.Fine;

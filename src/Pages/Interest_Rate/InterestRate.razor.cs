@@ -84,7 +84,7 @@ namespace SelviNex.Client.Pages.Interest_Rate
             _canSearchInterestRate = (await _authorizationService.AuthorizeAsync(_currentUser, "InterestRate.Search")).Succeeded;
             // These names feed the print header and mirror the on-screen column order; keep both
             // in step when adding or reordering columns.
-            List<HeaderName> args = new List<HeaderName>(){
+            List<HeaderName> headerList = new List<HeaderName>(){
                 new HeaderName { Name = "SN"  },
                 new HeaderName { Name = "Product Name"  },
                 new HeaderName { Name = "Interest Rate"  },
@@ -93,7 +93,7 @@ namespace SelviNex.Client.Pages.Interest_Rate
 
             // AddRange appends, so a second initialization on the same instance would duplicate
             // the header names.
-            _headerNameList.AddRange(args);
+            _headerNameList.AddRange(headerList);
 
             // Data must be loaded before _loaded is set, because the markup renders the table only
             // once _loaded is true.

@@ -62,11 +62,11 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
         [Inject] private IAuthenticationManager _authenticationManager { get; set; }
         [Inject] private IValidateDayCloseLogsManager validateDayClose { get; set; }
 
-        private bool _canCreateBankSetups;
-        private bool _canEditBankSetups;
-        private bool _canDeleteBankSetups;
-        private bool _canExportBankSetups;
-        private bool _canSearchBankSetups;
+        private bool _canCreateMonthlyLoanStatement;
+        private bool _canEditMonthlyLoanStatement;
+        private bool _canDeleteMonthlyLoanStatement;
+        private bool _canExportMonthlyLoanStatement;
+        private bool _canSearchMonthlyLoanStatement;
         private List<MemberByBranchResponseModel> _memberListByBranch = new();
         private string BranchId;
         private string Year;
@@ -104,11 +104,10 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
                                  .Select(c => c.Value).SingleOrDefault();
             OPDate = _currentUser.Claims.Where(c => c.Type == "OPDate")
                                 .Select(c => c.Value).SingleOrDefault();
-            var stateChk = await validateDayClose.GetDayCloseLogs(BranchId);
             // The page's business date (the OPDate claim) must equal the day-close date the server
             // reports for the branch. On a mismatch the sign-out dialog opens and initialisation
             // stops. _loaded then stays false, so only the title and a spinner ever render.
-            if (stateChk.Data != DateTime.Parse(OPDate))
+            if ((await validateDayClose.GetDayCloseLogs(BranchId)).Data != DateTime.Parse(OPDate))
             {
                 ValidateDayCloseSignOut();
                 return;
@@ -116,11 +115,11 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
             // The user is read again before the permission checks. Every permission flag is
             // computed against this principal.
             _currentUser = await _authenticationManager.CurrentUser();
-            _canCreateBankSetups = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Create")).Succeeded;
-            _canEditBankSetups = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Edit")).Succeeded;
-            _canDeleteBankSetups = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Delete")).Succeeded;
-            _canExportBankSetups = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Export")).Succeeded;
-            _canSearchBankSetups = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Search")).Succeeded;
+            _canCreateMonthlyLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Create")).Succeeded;
+            _canEditMonthlyLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Edit")).Succeeded;
+            _canDeleteMonthlyLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Delete")).Succeeded;
+            _canExportMonthlyLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Export")).Succeeded;
+            _canSearchMonthlyLoanStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "MongthlyLoanStatement.Search")).Succeeded;
             UserTypeId = _currentUser.Claims.Where(c => c.Type == "UserTypeId")
                                 .Select(c => c.Value).SingleOrDefault();
             // int.Parse throws when the UserTypeId claim is missing or not numeric, so every user
@@ -150,17 +149,17 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
             {
                 await HubConnection.StartAsync();
             }
-            var LoanProduct = await tableSetupManager.GetAllAsync("tblYear");
-            if (LoanProduct.Succeeded)
+            var yearResponse = await tableSetupManager.GetAllAsync("tblYear");
+            if (yearResponse.Succeeded)
             {
-                _YearList = LoanProduct.Data.ToList();
+                _YearList = yearResponse.Data.ToList();
                 // The current date is converted to the Nepali calendar as a dash-separated string.
                 // Part 0 is the year and part 1 is the month.
-                var Nowdate = ConvertNE.ConvertEToNWithDash(DateTime.Now).Split('-')[0].ToString();
-                var month = ConvertNE.ConvertEToNWithDash(DateTime.Now).Split('-')[1].ToString();
+                var currentYear = ConvertNE.ConvertEToNWithDash(DateTime.Now).Split('-')[0];
+                var month = ConvertNE.ConvertEToNWithDash(DateTime.Now).Split('-')[1];
                 // YearId is the Id of the tblYear row whose Name equals the current Nepali year.
                 // When no row matches, FirstOrDefault yields the default Id instead of failing.
-                YearId = _YearList.Where(x => x.Name == Nowdate).Select(x => x.Id).FirstOrDefault().ToString();
+                YearId = _YearList.Where(x => x.Name == currentYear).Select(x => x.Id).FirstOrDefault().ToString();
                 // Parsing and re-printing drops a leading zero, e.g. "05" becomes "5", so the
                 // value matches the month dropdown's ids.
                 MonthId = int.Parse(month).ToString();
@@ -303,10 +302,10 @@ namespace SelviNex.Client.Pages.MonthlyLoanStatement
         {
             // Passing false ignores user overrides of the culture. This makes the group sizes set
             // next the only ones in effect.
-            var culInfo = new CultureInfo("ne-NP", false).NumberFormat;
-            culInfo.CurrencyGroupSizes = new int[] { 3, 2 };
-            culInfo.NumberGroupSizes = new int[] { 3, 2 };
-            return value.ToString("#,##,##0.00", culInfo);
+            var nepaliFormat = new CultureInfo("ne-NP", false).NumberFormat;
+            nepaliFormat.CurrencyGroupSizes = new int[] { 3, 2 };
+            nepaliFormat.NumberGroupSizes = new int[] { 3, 2 };
+            return value.ToString("#,##,##0.00", nepaliFormat);
         }
 
         /// <summary>

@@ -52,11 +52,11 @@ namespace SelviNex.Client.Pages.NextInstallment
         private const string PrintIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 8H5c-1.66 0-3 1.34-3 3v6h4v4h12v-4h4v-6c0-1.66-1.34-3-3-3zm-3 11H8v-5h8v5zm3-7c-.55 0-1-.45-1-1s.45-1 1-1 1 .45 1 1-.45 1-1 1zm-1-9H6v4h12V3z\"/>";
         private const string ExcelIcon = "<path d=\"M13.92 2.4h-7.68c-1.060 0-1.92 0.86-1.92 1.92v0 15.36c0 1.060 0.86 1.92 1.92 1.92v0h11.52c1.060 0 1.92-0.86 1.92-1.92v0-11.52l-5.76-5.76zM15.648 19.68h-1.728l-1.92-3.264-1.92 3.264h-1.728l2.784-4.32-2.784-4.32h1.728l1.92 3.264 1.92-3.264h1.728l-2.784 4.32 2.784 4.32zM12.96 9.12v-5.28l5.28 5.28h-5.28z\"/>";
 
-        bool _canCreateCurrentInstallment;
-        bool _canEditCurrentInstallment;
-        bool _canDeleteCurrentInstallment;
-        bool _canExportCurrentInstallment;
-        bool _canSearchCurrentInstallment;
+        bool _canCreateNextInstallment;
+        bool _canEditNextInstallment;
+        bool _canDeleteNextInstallment;
+        bool _canExportNextInstallment;
+        bool _canSearchNextInstallment;
         bool _loaded;
 
         string BranchId;
@@ -84,7 +84,7 @@ namespace SelviNex.Client.Pages.NextInstallment
         private List<NextInstallmentResponse> _NextInstallmentList { get; set; } = new List<NextInstallmentResponse>();
 
         string ViewFront;
-        public int value;
+        public int serialNumber;
         [Inject] private IJSRuntime _jsRuntime { get; set; }
         [Inject] private GlobalVariable _globalVariable { get; set; }
         [Inject] private ISessionStorageService _sessionStorage { get; set; }
@@ -124,12 +124,12 @@ namespace SelviNex.Client.Pages.NextInstallment
 
             }
             _currentUser = await _authenticationManager.CurrentUser();
-            _canCreateCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Create")).Succeeded;
-            _canEditCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Edit")).Succeeded;
-            _canDeleteCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Delete")).Succeeded;
-            _canExportCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Export")).Succeeded;
-            _canSearchCurrentInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Search")).Succeeded;
-            value = 1;
+            _canCreateNextInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Create")).Succeeded;
+            _canEditNextInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Edit")).Succeeded;
+            _canDeleteNextInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Delete")).Succeeded;
+            _canExportNextInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Export")).Succeeded;
+            _canSearchNextInstallment = (await _authorizationService.AuthorizeAsync(_currentUser, "NextInstallment.Search")).Succeeded;
+            serialNumber = 1;
             UserTypeId = _currentUser.Claims.Where(c => c.Type == "UserTypeId")
                                      .Select(c => c.Value).SingleOrDefault();
             // Type 3 is locked to its own branch and ClientId claims, with both inputs disabled,
@@ -170,15 +170,15 @@ namespace SelviNex.Client.Pages.NextInstallment
 
             // The heading shows the month after OPDate. For example, an OPDate in month 4 gives a
             // heading for month 5.
-            DateTime soulu = DateTime.Parse(OPDate).AddMonths(1);
-            string to = ConvertNE.ConvertEToNWithDash(soulu);
+            DateTime nextMonth = DateTime.Parse(OPDate).AddMonths(1);
+            string nepaliDate = ConvertNE.ConvertEToNWithDash(nextMonth);
 
             // This drops the last three characters of the dashed converted date to leave year and
             // month. If the converter returns a form like "2080-05-15", the result is "2080-05".
             // This assumes the day part is always two digits plus its dash.
-            to = to.Remove(to.Length - 3);
-            NextDate = to;
-            ViewFront = "Next Installments" + " (" + to + ")";
+            nepaliDate = nepaliDate.Remove(nepaliDate.Length - 3);
+            NextDate = nepaliDate;
+            ViewFront = "Next Installments" + " (" + nepaliDate + ")";
             // These names are passed to PrintComponent as the printed report's columns, so their
             // order sets the printed column order.
             _headerNameList.AddRange(new List<HeaderName>()
@@ -203,27 +203,27 @@ namespace SelviNex.Client.Pages.NextInstallment
         /// </summary>
         private void ValidateDayCloseSignOut()
         {
-            var parametersview1 = new DialogParameters();
-            parametersview1.Add(nameof(ValidateDayClose.ContentText), "CBS and eBanking are not in Same Date.Please Login Again...");
-            parametersview1.Add(nameof(ValidateDayClose.ButtonText), "OK");
-            parametersview1.Add(nameof(ValidateDayClose.Color), Color.Error);
-            parametersview1.Add(nameof(ValidateDayClose.CurrentUserId), CurrentUserId);
-            parametersview1.Add(nameof(ValidateDayClose.HubConnection), HubConnection);
-            var options1 = new DialogOptions
+            var parameters = new DialogParameters();
+            parameters.Add(nameof(ValidateDayClose.ContentText), "CBS and eBanking are not in Same Date.Please Login Again...");
+            parameters.Add(nameof(ValidateDayClose.ButtonText), "OK");
+            parameters.Add(nameof(ValidateDayClose.Color), Color.Error);
+            parameters.Add(nameof(ValidateDayClose.CurrentUserId), CurrentUserId);
+            parameters.Add(nameof(ValidateDayClose.HubConnection), HubConnection);
+            var options = new DialogOptions
             {
                 BackdropClick = false,
                 CloseButton = false,
                 MaxWidth = MaxWidth.Small,
                 FullWidth = false,
             };
-            _dialogService.Show<ValidateDayClose>("OK", parametersview1, options1);
+            _dialogService.Show<ValidateDayClose>("OK", parameters, options);
         }
         private async Task GetNextInstallment()
         {
             // The rows and every total are reset before each fetch. Without this, pressing View
             // again would show the previous rows or add the new rows on top of the previous sums.
             _loaded = false;
-            value = 1;
+            serialNumber = 1;
             _NextInstallmentList = new();
             Fine = 0;
             NextMonthTotalPay = 0;
@@ -247,11 +247,11 @@ namespace SelviNex.Client.Pages.NextInstallment
                 {
                     NetTotal = 0;
                     _NextInstallmentList = data.Data.ToList();
-                    // Serial numbers start at 1 because value is reset above. They follow the
+                    // Serial numbers start at 1 because serialNumber is reset above. They follow the
                     // order the server returned.
                     _NextInstallmentList.ToList().ForEach(x => {
-                        x.SN = value;
-                        value++;
+                        x.SN = serialNumber;
+                        serialNumber++;
                         Fine += x.FINE;
                         NextMonthTotalPay += x.Next_month_TotalPay;
                         NextMonthTotalInterest += x.Next_month_Total_Interest;

@@ -77,11 +77,11 @@ namespace SelviNex.Client.Pages.RecentTransaction
         public List<HeaderName> _headerNameList { get; set; } = new();
 
         //Permissions
-        private bool _canCreateRecentTransDetails;
-        private bool _canEditRecentTransDetails;
-        private bool _canDeleteRecentTransDetails;
-        private bool _canExportRecentTransDetails;
-        private bool _canSearchRecentTransDetails;
+        private bool _canCreateRecentTransaction;
+        private bool _canEditRecentTransaction;
+        private bool _canDeleteRecentTransaction;
+        private bool _canExportRecentTransaction;
+        private bool _canSearchRecentTransaction;
         private ClaimsPrincipal _currentUser;
         private List<MemberByBranchResponseModel> _memberListByBranch= new();
 
@@ -98,12 +98,12 @@ namespace SelviNex.Client.Pages.RecentTransaction
             // Each permission flag comes from one policy check against the current user. They are
             // all read once, at load.
             _currentUser = await _authenticationManager.CurrentUser();
-            _canCreateRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Create")).Succeeded;
-            _canEditRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Edit")).Succeeded;
-            _canDeleteRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Delete")).Succeeded;
-            _canExportRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Export")).Succeeded;
-            _canSearchRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Search")).Succeeded;
-            value = 1;
+            _canCreateRecentTransaction = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Create")).Succeeded;
+            _canEditRecentTransaction = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Edit")).Succeeded;
+            _canDeleteRecentTransaction = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Delete")).Succeeded;
+            _canExportRecentTransaction = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Export")).Succeeded;
+            _canSearchRecentTransaction = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Search")).Succeeded;
+            serialNumber = 1;
 
 
 
@@ -183,12 +183,12 @@ namespace SelviNex.Client.Pages.RecentTransaction
         /// <summary>
         /// Running counter used to assign SN values to the fetched rows.
         /// </summary>
-        public int value;
+        public int serialNumber;
 
         public async Task GetRecentTransaction()
         {
-            // value is reset before every fetch, so numbering restarts at 1 each time.
-            value = 1;
+            // serialNumber is reset before every fetch, so numbering restarts at 1 each time.
+            serialNumber = 1;
             // Clearing _loaded makes BuildRenderTree return right after the title, so the filters
             // and the table are swapped for the spinner until the fetch finishes.
             _loaded = false;
@@ -210,11 +210,11 @@ namespace SelviNex.Client.Pages.RecentTransaction
                 _RecentTrans = response.Data.ToList();
                 // The serial numbers are written onto the response objects themselves, so the
                 // table and the print view show the same SN. The list copy only drives the loop.
-                // Numbering starts at 1 because value is reset just above.
+                // Numbering starts at 1 because serialNumber is reset just above.
                 _RecentTrans.ToList().ForEach(x =>
                 {
-                    x.SN = value;
-                    value++;
+                    x.SN = serialNumber;
+                    serialNumber++;
                 });
             }
             else
@@ -266,9 +266,9 @@ namespace SelviNex.Client.Pages.RecentTransaction
         /// BranchId is assigned here again, even though the ValueChanged callback already set it.
         /// int.Parse requires a numeric branch id.
         /// </summary>
-        private async Task GetMemberbyBranch(string BranchId1)
+        private async Task GetMemberbyBranch(string branchId)
         {
-            BranchId = BranchId1;
+            BranchId = branchId;
             var response=await clientInfoManager.GetMemberBranchId(int.Parse(BranchId));
             // The member list is replaced only on success. On failure the members of the earlier
             // branch stay selectable.

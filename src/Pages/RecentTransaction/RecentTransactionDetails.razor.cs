@@ -66,7 +66,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
         [Inject] private IAccountManager _accountManager { get; set; }
         [Inject] private IAuthenticationManager _authenticationManager { get; set; }
         [CascadingParameter] private HubConnection HubConnection { get; set; }
-        [Inject] private IRecentTransactionManager GetRecentTransaction { get; set; }
+        [Inject] private IRecentTransactionManager recentTransactionManager { get; set; }
 
         
         public List<HeaderName> _headerNameList { get; set; } = new List<HeaderName>();
@@ -88,7 +88,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
         [Parameter] public string BillNo { get; set; }
        
         private decimal _totalAmount = 0;
-        public int value;
+        public int serialNumber;
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
@@ -98,8 +98,8 @@ namespace SelviNex.Client.Pages.RecentTransaction
             _canExportRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Export")).Succeeded;
             _canSearchRecentTransDetails = (await _authorizationService.AuthorizeAsync(_currentUser, "RecentTransaction.Search")).Succeeded;
             // This must run before GetRecentTransDetails, because that method numbers the accounts
-            // starting from value.
-            value = 1;
+            // starting from serialNumber.
+            serialNumber = 1;
             // With no BillNo in the route, nothing is fetched and the tables render from the empty
             // model.
             if (!string.IsNullOrEmpty(BillNo))
@@ -115,7 +115,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
             }
 
           
-            List<HeaderName> lst = new List<HeaderName>
+            List<HeaderName> loanHeaders = new List<HeaderName>
             {
                 new HeaderName { Name = "Loan Number" },
                 new HeaderName { Name = "Loan Type" },
@@ -133,20 +133,20 @@ namespace SelviNex.Client.Pages.RecentTransaction
             };
             // AddRange appends to the existing list. The list stays free of duplicates only
             // because OnInitializedAsync runs once per component instance.
-            _headerNameList.AddRange(lst);
-            List<Header1> lst1 = new List<Header1>
+            _headerNameList.AddRange(loanHeaders);
+            List<Header1> paymentHeaders = new List<Header1>
             {
                 new Header1 { Name = "Payment Method" },
                 new Header1 { Name = "Amount" }
             };
-            _headerNameList1.AddRange(lst1);
+            _headerNameList1.AddRange(paymentHeaders);
 
-            List<Header2> lst2 = new List<Header2>
+            List<Header2> savingHeaders = new List<Header2>
             {
                 new Header2 { Name = "Saving Deposit" },
                 new Header2 { Name = "Amount" }
             };
-            _headerNameList2.AddRange(lst2);
+            _headerNameList2.AddRange(savingHeaders);
 
             // This is set last, so the spinner stays up until permissions, data, the hub
             // connection and the headers are all in place.
@@ -162,18 +162,18 @@ namespace SelviNex.Client.Pages.RecentTransaction
             // sum. Each BALANCE must be convertible to decimal, or the loop throws partway
             // through.
             _totalAmount = 0;
-            var response = await GetRecentTransaction.GetRecentTransactionDetails(BillNo);
+            var response = await recentTransactionManager.GetRecentTransactionDetails(BillNo);
             if (response.Succeeded)
             {
                 _RecentTransDetailsList = response.Data;
                 // Serial numbers carry on from the current value of the field, so the caller sets
-                // value to 1 before the first fetch. The first saving account then gets SN 1, the
+                // serialNumber to 1 before the first fetch. The first saving account then gets SN 1, the
                 // second SN 2, and so on.
                 _RecentTransDetailsList.accountDetail.ForEach(x =>
                 {
                     _totalAmount +=Convert.ToDecimal(x.BALANCE);
-                    x.SN = value;
-                    value++;
+                    x.SN = serialNumber;
+                    serialNumber++;
                 });
             }
             else
@@ -286,7 +286,7 @@ namespace SelviNex.Client.Pages.RecentTransaction
                 text.AddMarkupContent(29, "&emsp;&emsp;&emsp;&emsp;&emsp;\r\n            ");
                 text.OpenElement(30, "b");
                 text.AddContent(31, "Amount:Rs.");
-                text.AddContent(32, (object)_RecentTransDetailsList.AMOUNT);
+                text.AddContent(32, _RecentTransDetailsList.AMOUNT);
                 text.CloseElement();
                 text.AddMarkupContent(33, "&emsp;&emsp;&emsp;&emsp;&emsp;&emsp;\r\n            ");
                 text.OpenElement(34, "b");

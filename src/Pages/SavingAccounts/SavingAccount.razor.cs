@@ -36,7 +36,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
         private string UserTypeId;
         private bool DisableDropdown;
         private bool DisableTextBox;
-        public int value;
+        public int serialNumber;
         [Inject] private IJSRuntime JSRuntime { get; set; }
         [Inject] private IClientInfoManager clientInfoManager { get; set; }
         [Inject] private ISavingListManager SavingListManager { get; set; }
@@ -53,7 +53,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
             _canDeleteLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Delete")).Succeeded;
             _canExportLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Export")).Succeeded;
             _canSearchLoanAccount = (await _authorizationService.AuthorizeAsync(_currentUser, "LoanAccounts.Search")).Succeeded;
-            value = 1;
+            serialNumber = 1;
             UserTypeId = _currentUser.Claims.Where(c => c.Type == "UserTypeId").Select(c => c.Value).SingleOrDefault();
             // UserTypeId comes from a claim and is parsed with int.Parse, so a missing or
             // non-numeric claim throws here. The markup parses it again on every render.
@@ -97,7 +97,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
             // While _loaded is false the markup replaces the whole page with a spinner. It is set
             // back to true on every path, including failures.
             _loaded = false;
-            value = 1;
+            serialNumber = 1;
             TotalBalance = 0; TotalMinimumBAlance = 0; TotalInterest = 0;
             var response = await SavingListManager.GetById(MemberId, BranchId);
             if (response.Succeeded)
@@ -108,12 +108,12 @@ namespace SelviNex.Client.Pages.SavingAccounts
                     // the totals have already been zeroed.
                     _SavingList = response.Data.ToList();
                     // Numbers rows from 1 in server order and builds the footer totals in the same
-                    // pass. SN and the totals are recomputed on every load because value and the
+                    // pass. SN and the totals are recomputed on every load because serialNumber and the
                     // totals are reset at the top of GetSavingList.
                     _SavingList.ToList().ForEach(x =>
                     {
-                        x.SN = value;
-                        value++;
+                        x.SN = serialNumber;
+                        serialNumber++;
                         TotalBalance += x.Balance;
                         TotalMinimumBAlance += x.MinimumBalance;
                         TotalInterest += x.Interest;
@@ -166,7 +166,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
             parameter.Add("AccountNo", AccountNo);
             parameter.Add("MemberId", MemberId);
             var options = new DialogOptions() { CloseButton = false, MaxWidth = MaxWidth.ExtraExtraLarge, FullWidth = false, BackdropClick = false, Position = DialogPosition.Center };
-            var dialog = await _dialogService.Show<SavingStatement>(_localizer[""], parameter, options).Result;
+            await _dialogService.Show<SavingStatement>(_localizer[""], parameter, options).Result;
         }
         #region method
         /// <summary>

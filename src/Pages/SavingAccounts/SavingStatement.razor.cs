@@ -63,12 +63,12 @@ namespace SelviNex.Client.Pages.SavingAccounts
 
         #region Permissions
         private ClaimsPrincipal _currentUser;
-        private bool _canCreateloanRequest;
-        private bool _canEditloanRequest;
-        private bool _canDeleteloanRequest;
-        private bool _canExportloanRequest;
-        private bool _canSearchloanRequest;
-        private bool _canMorePayLoanRequest;
+        private bool _canCreateSavingStatement;
+        private bool _canEditSavingStatement;
+        private bool _canDeleteSavingStatement;
+        private bool _canExportSavingStatement;
+        private bool _canSearchSavingStatement;
+        private bool _canMorePaySavingStatement;
 
         #endregion
 
@@ -130,12 +130,12 @@ namespace SelviNex.Client.Pages.SavingAccounts
         protected override async Task OnInitializedAsync()
         {
             _currentUser = await _authenticationManager.CurrentUser();
-            _canCreateloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Create")).Succeeded;
-            _canEditloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Edit")).Succeeded;
-            _canDeleteloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Delete")).Succeeded;
-            _canExportloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Export")).Succeeded;
-            _canSearchloanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Search")).Succeeded;
-            _canMorePayLoanRequest = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.MorePay")).Succeeded;
+            _canCreateSavingStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Create")).Succeeded;
+            _canEditSavingStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Edit")).Succeeded;
+            _canDeleteSavingStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Delete")).Succeeded;
+            _canExportSavingStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Export")).Succeeded;
+            _canSearchSavingStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.Search")).Succeeded;
+            _canMorePaySavingStatement = (await _authorizationService.AuthorizeAsync(_currentUser, "SavingStatement.MorePay")).Succeeded;
 
             // The fetch runs before OPDate and the headers are set. _loaded stays false until the
             // end of this method, so the spinner covers the whole initialization.
@@ -261,8 +261,7 @@ namespace SelviNex.Client.Pages.SavingAccounts
             var culture = new CultureInfo("ne-NP", false);
             culture.NumberFormat.CurrencyGroupSizes = new int[] { 3, 2 };
             culture.NumberFormat.NumberGroupSizes = new int[] { 3, 2 };
-            var formattedd = value.ToString("#,##,##0.00", culture.NumberFormat);
-            return formattedd;
+            return value.ToString("#,##,##0.00", culture.NumberFormat);
         }
 
         /// <summary>
